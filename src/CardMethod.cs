@@ -1,0 +1,8 @@
+public enum CardMethod
+{
+	/// <summary>
+	/// The two ways a card method can be applied.
+	/// </summary>
+	Gaining,
+	Thrashing
+}

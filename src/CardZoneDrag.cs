@@ -1,0 +1,220 @@
+using System;
+using UnityEngine;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds the single card being dragged; the card is taken from its source zone on begin and sent to
+/// a destination or back on end.
+/// </summary>
+public class CardZoneDrag : CardZone
+{
+    private CardZone cardZone;
+    private int cardZoneIndex;
+    private Dictionary<string, string> destinations;
+    private List<string> pAreaDestinations;
+    private bool pGlobalReveal;
+    private bool pGlobalRevealBlackMarket;
+
+	public CardZoneDrag()
+	{
+	}
+
+	public void beginDragCard(Card card, Dictionary<string, string> dest, PointerEventData eventData)
+	{
+	    pGlobalReveal = false;
+        pGlobalRevealBlackMarket = false;
+        // Only one drag runs at a time, and cards without a zone cannot be dragged.
+        if (this.cardZone != null || card.pZone == null)
+		{
+			return;
+		}
+		this.cardZone = card.pZone;
+		this.cardZoneIndex = card.pZone.pCards.IndexOf(card);
+		this.destinations = dest;
+		this.pAreaDestinations = new List<string>();
+
+	    // Each destination key maps to a drop rect named "rectDrag_<key>", and turns on its reveal
+	    // view and drag highlight.
+	    foreach (KeyValuePair<string, string> current in this.destinations)
+	    {
+	        this.pAreaDestinations.Add("rectDrag_" + current.Key);
+	        if (!GamePlayHud.i().isViewGlobalReveal())
+	        {
+	            if ((current.Key == "globalReveal") || (current.Key.Contains("reveal.")))
+	            {
+	                // Flags record whether this drag turned the reveal views on, so endDragCard
+	                // turns off only those.
+	                pGlobalReveal = true;
+	                GamePlayHud.i().setViewGlobalReveal(true);
+	            }
+	        }
+	        if (!GamePlayHud.i().isViewGlobalRevealBlackMarket())
+	        {
+	            if (current.Key == "globalRevealBlackMarket")
+	            {
+	                pGlobalRevealBlackMarket = true;
+	                GamePlayHud.i().setViewGlobalRevealBlackMarket(true);
+	            }
+	        }
+
+	        // Set revels positions
+	        if ((current.Key == "globalReveal") || (current.Key.Contains("reveal.")))
+	        {
+	            zoneChecker.setRevelPos();
+	        }
+
+
+            GamePlayHud.i().pDragHighlight.enableZone(current.Key);
+	    }
+		this.moveCard(card);
+	}
+
+	public bool intersectsZone(Card card, PointerEventData eventData)
+	{
+        
+		return false;
+	}
+
+    public void endDragCard(Card card, PointerEventData eventData)
+	{
+	    // A null card means the card already held here.
+	    if ((pCards.Count >= 1) && (card == null))
+	    {
+	        card = pCards[0];
+	    }
+
+        if (this.cardZone == null || pCards.Count < 1 || (pCards[0] != card))
+        {
+            return;
+        }
+
+	    if (pGlobalReveal)
+	    {
+	        pGlobalReveal = false;
+	        GamePlayHud.i().setViewGlobalReveal(false);
+	    }
+
+	    if (pGlobalRevealBlackMarket)
+	    {
+	        pGlobalRevealBlackMarket = false;
+	        GamePlayHud.i().setViewGlobalRevealBlackMarket(false);
+	    }
+
+        card.setHighlight(string.Empty);
+        card.setFlySource();
+		// Only the screen y is used to pick the drop rect.
+		Vector3 vector = Camera.main.ScreenToWorldPoint(new Vector3(eventData.position.x, eventData.position.y, 0f));
+		float pScreenY = vector.y;
+        string text = this.zoneChecker.intersectsZone(card, this.pAreaDestinations, pScreenY);
+		if (text != null)
+		{
+			text = text.Replace("rectDrag_", string.Empty);
+			// Sends the chosen destination value to the server before moving the card locally.
+			string destination = this.destinations[text];
+			DomClient.i().uiSend.uiMultiSelectResponse(destination);
+			text = GamePlayHud.i().pCardManager.getCardZone(text, card.getNameFace());
+			if (text != string.Empty)
+			{
+				GamePlayHud.i().pCardManager.pZones[text].moveCard(card);
+			}		    
+		}
+		else
+		{
+		    // A drop outside every destination returns the card to its source zone and
+		    // re-highlights it after the fly delay.
+		    this.cardZone.moveCardPos(card, this.cardZoneIndex);
+		    this.cardZone.setHighlightDestinationDelay();                
+		}
+        this.cardZone = null;
+        GamePlayHud.i().pDragHighlight.disableZones();
+	}
+
+	public void dragCard(Card card, PointerEventData eventData)
+	{
+	    if ((pCards.Count >= 1) && (card == null))
+	    {
+	        card = pCards[0];
+	    }
+
+	    if (this.cardZone == null || pCards.Count < 1 || (pCards[0] != card))
+		{
+			return;
+		}
+		Vector3 vector = Camera.main.ScreenToWorldPoint(new Vector3(eventData.position.x, eventData.position.y, 0f));
+		float pScreenY = vector.y;
+		vector.z = card.transform.position.z;
+		card.transform.position = vector;
+		// Offsets the card from the pointer so it stays visible under the finger.
+		card.transform.localPosition -= new Vector3(106f, -100f, 0f);
+		card.activeDragZone(this.intersectsZone(card, eventData));
+		string text = this.zoneChecker.intersectsZone(card, this.pAreaDestinations, pScreenY);
+		if (text != null)
+		{
+			card.setHighlightDestination();
+			GamePlayHud.i().pDragHighlight.setArrow(text.Replace("rectDrag_", string.Empty));
+
+		}
+		else
+		{
+			GamePlayHud.i().pDragHighlight.removeArrow();
+
+            card.setHighlight(string.Empty);			    
+		}
+	}
+
+	private string checkPlayArea(PointerEventData eventData)
+	{
+		List<RaycastResult> list = new List<RaycastResult>();
+		EventSystem.current.RaycastAll(eventData, list);
+		foreach (RaycastResult current in list)
+		{
+			if (this.pAreaDestinations.IndexOf(current.gameObject.name) > -1)
+			{
+				return current.gameObject.name;
+			}
+		}
+		return null;
+	}
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+        
+    }
+
+    public override void moveCard(Card card)
+    {
+        DomUtils.AddParentLast(card.transform, this.gameObject.transform);
+        addCard(card);
+        // pDrag is true only while the source zone removes the card.
+        this.cardZone.pDrag = true;
+        this.cardZone.remove(card);
+        this.cardZone.pDrag = false;
+        card.setCardZone(this);
+        card.transform.localRotation = Quaternion.Euler(0, 0, 0);
+        card.transform.localScale = new Vector3(1, 1, 1);
+    }
+
+    /// <summary>
+    /// Only removes from the list; no overlay or restacking work applies to the drag zone.
+    /// </summary>
+    public override void remove(Card card) 
+    {
+        removeCard(card);
+    }
+
+    public void createCard(string cardName)
+    {
+        Card c = GamePlayHud.i().pCardManager.createCard(cardName, this);
+        DomUtils.AddParentLast(c.transform, this.gameObject.transform);
+        addCard(c);
+    }
+
+}

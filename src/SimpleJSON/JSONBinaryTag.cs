@@ -1,0 +1,18 @@
+using System;
+
+namespace SimpleJSON
+{
+	public enum JSONBinaryTag
+	{
+		/// <summary>
+		/// Values are written explicitly, so reordering members does not renumber them.
+		/// </summary>
+		Array = 1,
+		Class = 2,
+		Value = 3,
+		IntValue = 4,
+		DoubleValue = 5,
+		BoolValue = 6,
+		FloatValue = 7
+	}
+}
