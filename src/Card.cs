@@ -1,4 +1,3 @@
-using Sollenex.Mobile.DominionMobile.SharedClasses;
 using SimpleJSON;
 using System;
 using System.Collections.Generic;

@@ -33,6 +33,37 @@ public class CardBuilderGlobal
 /// Represent the helper for CardBuilder plugins
 public class CardBuilderHelper
 {
+	/// Card types as written in the card data ("type"), the same values as CardBuilderType
+	public const string CARD_TYPE_ACTION_ATTACK = CardBuilderType.ACTION_ATTACK;
+	public const string CARD_TYPE_ACTION_ATTACK_POTION = CardBuilderType.ACTION_ATTACK_POTION;
+	public const string CARD_TYPE_ACTION_GUILDS = CardBuilderType.ACTION_GUILDS;
+	public const string CARD_TYPE_ACTION_RUINS = CardBuilderType.ACTION_RUINS;
+	public const string CARD_TYPE_CURSE = CardBuilderType.CURSE;
+	public const string CARD_TYPE_EVENT = CardBuilderType.EVENT;
+	public const string CARD_TYPE_REACTION_SHELTER = CardBuilderType.REACTION_SHELTER;
+	public const string CARD_TYPE_SPECIAL = CardBuilderType.SPECIAL;
+	public const string CARD_TYPE_TREASURE = CardBuilderType.TREASURE;
+	public const string CARD_TYPE_TREASURE_ATTACK = CardBuilderType.TREASURE_ATTACK;
+	public const string CARD_TYPE_TREASURE_GUILDS = CardBuilderType.TREASURE_GUILDS;
+	public const string CARD_TYPE_TREASURE_POTION = CardBuilderType.TREASURE_POTION;
+	public const string CARD_TYPE_TREASURE_REACTION = CardBuilderType.TREASURE_REACTION;
+	public const string CARD_TYPE_TREASURE_RESERVE = CardBuilderType.TREASURE_RESERVE;
+	public const string CARD_TYPE_TREASURE_VICTORY = CardBuilderType.TREASURE_VICTORY;
+	public const string CARD_TYPE_VICTORY = CardBuilderType.VICTORY;
+	public const string CARD_TYPE_VICTORY_REACTION = CardBuilderType.VICTORY_REACTION;
+
+	/// Text colours and font styles
+	public const string FILL_STYLE_BLACK = "black";
+	public const string FILL_STYLE_GREEN = "green";
+	public const string FILL_STYLE_RED = "red";
+	public const string FILL_STYLE_WHITE = "white";
+	public const string FONT_STYLE_NORMAL = "normal";
+	public const string FONT_STYLE_BOLD = "bold";
+	public const string FONT_STYLE_ITALIC = "italic";
+
+	/// Font names, keys of CardBuilderCard's text prefabs
+	public const string FONT_TRAJAN_PRO = CardBuilderGlobal.Fonts_0;
+	public const string FONT_TIMES_NEW_ROMAN = "Times New Roman";
 
 	/// <summary>
 	/// False for special, curse, victory, treasure and treasure-potion cards; these get an empty

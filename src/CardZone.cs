@@ -13,6 +13,7 @@ public class CardZone : MonoBehaviour
 {    
     public enum ZoneArea
     {
+        NONE,
         Supply,
         Deck,
         Trash,

@@ -94,6 +94,10 @@ public class DomConfig {
 		return pUrlBundles;
 	}
 
+	public static void setBundlesUrl(string url) {
+		pUrlBundles = url;
+	}
+
     /// <summary>
     /// Returns true only when the host changed; the web URL is rebuilt from the same host over
     /// https.

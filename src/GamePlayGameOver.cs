@@ -1,4 +1,3 @@
-using MyUILib;
 using SimpleJSON;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using SimpleJSON;
-using DoomCommon;
 
 /// <summary>
 /// This is the debug overlay. It hooks into the connection to log messages in both directions and

@@ -283,7 +283,7 @@ public class NotificationUI : MonoBehaviour
 		loadingShown = LoadingWindow.Empty;
 	}
 	
-	public static void ShowLoadingIndicatorDefault(bool showNow = false) { ShowLoadingIndicatorWithMessage( "Please wait...", showNow ); }
+	public static void ShowLoadingIndicatorDefault(bool showNow = false, bool disableBackground = false) { ShowLoadingIndicatorWithMessage( "Please wait...", showNow ); NotificationUI.i().loadingBlockerGO.SetActive (!disableBackground); }
     public static void ShowLoadingIndicatorWithMessage( string message, bool showNow = false )
 	{
 		NotificationUI instance = NotificationUI.i();
@@ -307,7 +307,7 @@ public class NotificationUI : MonoBehaviour
 	/// <summary>
 	/// With the default true, the whole instance is destroyed when no dialog is flagged as shown.
 	/// </summary>
-	public static void HideLoadingIndicator(bool closeNotificationInstance = true)
+	public static void HideLoadingIndicator(bool closeNotificationInstance = true, bool disableBackground = true)
 	{
 		// While a game setup is pending, a default call leaves the indicator up. A call with false
 		// ends the wait and continues.
@@ -323,7 +323,7 @@ public class NotificationUI : MonoBehaviour
 			instance.loadingDialogText.hide();
 			instance.loadingDialogEmpty.hide();
 			instance.loadingDialogHavingTrouble.hide();
-			instance.loadingBlockerGO.SetActive(false);
+			instance.loadingBlockerGO.SetActive(!disableBackground);
 			loadingShown = LoadingWindow.None;
 		}
  

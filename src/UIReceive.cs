@@ -4,7 +4,6 @@ using SimpleJSON;
 using System; 
 using System.Collections.Generic;
 
-using MiniJSON;
 
 // Processes incoming JSON from the controller
 public class UIReceive : MonoBehaviour 

@@ -1,0 +1,70 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>The start program (Host) run as its own process against a server stand-in, fed typed
+/// commands on its standard input; its output is kept for the test to read.</summary>
+public sealed class Client : IDisposable
+{
+	readonly Process pProcess;
+	readonly StringBuilder pOutput = new StringBuilder();
+	public readonly string prefsPath;
+
+	public Client(int port, string prefs = null)
+	{
+		prefsPath = prefs ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
+		{
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
+		};
+		info.Environment["GAME_SERVER"] = "127.0.0.1:" + port;
+		info.Environment["CLIENT_PREFS"] = prefsPath;
+		pProcess = Process.Start(info);
+		pProcess.OutputDataReceived += (s, e) => { if (e.Data != null) lock (pOutput) pOutput.Append(e.Data).Append('\n'); };
+		pProcess.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (pOutput) pOutput.Append(e.Data).Append('\n'); };
+		pProcess.BeginOutputReadLine();
+		pProcess.BeginErrorReadLine();
+	}
+
+	public string output { get { lock (pOutput) return pOutput.ToString(); } }
+
+	public void send(string command)
+	{
+		pProcess.StandardInput.WriteLine(command);
+		pProcess.StandardInput.Flush();
+	}
+
+	/// <summary>Waits until the output holds the text (after the given offset); returns whether it did.</summary>
+	public bool waitForOutput(string text, int seconds = 30, int from = 0)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		while (output.IndexOf(text, Math.Min(from, output.Length), StringComparison.Ordinal) < 0)
+		{
+			if (DateTime.UtcNow > end || pProcess.HasExited) return false;
+			Thread.Sleep(50);
+		}
+		return true;
+	}
+
+	/// <summary>What the client's screen shows now.</summary>
+	public string screen()
+	{
+		int from = output.Length;
+		send("screen");
+		waitForOutput("\n---\n", 10, from);
+		string text = output.Substring(from);
+		int start = text.IndexOf("--- screen\n", StringComparison.Ordinal);
+		int end = text.IndexOf("\n---\n", StringComparison.Ordinal);
+		return start < 0 || end < start ? text : text.Substring(start + 11, end - start - 10);
+	}
+
+	public void Dispose()
+	{
+		try { if (!pProcess.HasExited) { send("quit"); if (!pProcess.WaitForExit(3000)) pProcess.Kill(true); } } catch (Exception) { }
+		pProcess.Dispose();
+	}
+}
