@@ -24,7 +24,6 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 		public static int loadedLevel { get { return Engine.loadedLevel; } }
 		public static int levelCount { get { return Engine.scenes.Count; } }
-		public static bool isMobilePlatform { get { return false; } }
 		public static void Quit() { Debug.Log("Application.Quit"); }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
 		public static void ExternalCall(string functionName, params object[] args)

@@ -8,7 +8,9 @@ namespace UnityEngine
 {
 	internal static class Serialization
 	{
-		const int MaxDepth = 3;
+		// Nesting limit for project components made to fill fields. Filling ends anyway, as a type already
+		// in the tree or the scene is reused; the limit only bounds long chains of new types.
+		const int MaxDepth = 6;
 		static readonly Assembly engineAssembly = typeof(Object).Assembly;
 		[ThreadStatic] static int fillDepth;
 
