@@ -24,25 +24,10 @@ public static class Host
 		DomConfig.setServers("https://" + server + "/", server);
 		DomConfig.setBundlesUrl("https://" + server + "/bundles");
 
-		EngineHost.RegisterScene(0, () => {
-			root<preLoading>();
-			root<JavascriptLogin>();
-		});
-		EngineHost.RegisterScene(1, () => {
-			root<DataManager>();
-			root<MainMenu>();
-		});
-		EngineHost.RegisterScene(2, () => {
-			root<DataManager>();
-			root<GameManager>();
-			root<GamePlayHud>();
-		});
+		EngineHost.RegisterScene(0, Scenes.scene0);
+		EngineHost.RegisterScene(1, Scenes.scene1);
+		EngineHost.RegisterScene(2, Scenes.scene2);
 		EngineHost.LoadFirstScene();
-	}
-
-	static T root<T>() where T : Component
-	{
-		return new GameObject(typeof(T).Name).AddComponent<T>();
 	}
 
 	static string findResources()

@@ -50,6 +50,15 @@ public sealed class Client : IDisposable
 		return true;
 	}
 
+	/// <summary>Fills in and sends the lobby's login form, as a player would.</summary>
+	public void login(string name, string password)
+	{
+		send("click MainMenu clickLogin");
+		send("type pLoginName " + name);
+		send("type pLoginPassword " + password);
+		send("click MainMenu clickLoginButton");
+	}
+
 	/// <summary>What the client's screen shows now.</summary>
 	public string screen()
 	{

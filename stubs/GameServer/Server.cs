@@ -26,6 +26,11 @@ namespace GameServer
         // Message name -> handler. Adding a message is one line: Handlers["name"] = (session, msg) => ...;
         public readonly Dictionary<string, Action<Session, JsonObject>> Handlers = new Dictionary<string, Action<Session, JsonObject>>();
         public readonly Lobby Lobby;
+        public readonly Game Game;
+        public readonly Challenges Challenges;
+        public readonly Kingdoms Kingdoms;
+        public readonly Store Store;
+        public readonly Campaign Campaign;
         // JSON written as is (no \u003C-style escaping of <, >, &, ' or non-ASCII).
         public static readonly System.Text.Json.JsonSerializerOptions Json = new System.Text.Json.JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
@@ -46,6 +51,11 @@ namespace GameServer
         {
             Lobby = new Lobby();
             Lobby.Register(Handlers);
+            Game = new Game(this); Game.Register(Handlers);
+            Challenges = new Challenges(this); Challenges.Register(Handlers);
+            Kingdoms = new Kingdoms(this); Kingdoms.Register(Handlers);
+            Store = new Store(this); Store.Register(Handlers);
+            Campaign = new Campaign(this); Campaign.Register(Handlers);
             Handlers["pollGameMessages"] = (s, m) => s.SendPollGameMessagesResult(AsInt(m["sequenceNumber"], -1));
         }
 
