@@ -14,5 +14,11 @@ namespace GameServer
         public void Register(Dictionary<string, Action<Session, JsonObject>> h)
         {
         }
+
+        /// <summary>Starts a game for these players and this many bots. options may hold "kingdom" (card
+        /// names), "baneCard", "startingDecks", "tutorialLevel", "useVPCounters", "turnLimit".</summary>
+        public void StartGame(List<Session> humans, int bots, JsonObject options)
+        {
+        }
     }
 }
