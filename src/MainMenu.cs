@@ -105,16 +105,6 @@ public class MainMenu : MonoBehaviour
 	{
 		_instance = this;
 
-		// Each list is its own object, so one box never holds two lists.
-		if (challengeeSuggestionBox == kingdomComboBox)
-		{
-			challengeeSuggestionBox = newBox("challengeeSuggestionBox");
-		}
-		if (vpSuggestionBox == challengeeSuggestionBox || vpSuggestionBox == kingdomComboBox)
-		{
-			vpSuggestionBox = newBox("vpSuggestionBox");
-		}
-
 		pStoreTop.gameObject.SetActive(false);
 		pPlayView.gameObject.SetActive(false);
 		pAdventures.gameObject.SetActive(false);
@@ -159,13 +149,6 @@ public class MainMenu : MonoBehaviour
 		{
 			_instance = null;
 		}
-	}
-
-	private SuggestionBox newBox(string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(transform, false);
-		return go.AddComponent<SuggestionBox>();
 	}
 
 	//-- views --------------------------------------------------------------------------------//

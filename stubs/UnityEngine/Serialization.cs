@@ -62,20 +62,22 @@ namespace UnityEngine
 			FieldInfo[] fields = Fields(c.GetType()).project;
 			if (fields.Length == 0) return;
 			fillDepth++;
+			// Two fields of one component hold two objects, as a scene's would.
+			HashSet<object> held = new HashSet<object>();
 			try
 			{
 				foreach (FieldInfo f in fields)
 				{
 					object cur = f.GetValue(c);
-					if (cur != null && !(cur is Object && ((Object)cur).destroyed)) continue;
-					object v = Blank(f.FieldType, f.Name, c.m_go);
-					if (v != null) f.SetValue(c, v);
+					if (cur != null && !(cur is Object && ((Object)cur).destroyed)) { held.Add(cur); continue; }
+					object v = Blank(f.FieldType, f.Name, c.m_go, held);
+					if (v != null) { f.SetValue(c, v); held.Add(v); }
 				}
 			}
 			finally { fillDepth--; }
 		}
 
-		static object Blank(Type type, string name, GameObject owner)
+		static object Blank(Type type, string name, GameObject owner, HashSet<object> held)
 		{
 			if (type == typeof(string)) return "";
 			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
@@ -88,7 +90,7 @@ namespace UnityEngine
 				if (type.Assembly != engineAssembly)
 				{
 					Component live = FindInTree(owner.transform.root, type) ?? Engine.FindLiveExact(type);
-					if (live != null) return live;
+					if (live != null && !held.Contains(live)) return live;
 					if (fillDepth >= MaxDepth) return null;
 				}
 				return Engine.AddComponent(NewChild(owner, name), type, true);
