@@ -69,7 +69,7 @@ public static class Host
 		string[] parts = typeAndName.Split('@');
 		foreach (GameObject go in EngineHost.AllObjects())
 		{
-			if (!go.activeInHierarchy || (parts.Length > 1 && go.name != parts[1])) continue;
+			if (!go.activeInHierarchy || (parts.Length > 1 && go.name != parts[1].Replace('\u00a0', ' '))) continue;
 			foreach (Component c in go.GetComponents<Component>())
 			{
 				if (c != null && c.GetType().Name == parts[0]) yield return c;
@@ -82,16 +82,28 @@ public static class Host
 	public static object click(string typeAndName, string method, params string[] args)
 	{
 		Component target = live(typeAndName).FirstOrDefault();
-		if (target == null) throw new ArgumentException("no live " + typeAndName);
-		MethodInfo m = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-			.First(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length);
+		// With no live component: a static method of a type of the game's (e.g. a stand-in's test hook).
+		Type type = target != null ? target.GetType() : typeof(DomClient).Assembly.GetType(typeAndName);
+		if (type == null) throw new ArgumentException("no live " + typeAndName);
+		// A UI event (e.g. Button onClick) is invoked as the event system does; a Unity message the
+		// engine sends (e.g. OnMouseUpAsButton) may be private.
+		object on = target;
+		PropertyInfo ev = type.GetProperty(method);
+		if (ev != null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(ev.PropertyType)) { on = ev.GetValue(target); type = on.GetType(); method = "Invoke"; }
+		Func<BindingFlags, MethodInfo> find = flags => type.GetMethods(flags | BindingFlags.Instance | BindingFlags.Static)
+			.Where(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && (x.GetParameters().Length > 0 || args.Length == 0))
+			.OrderBy(x => x.GetParameters().Length < args.Length).FirstOrDefault();
+		MethodInfo m = find(BindingFlags.Public) ?? find(BindingFlags.NonPublic);
+		if (m == null) throw new ArgumentException("no method " + method);
 		ParameterInfo[] ps = m.GetParameters();
+		// The last parameter takes the rest of the line, spaces included (the web page's JSON fragments).
+		if (args.Length > ps.Length) args = args.Take(ps.Length - 1).Append(string.Join(" ", args.Skip(ps.Length - 1))).ToArray();
 		object[] values = new object[ps.Length];
 		for (int n = 0; n < ps.Length; n++)
 		{
 			values[n] = n < args.Length ? Convert.ChangeType(args[n], ps[n].ParameterType) : ps[n].DefaultValue;
 		}
-		return m.Invoke(m.IsStatic ? null : target, values);
+		return m.Invoke(m.IsStatic ? null : on, values);
 	}
 
 	/// <summary>type objectName text: types text into the live InputField on that object.</summary>
@@ -126,6 +138,9 @@ public static class Host
 	/// <summary>Carries out one typed command; returns false on quit.</summary>
 	public static bool command(string line)
 	{
+		// An object name with spaces is written in quotes: click Card@"Card: copper.5." clickButton
+		System.Text.RegularExpressions.Match quoted = System.Text.RegularExpressions.Regex.Match(line, "@\"([^\"]*)\"");
+		if (quoted.Success) line = line.Replace(quoted.Value, "@" + quoted.Groups[1].Value.Replace(' ', '\u00a0'));
 		string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0 || words[0].StartsWith("#")) return true;
 		try
@@ -134,7 +149,8 @@ public static class Host
 			{
 				case "click":
 					string[] rest = words.Length > 2 ? words[2].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[] { };
-					click(words[1], rest.Length > 0 ? rest[0] : "onClick", rest.Skip(1).ToArray());
+					object value = click(words[1], rest.Length > 0 ? rest[0] : "onClick", rest.Skip(1).ToArray());
+					if (value != null) Console.WriteLine("= " + value);
 					break;
 				case "type": type(words[1], words.Length > 2 ? words[2] : ""); break;
 				case "wait": wait(double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;

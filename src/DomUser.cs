@@ -123,6 +123,9 @@ public class DomUser
 		vProducts.Add("Intrigue", "150");
 		vProducts.Add("Summon", "15");
         vProducts.Add("Complete My Collection", "1280");
+        // The store reads both subscription keys; the account's own offers come with getProducts.
+        vProducts.Add("Subscription 2016", "unavailable");
+        vProducts.Add("Subscription 30 Days", "unavailable");
 
         return vProducts;
     }

@@ -363,11 +363,10 @@ public class GamePlayGameOver : MonoBehaviour
 
 
         DomUser user = DomUser.i();
-        // Winning a campaign level unlocks the next one; progress is saved locally only when not
-        // logged in.
+        // Winning a campaign level unlocks the next one; a guest's progress is also saved locally.
         if (title == "You Win!" && user.isCampaignGame)
         {
-            if (!LoginManager.i().isLoggedIn)
+            if (!LoginManager.i().isLoggedInFullUser)
             {
                 CampaignProgressManager.Instance.saveCampaignProgress(user.currentSet, user.currentAct, user.currentLevel + 1);
             }

@@ -61,7 +61,7 @@ public class LoginManager
         string decryptedStr;
         try
         {
-            decryptedStr = Encryption.AESGCM.SimpleDecryptWithPassword(encryptedStr, "");
+            decryptedStr = Encryption.AESGCM.SimpleDecryptWithPassword(encryptedStr, "YOUR_ENCRYPTION_SALT");
         }
         catch (FormatException)
         {   
@@ -88,7 +88,7 @@ public class LoginManager
 
         try
         {
-            decryptedStr = Encryption.AESGCM.SimpleDecryptWithPassword(encryptedStr, "");
+            decryptedStr = Encryption.AESGCM.SimpleDecryptWithPassword(encryptedStr, "YOUR_ENCRYPTION_SALT");
         }
         catch (FormatException)
         {

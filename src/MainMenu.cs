@@ -510,11 +510,20 @@ public class MainMenu : MonoBehaviour
 		{
 			return;
 		}
+		// The store shows the products of this account (a guest's: the prices), so it opens when they arrive.
+		MessageManager.sendMessage("getProducts", null, storeProductsResult);
+	}
+
+	private void storeProductsResult(JSONNode data)
+	{
+		DomUser.i().getProductsResult(data);
+		if (!DomUser.i().hasProducts() || pStoreTop.gameObject.activeSelf)
+		{
+			return;
+		}
 		if (LoginManager.i().isLoggedIn)
 		{
 			pStoreTop.setView();
-			// Owned sets and prices of this account; the reply goes to the store.
-			DomUser.i().sendGetProducts();
 		}
 		else
 		{

@@ -30,8 +30,9 @@ public class NotificationManager {
 		
 		Action<Notification> handler;
 		
-		// Events with no registered name are silently ignored; a null eventArgs throws here.
-		if (_handlers.TryGetValue(eventArgs.id, out handler)) {
+		// Events with no registered name, or whose listeners were all removed, are silently
+		// ignored; a null eventArgs throws here.
+		if (_handlers.TryGetValue(eventArgs.id, out handler) && handler != null) {
 			handler.Invoke(eventArgs);
 		}
 	}
@@ -39,8 +40,7 @@ public class NotificationManager {
 	//Remove event
 	public static void removeListener(string eventName, Action<Notification> aHandler) {
 		if (_handlers.ContainsKey(eventName)) {
-			// Removing the last handler leaves the key mapped to null, which TryGetValue still
-			// finds, so dispatch would then throw on Invoke.
+			// Removing the last handler leaves the key mapped to null, which dispatch skips.
 			_handlers[eventName] -= aHandler;
 		}
 	}

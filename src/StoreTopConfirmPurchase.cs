@@ -36,6 +36,15 @@ public class StoreTopConfirmPurchase : MonoBehaviour
         {
             DomUser.i().sendGetProducts();
         }
+        else if (dic["ducatsToBuy"] != "0")
+        {
+            // Short of ducats: the store offers the ducats still needed.
+            transform.parent.GetComponent<StoreTopMenu>().pBuyDucats.setViewDucats(int.Parse(dic["ducatsToBuy"]));
+        }
+        else if (dic["result"] != "OK")
+        {
+            NotificationUI.ShowNotification("Purchase", dic["result"]);
+        }
         pBlockButton = false;
         gameObject.SetActive(false);
     }

@@ -1,24 +1,693 @@
 // Stand-in for the game's server: the plain card game: seeks, bot games, turns, game messages.
+// A game here has the base cards and ten kingdom piles; treasures give coins, piles are bought,
+// victory cards score; kingdom actions do nothing but can be bought. Card data (names, costs,
+// types, coins, points, sets) comes from the client's own src/Resources/json/cards.json.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text.Json.Nodes;
 
 namespace GameServer
 {
     public class Game
     {
+        public const int DefaultTurnLimit = 30;
+        public static readonly string[] BaseCards = { "copper", "silver", "gold", "estate", "duchy", "province", "curse" };
+
         readonly Server pServer;
+        readonly object pLock = new object();
+        readonly Dictionary<Session, Table> pTables = new Dictionary<Session, Table>();
+        readonly Dictionary<Session, JsonObject> pSeeks = new Dictionary<Session, JsonObject>();
+        readonly List<Session> pSeekInfo = new List<Session>();
+        readonly List<Table> pLive = new List<Table>();
+
+        // Turns each seat may take in a seek or rematch game that names no "turnLimit".
+        public int TurnLimit = DefaultTurnLimit;
 
         public Game(Server server) { pServer = server; }
 
+        // A scalar as text (the client's JSON writer quotes every scalar), or null.
+        public static string Str(JsonNode n)
+        {
+            if (n == null) return null;
+            return n.GetValueKind() == System.Text.Json.JsonValueKind.String ? n.GetValue<string>() : n.ToJsonString();
+        }
+
+        public static bool Bool(JsonNode n) { return Str(n) == "true"; }
+
         public void Register(Dictionary<string, Action<Session, JsonObject>> h)
         {
+            h["seekGame"] = SeekGame;
+            h["cancelSeek"] = (s, m) => { lock (pLock) pSeeks.Remove(s); SendSeekInfo(); };
+            h["subscribeToSeekInfo"] = (s, m) => { lock (pLock) if (!pSeekInfo.Contains(s)) pSeekInfo.Add(s); SendSeekInfo(s); };
+            h["unsubscribeFromSeekInfo"] = (s, m) => { lock (pLock) pSeekInfo.Remove(s); };
+            h["uiMultiSelectResponse"] = (s, m) =>
+            {
+                s.Send(new JsonObject { ["message"] = "uiMultiSelectResponseResult" });
+                Table t = TableOf(s);
+                if (t != null) t.Respond(s, m["data"] as JsonObject);
+            };
+            h["resign"] = (s, m) => { Table t = TableOf(s); if (t != null) t.Resign(s); };
+            h["rematch"] = (s, m) => { Table t = TableOf(s); if (t != null && t.Over) StartGame(t.Humans(), t.Bots, t.Options); };
+            h["sendChat"] = (s, m) => GameChat(s, m);
+            h["checkCardsOwnership"] = CheckCardsOwnership;
         }
 
         /// <summary>Starts a game for these players and this many bots. options may hold "kingdom" (card
         /// names), "baneCard", "startingDecks", "tutorialLevel", "useVPCounters", "turnLimit".</summary>
         public void StartGame(List<Session> humans, int bots, JsonObject options)
         {
+            if (humans.Count + bots < 2) throw new ArgumentException("a game needs at least 2 seats");
+            options = options == null ? new JsonObject() : (JsonObject)options.DeepClone();
+            if (options["turnLimit"] == null) options["turnLimit"] = TurnLimit;
+            Table t = new Table(this, humans, bots, options);
+            lock (pLock)
+            {
+                foreach (Session s in humans)
+                {
+                    pSeeks.Remove(s);
+                    pTables[s] = t;
+                }
+                pLive.Add(t);
+            }
+            foreach (Session s in humans) s.ResetGameMessages();
+            t.Start();
+            SendSeekInfo();
+        }
+
+        /// <summary>The game this player is in, or last played (kept for game-over chat and rematch).</summary>
+        public Table TableOf(Session s)
+        {
+            Table t;
+            lock (pLock) return pTables.TryGetValue(s, out t) ? t : null;
+        }
+
+        public int ActiveSeeks { get { lock (pLock) return pSeeks.Count; } }
+
+        internal void Ended(Table t)
+        {
+            lock (pLock) pLive.Remove(t);
+            SendSeekInfo();
+        }
+
+        // seekGame: a bot seek starts at once; a human seek waits in the seek list.
+        void SeekGame(Session s, JsonObject m)
+        {
+            string humansBots = Game.Str(m["humansBots"]);
+            if (s.Player == null || humansBots == null)
+            {
+                s.Send(new JsonObject { ["message"] = "seekGameResult", ["result"] = s.Player == null ? "Please sign in first." : "Missing humansBots." });
+                return;
+            }
+            s.Send(new JsonObject { ["message"] = "seekGameResult", ["result"] = "OK" });
+            if (humansBots == "bots")
+            {
+                JsonArray counts = m["numberOfPlayers"] as JsonArray;
+                int players = counts != null && counts.Count > 0 ? Server.AsInt(counts[0], 2) : 2;
+                string vp = Game.Str(m["vpCounters"]);
+                StartGame(new List<Session> { s }, Math.Max(1, players - 1), new JsonObject { ["useVPCounters"] = vp == "always" || vp == "prefer_yes" });
+                return;
+            }
+            lock (pLock) pSeeks[s] = m;
+            SendSeekInfo();
+        }
+
+        void SendSeekInfo(Session only = null)
+        {
+            List<Session> to;
+            int games, seeks;
+            lock (pLock)
+            {
+                to = only != null ? new List<Session> { only } : new List<Session>(pSeekInfo);
+                games = pLive.Count;
+                seeks = pSeeks.Count;
+            }
+            int online = 0;
+            foreach (Session s in pServer.Sessions) if (s.Player != null) online++;
+            foreach (Session s in to)
+                s.Send(new JsonObject { ["message"] = "subscribeToSeekInfoResult", ["playersOnline"] = online, ["gamesInProgress"] = games, ["activeSeeks"] = seeks });
+        }
+
+        /// <summary>sendChat from a player at a table (any context but the lobby's "globalChat") goes to
+        /// that table's players as a gameConversation chat; returns whether it was such a chat.</summary>
+        public bool GameChat(Session s, JsonObject m)
+        {
+            Table t = TableOf(s);
+            if (t == null || s.Player == null || Game.Str(m["context"]) == "globalChat") return false;
+            JsonObject chat = new JsonObject { ["message"] = "chat", ["context"] = "gameConversation", ["from"] = s.Player.Name,
+                ["text"] = Game.Str(m["text"]) ?? "", ["avatarId"] = s.Player.AvatarId };
+            foreach (Session h in t.Humans()) h.Send(chat.ToJsonString(Server.Json));
+            return true;
+        }
+
+        // checkCardsOwnership {cards:[...]} -> checkCardsOwnershipResult, unownedCards[{name:set, cards}] only when some are unowned.
+        void CheckCardsOwnership(Session s, JsonObject m)
+        {
+            Dictionary<string, JsonArray> unowned = new Dictionary<string, JsonArray>();
+            JsonArray cards = m["cards"] as JsonArray;
+            if (cards != null)
+            {
+                foreach (JsonNode n in cards)
+                {
+                    CardData c = CardData.Get(Game.Str(n));
+                    if (c == null || (s.Player != null && s.Player.OwnedSets.Contains(c.StoreSet))) continue;
+                    if (!unowned.ContainsKey(c.StoreSet)) unowned[c.StoreSet] = new JsonArray();
+                    unowned[c.StoreSet].Add(c.Id);
+                }
+            }
+            JsonObject result = new JsonObject { ["message"] = "checkCardsOwnershipResult", ["result"] = "OK" };
+            if (unowned.Count > 0)
+            {
+                JsonArray sets = new JsonArray();
+                foreach (KeyValuePair<string, JsonArray> e in unowned) sets.Add(new JsonObject { ["name"] = e.Key, ["cards"] = e.Value });
+                result["unownedCards"] = sets;
+            }
+            s.Send(result);
+        }
+    }
+
+    /// <summary>One card face of the client's card data.</summary>
+    public class CardData
+    {
+        public string Id, Name, Type, Set;
+        public int Cost, Coin, Vp;
+        public bool IsTreasure { get { return Type.StartsWith("treasure"); } }
+        public bool IsVictory { get { return Type.Contains("victory"); } }
+        public bool IsKingdom { get { return Set == "baseSet" && Type != "special" && Array.IndexOf(Game.BaseCards, Id) < 0; } }
+
+        /// <summary>The set as the store names it: "Base", "Intrigue", "Dark Ages", "Promos".</summary>
+        public string StoreSet
+        {
+            get
+            {
+                if (Set == "baseSet") return "Base";
+                if (Set.StartsWith("promo")) return "Promos";
+                string s = Set.Split('-')[0];
+                string r = char.ToUpperInvariant(s[0]).ToString();
+                for (int i = 1; i < s.Length; i++) r += (char.IsUpper(s[i]) ? " " : "") + s[i];
+                return r;
+            }
+        }
+
+        static Dictionary<string, CardData> sCards;
+        public static readonly List<CardData> All = new List<CardData>();
+
+        public static CardData Get(string id)
+        {
+            Load();
+            CardData c;
+            return id != null && sCards.TryGetValue(id, out c) ? c : null;
+        }
+
+        // Reads src/Resources/json/cards.json, found above the program's folder (or the working folder).
+        static void Load()
+        {
+            lock (All)
+            {
+                if (sCards != null) return;
+                string path = null;
+                foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+                    for (string dir = start; path == null && dir != null; dir = Path.GetDirectoryName(dir))
+                        if (File.Exists(Path.Combine(dir, "src", "Resources", "json", "cards.json"))) path = Path.Combine(dir, "src", "Resources", "json", "cards.json");
+                Dictionary<string, CardData> cards = new Dictionary<string, CardData>();
+                foreach (JsonNode n in (JsonArray)JsonNode.Parse(File.ReadAllText(path))["cards"])
+                {
+                    string cost = Game.Str(n["cost"]);
+                    int digits = 0;
+                    while (digits < cost.Length && char.IsDigit(cost[digits])) digits++;
+                    CardData c = new CardData { Id = Game.Str(n["nameId"]), Name = Game.Str(n["name"]["0"]), Type = Game.Str(n["type"]),
+                        Set = Game.Str(n["set"]), Cost = digits > 0 ? int.Parse(cost.Substring(0, digits)) : 0,
+                        Coin = Server.AsInt(n["coin"], 0), Vp = Server.AsInt(n["vp"], 0) };
+                    cards[c.Id] = c;
+                    All.Add(c);
+                }
+                sCards = cards;
+            }
+        }
+    }
+
+    /// <summary>A seat at a table: a human's session or a bot (Session null), and its cards.</summary>
+    public class Seat
+    {
+        public string Name, AvatarId;
+        public Session Session;
+        public bool Resigned;
+        public int Turns;
+        public readonly List<string> Deck = new List<string>(), Hand = new List<string>(), Discard = new List<string>();
+    }
+
+    /// <summary>One game: seats, supply, whose turn, and the game messages it sends.</summary>
+    public class Table
+    {
+        readonly Game pGame;
+        readonly Random pRandom = new Random();
+        readonly List<KeyValuePair<Session, JsonObject>> pOut = new List<KeyValuePair<Session, JsonObject>>();
+        int pNextId;
+
+        public readonly JsonObject Options;
+        public readonly int Bots, TurnLimit;
+        public readonly List<Seat> Seats = new List<Seat>();
+        public readonly List<string> PileNames = new List<string>();
+        public readonly Dictionary<string, List<string>> Piles = new Dictionary<string, List<string>>();
+        public readonly List<string> Play = new List<string>();
+        public int Current, Coins, Buys, Actions;
+        public bool Over;
+
+        public Table(Game game, List<Session> humans, int bots, JsonObject options)
+        {
+            pGame = game;
+            Options = options;
+            Bots = bots;
+            TurnLimit = Server.AsInt(options["turnLimit"], Game.DefaultTurnLimit);
+            foreach (Session s in humans)
+                Seats.Add(new Seat { Session = s, Name = s.Player != null ? s.Player.Name : "Player " + s.Id, AvatarId = s.Player != null ? s.Player.AvatarId : "" });
+            for (int b = 1; b <= bots; b++) Seats.Add(new Seat { Name = "Bot " + b, AvatarId = "" });
+        }
+
+        public List<Session> Humans()
+        {
+            List<Session> list = new List<Session>();
+            foreach (Seat seat in Seats) if (seat.Session != null) list.Add(seat.Session);
+            return list;
+        }
+
+        public int SeatOf(Session s) { return Seats.FindIndex(x => x.Session == s); }
+
+        string NewCard(string face) { return face + "." + (++pNextId) + "."; }
+        static string Face(string id) { return id.Split('.')[0]; }
+        static string Name(string id) { CardData c = CardData.Get(Face(id)); return c == null ? Face(id) : c.Name; }
+
+        // ---- set-up ----
+
+        List<string> ChooseKingdom()
+        {
+            JsonNode given = Options["kingdom"];
+            if (given is JsonObject) given = given["cards"];
+            List<string> kingdom = new List<string>();
+            if (given is JsonArray)
+                foreach (JsonNode n in (JsonArray)given)
+                {
+                    string id = Game.Str(n);
+                    if (kingdom.Count < 10 && CardData.Get(id) != null && Array.IndexOf(Game.BaseCards, id) < 0 && !kingdom.Contains(id)) kingdom.Add(id);
+                }
+            List<string> pool = new List<string>();
+            CardData.Get("copper");
+            foreach (CardData c in CardData.All) if (c.IsKingdom && !kingdom.Contains(c.Id)) pool.Add(c.Id);
+            while (kingdom.Count < 10 && pool.Count > 0)
+            {
+                int i = pRandom.Next(pool.Count);
+                kingdom.Add(pool[i]);
+                pool.RemoveAt(i);
+            }
+            JsonArray kept = new JsonArray();
+            foreach (string id in kingdom) kept.Add(id);
+            Options["kingdom"] = kept;
+            string bane = Game.Str(Options["baneCard"]);
+            if (bane != null && CardData.Get(bane) != null && !kingdom.Contains(bane)) kingdom.Add(bane);
+            return kingdom;
+        }
+
+        List<string> StartingDeck(int seat)
+        {
+            List<string> faces = new List<string>();
+            JsonArray decks = Options["startingDecks"] as JsonArray;
+            if (decks != null && seat < decks.Count && decks[seat] is JsonArray)
+                foreach (JsonNode n in (JsonArray)decks[seat]) if (CardData.Get(Game.Str(n)) != null) faces.Add(Game.Str(n));
+            if (faces.Count == 0)
+                for (int i = 0; i < 10; i++) faces.Add(i < 7 ? "copper" : "estate");
+            return faces;
+        }
+
+        public void Start()
+        {
+            lock (this)
+            {
+                int n = Seats.Count;
+                List<string> kingdom = ChooseKingdom();
+                PileNames.AddRange(Game.BaseCards);
+                PileNames.AddRange(kingdom);
+                List<string> faces = new List<string>(PileNames);
+                JsonArray costs = new JsonArray(), pileInfos = new JsonArray(), decks = new JsonArray();
+                foreach (string pile in PileNames)
+                {
+                    CardData c = CardData.Get(pile);
+                    int size = pile == "copper" ? 60 - 7 * n : pile == "silver" ? 40 : pile == "gold" ? 30 : pile == "curse" ? 10 * (n - 1)
+                        : c.IsVictory ? (n == 2 ? 8 : 12) : 10;
+                    Piles[pile] = new List<string>();
+                    for (int i = 0; i < size; i++) Piles[pile].Add(NewCard(pile));
+                    pileInfos.Add(new JsonObject { ["name"] = pile });
+                    costs.Add(new JsonObject { ["card"] = pile, ["cost"] = c.Cost, ["coin"] = 0 });
+                }
+                for (int i = 0; i < n; i++)
+                {
+                    JsonArray deck = new JsonArray();
+                    foreach (string face in StartingDeck(i))
+                    {
+                        deck.Add(face);
+                        Seats[i].Deck.Add(NewCard(face));
+                        if (!faces.Contains(face)) faces.Add(face);
+                    }
+                    decks.Add(deck);
+                }
+                JsonArray playerInfos = new JsonArray();
+                foreach (Seat seat in Seats) playerInfos.Add(new JsonObject { ["name"] = seat.Name, ["avatarId"] = seat.AvatarId });
+                for (int i = 0; i < n; i++)
+                {
+                    if (Seats[i].Session == null) continue;
+                    JsonArray cards = new JsonArray();
+                    foreach (string face in faces) cards.Add(face);
+                    JsonObject setup = new JsonObject
+                    {
+                        ["pileInfos"] = pileInfos.DeepClone(), ["cards"] = cards, ["previewCards"] = new JsonArray(), ["matNames"] = new JsonArray(),
+                        ["tutorialLevel"] = Server.AsInt(Options["tutorialLevel"], 0), ["startingDecks"] = decks.DeepClone(), ["numPlayers"] = n,
+                        ["playerIndex"] = i, ["useVPCounters"] = Game.Bool(Options["useVPCounters"]), ["playerInfos"] = playerInfos.DeepClone(),
+                        ["counterNames"] = new JsonArray()
+                    };
+                    if (Game.Str(Options["baneCard"]) != null) setup["baneCard"] = Game.Str(Options["baneCard"]);
+                    EmitTo(Seats[i].Session, "gameSetup", setup);
+                }
+                Emit("addLog", new JsonObject { ["text"] = "--- Game Setup ---" });
+                foreach (string pile in PileNames)
+                    Emit("putCards", new JsonObject { ["cards"] = Ids(Piles[pile]), ["target"] = new JsonObject { ["name"] = "supply", ["supplyDeck"] = pile } });
+                Emit("setCardCosts", new JsonObject { ["costs"] = costs });
+                for (int i = 0; i < n; i++)
+                {
+                    Emit("putCards", new JsonObject { ["cards"] = Ids(Seats[i].Deck), ["target"] = new JsonObject { ["name"] = "deck", ["playerIndex"] = i } });
+                    List<string> names = new List<string>();
+                    foreach (string id in Seats[i].Deck) names.Add(Name(id));
+                    Log(Seats[i].Name + " - starting cards: " + string.Join(", ", names));
+                    Shuffle(Seats[i].Deck);
+                }
+                Emit("gameEvent2", new JsonObject { ["code"] = "system.startGame" });
+                for (int i = 0; i < n; i++) Draw(i, 5);
+                if (Bots > 0) Emit("addChat", new JsonObject { ["text"] = "Good luck, have fun!", ["color"] = "#ffffff", ["playerName"] = Seats[n - 1].Name, ["lockVisible"] = false });
+                StartTurn(0);
+                Flush();
+            }
+        }
+
+        // ---- turns ----
+
+        void StartTurn(int seat)
+        {
+            Current = seat;
+            Coins = 0;
+            Buys = 1;
+            Actions = 1;
+            Seats[seat].Turns++;
+            JsonArray states = new JsonArray();
+            for (int i = 0; i < Seats.Count; i++) states.Add(new JsonObject { ["playerIndex"] = i, ["state"] = i == seat ? "turn" : "normal" });
+            Emit("setPlayerAvatarStates", new JsonObject { ["states"] = states });
+            Emit("gameEvent2", new JsonObject { ["code"] = "system.onStartTurn", ["playerIndex"] = seat });
+            Log("Turn " + Seats[seat].Turns + " - " + Seats[seat].Name);
+            UpdateState();
+            if (Seats[seat].Session == null) BotTurn();
+            else Prompt();
+        }
+
+        int Turn()
+        {
+            int turns = 0;
+            foreach (Seat s in Seats) turns += s.Turns;
+            return turns;
+        }
+
+        void UpdateState()
+        {
+            Emit("updateState", new JsonObject { ["numBuys"] = Buys, ["numActions"] = Actions, ["numCoins"] = Coins, ["numPotions"] = 0,
+                ["numPlayerTurns"] = Turn(), ["dominionPhase"] = "buy" });
+        }
+
+        // The choice the player whose turn it is may make: play a treasure, buy an affordable pile, end the turn.
+        void Prompt()
+        {
+            Seat seat = Seats[Current];
+            JsonArray draggables = new JsonArray(), clickables = new JsonArray();
+            bool treasures = false;
+            foreach (string id in seat.Hand)
+                if (CardData.Get(Face(id)).IsTreasure)
+                {
+                    treasures = true;
+                    draggables.Add(new JsonObject { ["card"] = id, ["source"] = Area("hand", Current), ["destinations"] = new JsonArray { Area("play", -1) } });
+                }
+            if (Buys > 0)
+                foreach (string pile in PileNames)
+                    if (Piles[pile].Count > 0 && CardData.Get(pile).Cost <= Coins)
+                        clickables.Add(new JsonObject { ["type"] = "buy", ["target"] = new JsonObject { ["area"] = new JsonObject { ["name"] = "supply", ["supplyDeck"] = pile } } });
+            JsonArray buttons = new JsonArray { Button("endTurn", "end_turn", "End Turn") };
+            if (treasures) buttons.Add(Button("playTreasures", "play_all", "Play Treasures"));
+            EmitTo(seat.Session, "uiMultiSelect", new JsonObject { ["buttons"] = buttons, ["clickables"] = clickables, ["draggables"] = draggables,
+                ["choosableCards"] = new JsonArray(), ["triggers"] = new JsonArray(), ["highlightState"] = "" });
+        }
+
+        static JsonObject Button(string id, string image, string text)
+        {
+            return new JsonObject { ["id"] = id, ["name"] = text, ["image"] = image, ["text"] = text };
+        }
+
+        static JsonObject Area(string name, int playerIndex)
+        {
+            JsonObject area = new JsonObject { ["name"] = name };
+            if (playerIndex >= 0) area["playerIndex"] = playerIndex;
+            return new JsonObject { ["area"] = area };
+        }
+
+        /// <summary>A uiMultiSelectResponse: {"id":...} for a button, the draggable with its destination for a
+        /// card played, the clickable's target for a pile bought. Scalars may come quoted.</summary>
+        public void Respond(Session s, JsonObject data)
+        {
+            lock (this)
+            {
+                if (Over || data == null || SeatOf(s) != Current) return;
+                string id = Game.Str(data["id"]);
+                string card = Game.Str(data["card"]);
+                JsonObject area = data["area"] as JsonObject;
+                if (id == "endTurn")
+                {
+                    EndTurn();
+                }
+                else
+                {
+                    if (id == "playTreasures") PlayTreasures(new List<string>(Seats[Current].Hand));
+                    else if (card != null) PlayTreasures(new List<string> { card });
+                    else if (area != null) Buy(Game.Str(area["supplyDeck"]));
+                    Prompt();
+                }
+                Flush();
+            }
+        }
+
+        public void Resign(Session s)
+        {
+            lock (this)
+            {
+                int seat = SeatOf(s);
+                if (Over || seat < 0) return;
+                Seats[seat].Resigned = true;
+                Log(Seats[seat].Name + " - resigns");
+                GameOver();
+                Flush();
+            }
+        }
+
+        void PlayTreasures(List<string> ids)
+        {
+            Seat seat = Seats[Current];
+            JsonArray moves = new JsonArray();
+            List<string> names = new List<string>();
+            foreach (string id in ids)
+            {
+                CardData c = CardData.Get(Face(id));
+                if (!seat.Hand.Contains(id) || !c.IsTreasure) continue;
+                seat.Hand.Remove(id);
+                Play.Add(id);
+                Coins += Math.Max(c.Coin, 1);
+                names.Add(c.Name);
+                moves.Add(Move(id, Area("hand", Current), Area("play", -1)));
+            }
+            if (moves.Count == 0) return;
+            Emit("moveCards", new JsonObject { ["moves"] = moves });
+            Log(seat.Name + " - plays " + string.Join(", ", names));
+            UpdateState();
+        }
+
+        bool Buy(string pile)
+        {
+            if (pile == null || !Piles.ContainsKey(pile) || Piles[pile].Count == 0 || Buys < 1 || CardData.Get(pile).Cost > Coins) return false;
+            Seat seat = Seats[Current];
+            List<string> cards = Piles[pile];
+            string id = cards[cards.Count - 1];
+            cards.RemoveAt(cards.Count - 1);
+            seat.Discard.Add(id);
+            Coins -= CardData.Get(pile).Cost;
+            Buys--;
+            if (pile == "gold" || pile == "province") Emit("gameEvent2", new JsonObject { ["code"] = pile + ".onBeforeGain" });
+            JsonObject source = Area("supply", -1);
+            source["area"]["supplyDeck"] = pile;
+            Emit("moveCards", new JsonObject { ["moves"] = new JsonArray { Move(id, source, Area("discard", Current)) } });
+            Log(seat.Name + " - gains " + Name(id));
+            UpdateState();
+            return true;
+        }
+
+        static JsonObject Move(string id, JsonObject source, JsonObject destination)
+        {
+            return new JsonObject { ["sourceCard"] = id, ["source"] = source, ["destination"] = destination };
+        }
+
+        // Buys the best card the coins cover: Province, Gold, Duchy late in the game, Silver.
+        void BotTurn()
+        {
+            PlayTreasures(new List<string>(Seats[Current].Hand));
+            string[] wishes = { "province", "gold", Piles["province"].Count <= 4 ? "duchy" : null, "silver" };
+            foreach (string pile in wishes)
+                if (Buy(pile)) break;
+            EndTurn();
+        }
+
+        void EndTurn()
+        {
+            Seat seat = Seats[Current];
+            JsonArray moves = new JsonArray();
+            foreach (string id in Play) moves.Add(Move(id, Area("play", -1), Area("discard", Current)));
+            foreach (string id in seat.Hand) moves.Add(Move(id, Area("hand", Current), Area("discard", Current)));
+            seat.Discard.AddRange(Play);
+            seat.Discard.AddRange(seat.Hand);
+            Play.Clear();
+            seat.Hand.Clear();
+            if (moves.Count > 0) Emit("moveCards", new JsonObject { ["moves"] = moves });
+            Draw(Current, 5);
+            int next = (Current + 1) % Seats.Count;
+            if (Piles["province"].Count == 0 || Seats[next].Turns >= TurnLimit) GameOver();
+            else StartTurn(next);
+        }
+
+        void Draw(int s, int count)
+        {
+            Seat seat = Seats[s];
+            JsonArray moves = new JsonArray();
+            for (int k = 0; k < count; k++)
+            {
+                if (seat.Deck.Count == 0)
+                {
+                    if (seat.Discard.Count == 0) break;
+                    if (moves.Count > 0) Emit("moveCards", new JsonObject { ["moves"] = moves });
+                    moves = new JsonArray();
+                    JsonArray back = new JsonArray();
+                    foreach (string id in seat.Discard) back.Add(Move(id, Area("discard", s), Area("deck", s)));
+                    Emit("moveCards", new JsonObject { ["moves"] = back });
+                    Emit("gameEvent2", new JsonObject { ["code"] = "system.onShuffle" });
+                    Log(seat.Name + " - shuffles their deck");
+                    seat.Deck.AddRange(seat.Discard);
+                    seat.Discard.Clear();
+                    Shuffle(seat.Deck);
+                }
+                string card = seat.Deck[seat.Deck.Count - 1];
+                seat.Deck.RemoveAt(seat.Deck.Count - 1);
+                seat.Hand.Add(card);
+                JsonObject hand = Area("hand", s);
+                hand["area"]["opponentsSeeBacks"] = true;
+                moves.Add(Move(card, Area("deck", s), hand));
+            }
+            if (moves.Count > 0) Emit("moveCards", new JsonObject { ["moves"] = moves });
+        }
+
+        void Shuffle(List<string> cards)
+        {
+            for (int i = cards.Count - 1; i > 0; i--)
+            {
+                int j = pRandom.Next(i + 1);
+                string t = cards[i];
+                cards[i] = cards[j];
+                cards[j] = t;
+            }
+        }
+
+        // ---- end ----
+
+        public int VictoryPoints(int s)
+        {
+            int vp = 0;
+            foreach (KeyValuePair<string, int> e in VictoryCards(s)) vp += e.Value * CardVp(e.Key, s);
+            return vp;
+        }
+
+        List<string> Owned(int s)
+        {
+            List<string> all = new List<string>(Seats[s].Deck);
+            all.AddRange(Seats[s].Hand);
+            all.AddRange(Seats[s].Discard);
+            if (s == Current) all.AddRange(Play);
+            return all;
+        }
+
+        int CardVp(string face, int s)
+        {
+            return face == "gardens" ? Owned(s).Count / 10 : CardData.Get(face).Vp;
+        }
+
+        Dictionary<string, int> VictoryCards(int s)
+        {
+            Dictionary<string, int> counts = new Dictionary<string, int>();
+            foreach (string id in Owned(s))
+            {
+                CardData c = CardData.Get(Face(id));
+                if (c.IsVictory || c.Type == "curse" || c.Vp != 0) counts[c.Id] = (counts.ContainsKey(c.Id) ? counts[c.Id] : 0) + 1;
+            }
+            return counts;
+        }
+
+        void GameOver()
+        {
+            Over = true;
+            int n = Seats.Count;
+            int[] vps = new int[n];
+            for (int i = 0; i < n; i++) vps[i] = VictoryPoints(i);
+            JsonArray scores = new JsonArray(), winners = new JsonArray();
+            for (int i = 0; i < n; i++)
+            {
+                int rank = 1;
+                for (int j = 0; j < n; j++)
+                    if (j != i && (Seats[i].Resigned ? !Seats[j].Resigned || j < i : !Seats[j].Resigned && vps[j] > vps[i])) rank++;
+                if (rank == 1) winners.Add(i);
+                JsonArray infos = new JsonArray();
+                foreach (KeyValuePair<string, int> e in VictoryCards(i))
+                    infos.Add(new JsonObject { ["name"] = e.Key, ["count"] = e.Value, ["victoryPoints"] = CardVp(e.Key, i) });
+                scores.Add(new JsonObject { ["playerIndex"] = i, ["playerName"] = Seats[i].Name, ["victoryPoints"] = vps[i], ["resign"] = Seats[i].Resigned,
+                    ["quit"] = false, ["bot"] = Seats[i].Session == null, ["rank"] = rank, ["cardInfos"] = infos });
+            }
+            Log("--- Game Over ---");
+            Emit("gameEvent2", new JsonObject { ["code"] = "system.onGameOver", ["winnerPlayerIndexes"] = winners });
+            Emit("gameOver", new JsonObject { ["scores"] = scores, ["tutorial"] = Server.AsInt(Options["tutorialLevel"], 0) > 0 });
+        }
+
+        // ---- messages ----
+
+        static JsonArray Ids(List<string> ids)
+        {
+            JsonArray a = new JsonArray();
+            foreach (string id in ids) a.Add(id);
+            return a;
+        }
+
+        void Log(string text) { Emit("addLog", new JsonObject { ["text"] = text }); }
+        void Emit(string type, JsonObject data) { EmitTo(null, type, data); }
+        void EmitTo(Session s, string type, JsonObject data) { pOut.Add(new KeyValuePair<Session, JsonObject>(s, MessageGroups.Entry(type, data))); }
+
+        // Sends what was emitted as one GameMessage to each human (entries meant for another seat left out);
+        // after the game's end, the plain gameFinishedSetup.
+        void Flush()
+        {
+            foreach (Session s in Humans())
+            {
+                List<JsonObject> entries = new List<JsonObject>();
+                foreach (KeyValuePair<Session, JsonObject> e in pOut)
+                    if (e.Key == null || e.Key == s) entries.Add((JsonObject)e.Value.DeepClone());
+                if (entries.Count > 0) s.SendGameMessage(entries);
+                if (Over) s.Send(new JsonObject { ["message"] = "gameFinishedSetup", ["rematchAvailable"] = true, ["saveKingdomAvailable"] = true });
+            }
+            pOut.Clear();
+            if (Over) pGame.Ended(this);
         }
     }
 }

@@ -241,7 +241,7 @@ namespace GameServer
         {
             if (node == null) return fallback;
             System.Text.Json.JsonValueKind kind = node.GetValueKind();
-            if (kind == System.Text.Json.JsonValueKind.Number) return (int)node.GetValue<double>();
+            if (kind == System.Text.Json.JsonValueKind.Number) return (int)double.Parse(node.ToJsonString(), System.Globalization.CultureInfo.InvariantCulture);
             int v;
             if (kind == System.Text.Json.JsonValueKind.String && int.TryParse(node.GetValue<string>(), out v)) return v;
             return fallback;

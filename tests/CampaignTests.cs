@@ -1,0 +1,316 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using System.Threading;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+public class CampaignTests
+{
+	// ---- through the client ----
+
+	/// <summary>Waits for the lobby, then signs in from the welcome popup (tester) or, with guest, opens
+	/// the campaign from it (which signs in a guest).</summary>
+	static void begin(Client client, Server server, bool guest = false)
+	{
+		Assert.NotNull(server.WaitForMessage("getDucatsTiers", 60000));
+		client.send("wait 2");
+		if (guest)
+		{
+			client.send("click NotificationUI clickAdventures");
+		}
+		else
+		{
+			client.send("click NotificationUI clickSignIn");
+			client.login("tester", "password");
+		}
+		Assert.NotNull(server.WaitForMessage("login", 20000));
+	}
+
+	/// <summary>The screen once it shows the text (or the last one seen).</summary>
+	static string screenWith(Client client, string text, int seconds = 20)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		string screen;
+		do
+		{
+			screen = client.screen();
+			if (screen.Contains(text)) break;
+			Thread.Sleep(300);
+		} while (DateTime.UtcNow < end);
+		return screen;
+	}
+
+	/// <summary>Opens an act's sub-map from the map and presses a level button.</summary>
+	static void openLevel(Client client, Server server, string area, int level)
+	{
+		Assert.NotNull(server.WaitForMessage("getOwnedExpansions", 20000));
+		screenWith(client, "tutorial1Banner");
+		client.send("click CampaignMapArea@" + area + " OnMouseUpAsButton");
+		screenWith(client, "subMap/level" + level + "/");
+		client.send("click Button@level" + level);
+	}
+
+	static Session sessionOf(Server server, Player p) { return server.Sessions.Find(s => s.Player == p); }
+
+	static void run(Action<Server> test)
+	{
+		Server server = new Server();
+		server.Start(0);
+		try { test(server); }
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void mapShowsOwnedAreasAndProgressFromTheServer()
+	{
+		run(server =>
+		{
+			Player p = server.Lobby.FindPlayer("tester");
+			p.OwnedSets.Add("Seaside");
+			for (int level = 1; level <= 3; level++) server.Campaign.LevelWon(p, "Base", 1, level);
+			using (Client client = new Client(server.Port))
+			{
+				begin(client, server);
+				client.send("click MainMenu clickAdventures");
+				string screen = screenWith(client, "base1Banner/progress/counter: 3/20");
+				Assert.Contains("base1Banner/progress/counter: 3/20", screen);
+				Assert.Contains("seaside1Banner/progress/counter: 0/20", screen);
+				Assert.DoesNotContain("intrigue1Banner", screen);
+				// A locked set leads a player to its store page.
+				client.send("click CampaignMap OnLockedIconClick Intrigue");
+				Assert.Contains("you must purchase the Intrigue set", screenWith(client, "you must purchase"));
+			}
+		});
+	}
+
+	[Fact]
+	public void guestSeesPleaseLogInForALockedSet()
+	{
+		run(server =>
+		{
+			using (Client client = new Client(server.Port))
+			{
+				begin(client, server, true);
+				Assert.Contains("\"appleId\"", server.WaitForMessage("login", 1000));
+				Assert.NotNull(server.WaitForMessage("getOwnedExpansions", 20000));
+				string screen = screenWith(client, "base1Banner");
+				Assert.Contains("pPlayerName: Guest", screen);
+				Assert.DoesNotContain("base2Banner", screen);
+				client.send("click CampaignMap OnLockedIconClick Intrigue");
+				Assert.Contains("pPleaseLoginText: Please sign in or sign up to continue.", screenWith(client, "pPleaseLoginText"));
+			}
+		});
+	}
+
+	[Fact]
+	public void levelShowsThePreScreenAndPlaysItsKingdom()
+	{
+		run(server =>
+		{
+			using (Client client = new Client(server.Port))
+			{
+				begin(client, server);
+				client.send("click MainMenu clickAdventures");
+				openLevel(client, server, "base1", 1);
+				string screen = screenWith(client, "CampaignPreScreen(Clone)/title");
+				Assert.Contains("CampaignPreScreen(Clone)/title: Base: Act 1, Game 1", screen);
+				Assert.Contains("botName: Lord Rattington", screen);
+				Assert.Contains("Card: chapel", screen);
+				client.send("click Button@playButton");
+				Assert.Contains("\"level\":1", server.WaitForMessage("playCampaign", 20000));
+				Assert.Contains("GamePlayHud", screenWith(client, "supply.chapel"));
+				Table t = server.Game.TableOf(sessionOf(server, server.Lobby.FindPlayer("tester")));
+				Assert.Equal(string.Join(",", Campaign.Kingdom("Base", 1, 1)), string.Join(",", t.Options["kingdom"].AsArray()));
+			}
+		});
+	}
+
+	[Fact]
+	public void refusedLevelShowsTheServersMessage()
+	{
+		run(server =>
+		{
+			Player p = server.Lobby.FindPlayer("tester");
+			p.OwnedSets.Add("Seaside");
+			using (Client client = new Client(server.Port))
+			{
+				begin(client, server);
+				client.send("click MainMenu clickAdventures");
+				// Act 2 before act 1 is mastered.
+				openLevel(client, server, "base2", 1);
+				Assert.Contains("Finish act 1 of Base first.", screenWith(client, "Finish act 1"));
+				// A set given up between the level's data and its play (code 19: "title:message").
+				client.send("click NotificationUI Close");
+				client.send("click CampaignMap clickCloseSubMap");
+				client.send("click CampaignMapArea@seaside1 OnMouseUpAsButton");
+				screenWith(client, "Seaside - Act 1");
+				client.send("click Button@level1");
+				screenWith(client, "Seaside: Act 1, Game 1");
+				p.OwnedSets.Remove("Seaside");
+				client.send("click Button@playButton");
+				string screen = screenWith(client, "You do not own Seaside");
+				Assert.Contains("Locked Campaign", screen);
+				Assert.Contains("You do not own Seaside yet.", screen);
+				Assert.Null(server.Game.TableOf(sessionOf(server, p)));
+			}
+		});
+	}
+
+	[Fact]
+	public void wonLevelMovesProgressOnForAGuest()
+	{
+		run(server =>
+		{
+			server.Campaign.TurnLimit = 1;
+			using (Client client = new Client(server.Port))
+			{
+				begin(client, server, true);
+				openLevel(client, server, "base1", 1);
+				screenWith(client, "CampaignPreScreen(Clone)/title");
+				client.send("click Button@playButton");
+				screenWith(client, "Play Treasures");
+				// Two Coppers at least buy an Estate: 4 points to the bot's 3 when the one turn is up.
+				client.send("click UISend uiMultiSelectResponseButton playTreasures");
+				client.send("wait 1");
+				client.send("click UISend uiMultiSelectResponse {\"area\":{\"name\":\"supply\",\"supplyDeck\":\"estate\"}}");
+				client.send("wait 1");
+				client.send("click UISend uiMultiSelectResponseButton endTurn");
+				Assert.Contains("You Win!", screenWith(client, "You Win!"));
+				Player guest = server.Lobby.Players.Find(x => x.IsGuest);
+				Assert.Equal(2, server.Campaign.NextLevel(guest, "Base", 1));
+				client.send("wait 1");
+				string saved = JsonNode.Parse(File.ReadAllText(client.prefsPath))["CampaignProgressManager.localProgress"].GetValue<string>();
+				Assert.Equal("[{\"set\":\"Base\", \"act\":1, \"level\":2}]", saved);
+				// Continue returns to the map, which shows the new progress.
+				client.send("click GamePlayGameOver clickContinue");
+				Assert.Contains("base1Banner/progress/counter: 1/20", screenWith(client, "counter: 1/20"));
+			}
+		});
+	}
+
+	[Fact]
+	public void favorsTakeExtraTurnsAndBuyMore()
+	{
+		run(server =>
+		{
+			Player p = server.Lobby.FindPlayer("tester");
+			using (Client client = new Client(server.Port))
+			{
+				begin(client, server);
+				client.send("click MainMenu clickAdventures");
+				openLevel(client, server, "base1", 1);
+				Assert.Contains("You have 2 favors to use for extra turns", screenWith(client, "favorText"));
+				client.send("click CampaignPreScreen ClickFavorsButton");
+				client.send("click CampaignPreScreen ClickFavorsButton");
+				string screen = screenWith(client, "2 Extra Turns");
+				Assert.Contains("ducatsBtnText: Purchase 10 Favors", screen);
+				// Buying ten goes to the billing service, which answers unpaid: nothing reaches the server.
+				client.send("click CampaignPreScreen ClickFavorsButton");
+				client.send("wait 1");
+				Assert.DoesNotContain("verifyAppleReceipt", server.ReceivedNames);
+				// What the server answers to a paid purchase of ten, and to a favor bought for a ducat.
+				server.Campaign.AddFavors(p, 11);
+				Session s = sessionOf(server, p);
+				s.Send(new JsonObject { ["message"] = "standalonePurchaseResult", ["result"] = "OK", ["ducats"] = 4 });
+				Assert.Contains("2 Extra Turns. You have 10 favors left", screenWith(client, "10 favors left"));
+				s.Send(new JsonObject { ["message"] = "purchaseResult", ["result"] = "OK", ["product"] = "Favor", ["ducatsPaid"] = 1, ["ducatsCost"] = 1, ["ducatsRemaining"] = 3 });
+				Assert.Contains("3 Extra Turns. You have 10 favors left", screenWith(client, "3 Extra Turns"));
+				client.send("click Button@playButton");
+				Assert.Contains("\"favors\":3", server.WaitForMessage("playCampaign", 20000));
+				screenWith(client, "Play Treasures");
+				Assert.Equal(server.Campaign.TurnLimit + 3, server.Game.TableOf(s).TurnLimit);
+				Assert.Equal(10, server.Campaign.Favors(p));
+			}
+		});
+	}
+
+	[Fact]
+	public void tutorialStepsAdvanceExitResignsAndRematchReplays()
+	{
+		run(server =>
+		{
+			using (Client client = new Client(server.Port))
+			{
+				begin(client, server, true);
+				openLevel(client, server, "tutorial1", 1);
+				screenWith(client, "CampaignPreScreen(Clone)/title");
+				client.send("click Button@playButton");
+				screenWith(client, "Play Treasures");
+				// The tutorial's next step comes with a uiMultiSelect that names a required response.
+				Session s = server.Sessions.Find(x => x.Player != null);
+				s.SendGameMessage(new[] { MessageGroups.Entry("uiMultiSelect", new JsonObject { ["buttons"] = new JsonArray(), ["clickables"] = new JsonArray(),
+					["draggables"] = new JsonArray(), ["choosableCards"] = new JsonArray(), ["triggers"] = new JsonArray(), ["highlightState"] = "",
+					["requiredResponse"] = new JsonObject { ["id"] = "endTurn" } }) });
+				Assert.Contains("Tutorial/level1/", screenWith(client, "Tutorial/level1/"));
+				Assert.DoesNotContain("%name", client.screen());
+				client.send("click GamePlayHudTutorial clickExit");
+				client.send("click GamePlayHudTutorial clickExitYes");
+				Assert.NotNull(server.WaitForMessage("resign", 20000));
+				screenWith(client, "You Resign");
+				client.send("click GamePlayGameOver clickChallenge");
+				DateTime end = DateTime.UtcNow.AddSeconds(20);
+				while (server.ReceivedNames.FindAll(n => n == "playCampaign").Count < 2 && DateTime.UtcNow < end) Thread.Sleep(100);
+				Assert.Contains("\"favors\":0", server.Received.FindLast(m => m.Contains("\"playCampaign\"")));
+				Assert.False(server.Game.TableOf(s).Over);
+			}
+		});
+	}
+
+	// ---- rules ----
+
+	[Fact]
+	public void levelsOpenInOrderAndActsAfterMastery()
+	{
+		Campaign c = new Server().Campaign;
+		Player p = new Player();
+		Assert.Null(c.Refusal(p, "Base", 1, 1));
+		Assert.Equal("Win game 1 of this act first.", c.Refusal(p, "Base", 1, 2));
+		Assert.Equal("You do not own Intrigue yet. It can be bought in the store.", c.Refusal(p, "Intrigue", 1, 1));
+		Assert.Null(c.Refusal(p, "Tutorial", 1, 1));
+		Assert.Equal("There is no such level.", c.Refusal(p, "Tutorial", 1, 9));
+		// Only the next level moves progress on; a replay or a skipped level does not.
+		c.LevelWon(p, "Base", 1, 2);
+		Assert.Equal(1, c.NextLevel(p, "Base", 1));
+		c.LevelWon(p, "Base", 1, 1);
+		c.LevelWon(p, "Base", 1, 1);
+		Assert.Equal(2, c.NextLevel(p, "Base", 1));
+		Assert.Equal("Finish act 1 of Base first.", c.Refusal(p, "Base", 2, 1));
+		for (int level = 2; level <= 20; level++) c.LevelWon(p, "Base", 1, level);
+		Assert.Equal(21, c.NextLevel(p, "Base", 1));
+		Assert.Null(c.Refusal(p, "Base", 2, 1));
+		Assert.Null(c.Refusal(p, "Base", 1, 20));
+	}
+
+	[Fact]
+	public void levelKingdomsAreTenKnownCards()
+	{
+		foreach (string set in Campaign.Sets)
+			for (int act = 1; act <= Campaign.Acts(set); act++)
+				for (int level = 1; level <= Campaign.Levels(set); level++)
+				{
+					System.Collections.Generic.List<string> k = Campaign.Kingdom(set, act, level);
+					Assert.Equal(10, new System.Collections.Generic.HashSet<string>(k).Count);
+					Assert.All(k, id => Assert.NotNull(CardData.Get(id)));
+				}
+	}
+
+	[Fact]
+	public void guestProgressIsKeptLocallyAndNeverGoesBack()
+	{
+		string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+		EngineHost.PrefsPath = prefs;
+		CampaignProgressManager m = CampaignProgressManager.Instance;
+		// The fixed entries are listed, unplayed, only when asked for.
+		Assert.Equal("[{\"set\":\"Tutorial\", \"act\":1, \"level\":1}, {\"set\":\"Base\", \"act\":1, \"level\":1}, {\"set\":\"Base\", \"act\":2, \"level\":1}, {\"set\":\"Base\", \"act\":3, \"level\":1}]",
+			m.getLocalProgressJSON(true));
+		Assert.Equal("[]", m.getLocalProgressJSON(false));
+		m.saveCampaignProgress("Base", 2, 4);
+		m.saveCampaignProgress("Base", 2, 3);
+		m.saveCampaignProgress("Seaside", 1, 2);
+		Assert.Equal("[{\"set\":\"Base\", \"act\":2, \"level\":4}, {\"set\":\"Seaside\", \"act\":1, \"level\":2}]", m.getLocalProgressJSON(false));
+		Assert.Equal(m.getLocalProgressJSON(false), PlayerPrefs.GetString("CampaignProgressManager.localProgress"));
+		File.Delete(prefs);
+	}
+}

@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
+using GameServer;
+using Xunit;
+
+/// <summary>The game: seek, table, choices, bot turns, game over, rematch, game messages, chat, save kingdom.</summary>
+public class GameTests
+{
+	// Screen until it shows the text (or the time is up); returns the last screen.
+	static string waitScreen(Client client, string text, int seconds = 30)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		string screen;
+		while (!(screen = client.screen()).Contains(text) && DateTime.UtcNow < end) Thread.Sleep(300);
+		return screen;
+	}
+
+	static void waitFor(Func<bool> condition, int seconds = 20)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		while (!condition() && DateTime.UtcNow < end) Thread.Sleep(100);
+	}
+
+	static void openPlay(Server server, Client client)
+	{
+		Assert.NotNull(server.WaitForMessage("getDucatsTiers", 60000));
+		Thread.Sleep(2000);
+		client.login("tester", "password");
+		Assert.NotNull(server.WaitForMessage("login", 20000));
+		Thread.Sleep(1000);
+		client.send("click MainMenu clickPlay");
+		Assert.NotNull(server.WaitForMessage("subscribeToSeekInfo", 20000));
+	}
+
+	// Logs in, seeks a bot game and waits until the table shows the player's prompt; returns the table.
+	static Table botGame(Server server, Client client)
+	{
+		openPlay(server, client);
+		client.send("click SeekGame clickBots");
+		client.send("click SeekGame clickSeekGame");
+		Assert.Contains("pButtons/txt_button0: End Turn", waitScreen(client, "txt_button0: End Turn", 60));
+		return server.Game.TableOf(session(server));
+	}
+
+	static Session session(Server server) { return server.Sessions.First(s => s.Player != null); }
+
+	static int count(List<string> received, string name) { return received.Count(x => x == name); }
+
+	[Fact]
+	public void botSeekStartsAGameAndTheTableShowsHandAndSupply()
+	{
+		Server server = new Server();
+		server.Start(0);
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				Table table = botGame(server, client);
+				Assert.Contains("\"humansBots\":\"bots\"", server.WaitForMessage("seekGame", 1000));
+				Assert.Equal(2, table.Seats.Count);
+				Assert.Equal(5, table.Seats[0].Hand.Count);
+				string screen = client.screen();
+				foreach (string id in table.Seats[0].Hand) Assert.Contains("hand.0/content: Card: " + id + "/", screen);
+				foreach (string pile in table.PileNames) Assert.Contains("supply." + pile + "/_Info/txt_count: ", screen);
+			}
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void humanSeekIsCountedAndCancelled()
+	{
+		Server server = new Server();
+		server.Start(0);
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				openPlay(server, client);
+				client.send("click SeekGame clickHumans");
+				client.send("click SeekGame clickSeekGame");
+				Assert.Contains("\"humansBots\":\"humans\"", server.WaitForMessage("seekGame", 20000));
+				Assert.Contains("1 players online. 0 games in progress. 1 active seek", waitScreen(client, "1 active seek"));
+				Assert.Equal(1, server.Game.ActiveSeeks);
+				client.send("click SeekGame clickCancelSeek");
+				Assert.NotNull(server.WaitForMessage("cancelSeek", 20000));
+				waitFor(() => server.Game.ActiveSeeks == 0);
+				Assert.Equal(0, server.Game.ActiveSeeks);
+				Assert.Null(server.Game.TableOf(session(server)));
+			}
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void playingTreasuresAndBuyingChangesTheServerState()
+	{
+		Server server = new Server();
+		server.Start(0);
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				Table table = botGame(server, client);
+				Seat me = table.Seats[0];
+				// A card clicked in the hand is played (the draggable echoed with its destination).
+				string copper = me.Hand.First(id => id.StartsWith("copper."));
+				client.send("click Card@\"Card: " + copper + "\" clickButton");
+				waitFor(() => table.Play.Contains(copper));
+				Assert.Equal(1, table.Coins);
+				// Play Treasures plays the rest; an Estate pile that the coins cover is bought.
+				int coppers = me.Hand.Count(id => id.StartsWith("copper."));
+				client.send("click GamePlayHudButtons clickButton button1");
+				waitFor(() => table.Coins == 1 + coppers);
+				Assert.Equal(1 + coppers, table.Coins);
+				client.send("click CardZone@supply.estate clickButtonPlus");
+				waitFor(() => table.Buys == 0);
+				Assert.Equal(7, table.Piles["estate"].Count);
+				Assert.Single(me.Discard, id => id.StartsWith("estate."));
+				Assert.Equal(coppers - 1, table.Coins);
+				Assert.Contains("tester</Color> - gains Estate", waitScreen(client, "tester</Color> - gains Estate"));
+			}
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void endTurnLetsTheBotPlayThenTheTurnLimitEndsTheGame()
+	{
+		Server server = new Server();
+		server.Start(0);
+		server.Game.TurnLimit = 2;
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				Table table = botGame(server, client);
+				client.send("click GamePlayHudButtons clickButton button0");
+				Assert.Contains("Turn 2 - tester", waitScreen(client, "Turn 2 - tester"));
+				Assert.Equal(1, table.Seats[1].Turns);
+				Assert.Equal(0, table.Current);
+				Assert.Equal(5, table.Seats[0].Hand.Count);
+				Assert.Contains("Bot 1</Color> - plays Copper", client.screen());
+				client.send("click GamePlayHudButtons clickButton button0");
+				string screen = waitScreen(client, "GameOver/pTitle");
+				Assert.True(table.Over);
+				Assert.Equal(2, table.Seats[1].Turns);
+				Assert.Contains("GameOver/player1/pName: Bot 1", screen);
+				Assert.Contains("GameOver/player0/pVP: " + table.VictoryPoints(0), screen);
+			}
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void resignShowsGameOverAndContinueGoesBackToTheLobby()
+	{
+		Server server = new Server();
+		server.Start(0);
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				Table table = botGame(server, client);
+				client.send("click GamePlayMenuResign clickYes");
+				Assert.Contains("GameOver/pTitle: Game Over", waitScreen(client, "GameOver/pTitle"));
+				Assert.True(table.Over);
+				Assert.True(table.Seats[0].Resigned);
+				client.send("click GamePlayGameOver clickContinue");
+				Assert.NotNull(server.WaitForMessage("joinConversation", 20000));
+				Assert.Contains("MainMenu/pPlayerName: tester", waitScreen(client, "MainMenu/pPlayerName"));
+			}
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void rematchStartsTheSameGameAgain()
+	{
+		Server server = new Server();
+		server.Start(0);
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				Table first = botGame(server, client);
+				client.send("click GamePlayMenuResign clickYes");
+				waitScreen(client, "GameOver/pTitle");
+				client.send("click GamePlayGameOver clickChallenge");
+				Assert.Contains("\"names\":[\"Bot 1\"]", server.WaitForMessage("rematch", 20000));
+				Assert.Contains("txt_button0: End Turn", waitScreen(client, "txt_button0: End Turn"));
+				Table second = server.Game.TableOf(session(server));
+				Assert.NotSame(first, second);
+				Assert.Equal(first.PileNames, second.PileNames);
+				Assert.Contains("hand.0/content: Card: " + second.Seats[0].Hand[0] + "/", client.screen());
+			}
+		}
+		finally { server.Stop(); }
+	}
+
+	static string log(string screen)
+	{
+		return screen.Split('\n').FirstOrDefault(l => l.StartsWith("GamePlayHud/pLog/logContainer/txt: ")) ?? "";
+	}
+
+	static int occurrences(string text, string part) { return text.Split(part).Length - 1; }
+
+	[Fact]
+	public void gameMessagesPollOnAGapAndDropRepeats()
+	{
+		Server server = new Server();
+		server.Start(0);
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				botGame(server, client);
+				Session s = session(server);
+				int next = s.NextSequenceNumber;
+				// Every frame again (as a poll answers from the start): all are repeats, none is applied twice.
+				s.SendPollGameMessagesResult(-1);
+				Thread.Sleep(1500);
+				Assert.Equal(1, occurrences(log(client.screen()), "Turn 1 - tester"));
+				// A frame past the next number is not applied; the client asks for what it missed.
+				int polls = count(server.ReceivedNames, "pollGameMessages");
+				s.Send(MessageGroups.Envelope(next + 1, new[] { MessageGroups.Entry("addLog", new JsonObject { ["text"] = "second line" }) }));
+				waitFor(() => count(server.ReceivedNames, "pollGameMessages") > polls);
+				Assert.Contains("\"sequenceNumber\":" + (next - 1), server.Received.Last(x => x.Contains("pollGameMessages")));
+				s.SendGameMessage(new[] { MessageGroups.Entry("addLog", new JsonObject { ["text"] = "first line" }) });
+				s.SendGameMessage(new[] { MessageGroups.Entry("addLog", new JsonObject { ["text"] = "second line" }) });
+				string text = log(waitScreen(client, "second line"));
+				Assert.True(text.IndexOf("first line") < text.IndexOf("second line"));
+				Assert.Equal(1, occurrences(text, "second line"));
+			}
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void chatInTheGameGoesToTheTable()
+	{
+		Server server = new Server();
+		server.Start(0);
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				botGame(server, client);
+				client.send("type pInputField hello table");
+				Assert.Contains("\"context\":\"gameConversation\"", server.WaitForMessage("sendChat", 20000));
+				Assert.Contains("tester: </color><color=white>hello table</color>", waitScreen(client, "hello table</color>"));
+			}
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void saveKingdomChecksTheCardsOwnership()
+	{
+		Server server = new Server();
+		server.Start(0);
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				openPlay(server, client);
+				// Owned cards (the base set): the save dialog opens with the game's kingdom.
+				string[] kingdom = { "cellar", "chapel", "moat", "village", "workshop", "smithy", "militia", "market", "mine", "witch" };
+				JsonArray cards = new JsonArray();
+				foreach (string c in kingdom) cards.Add(c);
+				server.Game.StartGame(new List<Session> { session(server) }, 1, new JsonObject { ["kingdom"] = cards });
+				waitScreen(client, "txt_button0: End Turn", 60);
+				client.send("click GamePlayMenuResign clickYes");
+				waitScreen(client, "GameOver/pTitle");
+				client.send("click GamePlayGameOver clickSaveKingdom");
+				string check = server.WaitForMessage("checkCardsOwnership", 20000);
+				foreach (string c in kingdom) Assert.Contains("\"" + c + "\"", check);
+				Assert.Contains("kingdomSaveDialog/kingdomGrid/halfCard(Clone)/Card: witch/", waitScreen(client, "kingdomSaveDialog/kingdomGrid"));
+				// An Intrigue card the player does not own: the dialog names it instead.
+				cards[9] = "courtyard";
+				server.Game.StartGame(new List<Session> { session(server) }, 1, new JsonObject { ["kingdom"] = cards.DeepClone() });
+				waitScreen(client, "txt_button0: End Turn", 60);
+				client.send("click GamePlayMenuResign clickYes");
+				waitScreen(client, "GameOver/pTitle");
+				client.send("click GamePlayGameOver clickSaveKingdom");
+				Assert.Contains("This kingdom contains the Courtyard card from Intrigue", waitScreen(client, "Courtyard card from"));
+			}
+		}
+		finally { server.Stop(); }
+	}
+}

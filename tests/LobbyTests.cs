@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+using System.Threading;
+using GameServer;
+using Xunit;
+
+public class LobbyTests
+{
+	static int count(Server server, string name) { return server.ReceivedNames.FindAll(n => n == name).Count; }
+
+	static bool waitUntil(Func<bool> condition, int seconds = 20)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		while (!condition())
+		{
+			if (DateTime.UtcNow > end) return false;
+			Thread.Sleep(50);
+		}
+		return true;
+	}
+
+	static Session sessionOf(Server server, string name) { return server.Sessions.Find(s => s.Player != null && s.Player.Name == name); }
+
+	// Signs in through the login form and opens the play view.
+	static void signIn(Client client, string name)
+	{
+		int from = client.output.Length;
+		client.login(name, "pw");
+		Assert.True(client.waitForOutput("event gameStarted", 20, from), client.output);
+		client.send("click MainMenu clickPlay");
+	}
+
+	// A server with players ann and bob, and a client in the play view for each name given.
+	static void run(string[] names, Action<Server, Client[]> test)
+	{
+		Server server = new Server();
+		server.Start(0);
+		server.Lobby.AddPlayer("ann", "pw");
+		server.Lobby.AddPlayer("bob", "pw");
+		Client[] clients = new Client[names.Length];
+		try
+		{
+			for (int i = 0; i < names.Length; i++) clients[i] = new Client(server.Port);
+			Assert.True(waitUntil(() => count(server, "getDucatsTiers") >= names.Length, 60), clients[0].output);
+			for (int i = 0; i < names.Length; i++)
+			{
+				clients[i].send("wait 2");
+				signIn(clients[i], names[i]);
+			}
+			test(server, clients);
+		}
+		finally
+		{
+			foreach (Client c in clients) if (c != null) c.Dispose();
+			server.Stop();
+		}
+	}
+
+	static bool shows(Client client, string text, int seconds = 15) { return waitUntil(() => client.screen().Contains(text), seconds); }
+
+	// ann names players in the challenge tab's first field and sends the challenge.
+	static void challenge(Client ann, string name)
+	{
+		ann.send("click PlayView clickChallenge");
+		ann.send("type textField " + name);
+		ann.send("click ChallengePlayers clickChallenge");
+	}
+
+	[Fact]
+	public void humanSeeksOfTwoClientsStartOneGame() => run(new[] { "ann", "bob" }, (server, c) =>
+	{
+		foreach (Client client in c)
+		{
+			client.send("click PlayView clickSeekGame");
+			client.send("click SeekGame clickHumans");
+			client.send("click SeekGame clickSeekGame");
+		}
+		Assert.True(waitUntil(() => server.Game.TableOf(sessionOf(server, "ann")) != null), c[0].output);
+		Assert.Same(server.Game.TableOf(sessionOf(server, "ann")), server.Game.TableOf(sessionOf(server, "bob")));
+		// Both clients get the game's set-up and show its table.
+		Assert.True(shows(c[0], "GamePlayHud/"), c[0].output);
+		Assert.True(shows(c[1], "GamePlayHud/"), c[1].output);
+	});
+
+	[Fact]
+	public void acceptedChallengeStartsAGameOnTheChosenKingdom() => run(new[] { "ann", "bob" }, (server, c) =>
+	{
+		string[] cards = { "workshop", "throneRoom", "market", "councilRoom", "smithy", "moneylender", "festival", "witch", "library", "adventurer" };
+		JsonArray kingdom = new JsonArray();
+		foreach (string card in cards) kingdom.Add(card);
+		Assert.Equal("OK", server.Kingdoms.Save(server.Lobby.FindPlayer("ann"), new JsonObject { ["name"] = "Smithies", ["cards"] = kingdom }));
+		c[0].send("click PlayView clickChallenge");
+		c[0].send("wait 1");
+		// The kingdom list comes from getDecks; picking it is what its combo box option does.
+		c[0].send("click ChallengeKingdomManager comboBoxOptionSelected Smithies");
+		Assert.True(shows(c[0], "kingdomButtonText: Smithies"), c[0].output);
+		challenge(c[0], "bob");
+		Assert.True(shows(c[1], "descriptionText: ann challenges you to a game."), c[1].output);
+		c[1].send("click ChallengeDialogue acceptChallenge");
+		Assert.True(waitUntil(() => server.Game.TableOf(sessionOf(server, "bob")) != null), c[1].output);
+		Table table = server.Game.TableOf(sessionOf(server, "ann"));
+		Assert.Same(table, server.Game.TableOf(sessionOf(server, "bob")));
+		Assert.Equal(kingdom.ToJsonString(), table.Options["kingdom"].ToJsonString());
+		Assert.Empty(server.Challenges.Open);
+	});
+
+	[Fact]
+	public void declinedChallengeTellsTheChallengerAndLobbyChatReachesTheOther() => run(new[] { "ann", "bob" }, (server, c) =>
+	{
+		challenge(c[0], "bob");
+		Assert.True(shows(c[1], "descriptionText: ann challenges you to a game."), c[1].output);
+		c[1].send("click ChallengeDialogue declineChallenge");
+		Assert.True(shows(c[0], "cancelReasonText: bob declined the challenge."), c[0].output);
+		Assert.Empty(server.Challenges.Open);
+
+		// Lobby chat: the play view's chat input sends in the lobby's context.
+		c[1].send("type pInputField hello lobby");
+		Assert.True(shows(c[0], "bob: </color><color=white>hello lobby"), c[0].output);
+		Assert.Contains("\"context\":\"globalChat\"", server.WaitForMessage("sendChat", 1000));
+	});
+
+	[Fact]
+	public void challengeNamesThatCannotPlayAreShownAtTheirField() => run(new[] { "ann" }, (server, c) =>
+	{
+		challenge(c[0], "nobody");
+		Assert.True(shows(c[0], "userField0/errorLabel: There is no player with that name."), c[0].output);
+		// A known player who is not online, and oneself.
+		challenge(c[0], "bob");
+		Assert.True(shows(c[0], "userField0/errorLabel: That player is not online."), c[0].output);
+		challenge(c[0], "ann");
+		Assert.True(shows(c[0], "userField0/errorLabel: You cannot challenge yourself."), c[0].output);
+		Assert.Empty(server.Challenges.Open);
+	});
+
+	[Fact]
+	public void kingdomIsCreatedRenamedListedAndDeleted() => run(new[] { "ann" }, (server, c) =>
+	{
+		Player ann = server.Lobby.FindPlayer("ann");
+		c[0].send("click PlayView clickChallenge");
+		c[0].send("click ChallengeKingdomManager createKingdom");
+		c[0].send("wait 1");
+		c[0].send("type nameField Mine");
+		c[0].send("click KingdomBuilder clickSave");
+		Assert.True(waitUntil(() => server.Kingdoms.Decks(ann).Count == 1), c[0].output);
+		// The builder's randomizer starts with every owned set allowed.
+		Assert.Equal("[\"Base\"]", server.Kingdoms.Decks(ann)[0]["expansions"].ToJsonString());
+
+		// Editing under a new name replaces the kingdom instead of adding one.
+		c[0].send("click ChallengeKingdomManager editKingdom");
+		c[0].send("wait 1");
+		c[0].send("type nameField Ours");
+		c[0].send("click KingdomBuilder clickSave");
+		Assert.True(waitUntil(() => server.Kingdoms.Decks(ann).Count == 1 && server.Kingdoms.Decks(ann)[0]["name"].ToString() == "Ours"), c[0].output);
+
+		// Signed in again, the tab asks getDecks and keeps the kingdom chosen only when it is listed.
+		c[0].send("click MainMenu clickSignOut");
+		c[0].send("wait 1");
+		signIn(c[0], "ann");
+		Assert.True(waitUntil(() => count(server, "getDecks") == 2), c[0].output);
+		Assert.True(shows(c[0], "kingdomButtonText: Ours"), c[0].output);
+
+		c[0].send("click ChallengeKingdomManager deleteKingdom");
+		c[0].send("click ConfirmationDialog clickPositive");
+		Assert.True(waitUntil(() => server.Kingdoms.Decks(ann).Count == 0), c[0].output);
+		Assert.True(shows(c[0], "kingdomButtonText: Standard Random"), c[0].output);
+	});
+
+	[Fact]
+	public void seeksMatchOnlyOnAPlayerCountAllAllowAndOnVpCounters()
+	{
+		Server server = new Server();
+		server.Start(0);
+		string[] names = { "a", "b", "c", "d" };
+		string[] seeks = { "[3], \"vpCounters\":\"prefer_no\"", "[2], \"vpCounters\":\"always\"", "[2], \"vpCounters\":\"never\"", "[2, 3], \"vpCounters\":\"prefer_yes\"" };
+		List<StoreTests.Raw> raws = new List<StoreTests.Raw>();
+		try
+		{
+			for (int i = 0; i < names.Length; i++)
+			{
+				server.Lobby.AddPlayer(names[i], "pw");
+				StoreTests.Raw raw = new StoreTests.Raw(server);
+				raws.Add(raw);
+				raw.ask("{\"message\":\"login\",\"name\":\"" + names[i] + "\",\"password\":\"pw\"}");
+				raw.ask("{\"message\":\"seekGame\", \"humansBots\":\"humans\", \"numberOfPlayers\":" + seeks[i] + "}");
+			}
+			// a wants three players; b ("always") and c ("never") do not sit together; d takes b.
+			Assert.True(waitUntil(() => server.Game.TableOf(sessionOf(server, "d")) != null));
+			Table table = server.Game.TableOf(sessionOf(server, "d"));
+			Assert.Same(table, server.Game.TableOf(sessionOf(server, "b")));
+			Assert.Equal("true", table.Options["useVPCounters"].ToJsonString());
+			Assert.Null(server.Game.TableOf(sessionOf(server, "a")));
+			Assert.Null(server.Game.TableOf(sessionOf(server, "c")));
+		}
+		finally
+		{
+			foreach (StoreTests.Raw raw in raws) raw.Dispose();
+			server.Stop();
+		}
+	}
+}
