@@ -582,6 +582,11 @@ public class MainMenu : MonoBehaviour
 		pAdventures.ResetAvailableAreas();
 		NotificationUI.ShowLoadingIndicatorDefault(false);
 		DomUser.i().getOwnedExpansions();
+		// The map's lock icons offer a set by the products' list.
+		if (!DomUser.i().hasProducts())
+		{
+			DomUser.i().sendGetProducts();
+		}
 	}
 
 	public void getOwnedExpansionsResult(JSONNode data, bool error)

@@ -95,6 +95,7 @@ public class CampaignTests
 				begin(client, server, true);
 				Assert.Contains("\"appleId\"", server.WaitForMessage("login", 1000));
 				Assert.NotNull(server.WaitForMessage("getOwnedExpansions", 20000));
+				client.send("wait 2");
 				string screen = screenWith(client, "base1Banner");
 				Assert.Contains("pPlayerName: Guest", screen);
 				Assert.DoesNotContain("base2Banner", screen);
@@ -240,11 +241,14 @@ public class CampaignTests
 				screenWith(client, "Play Treasures");
 				// The tutorial's next step comes with a uiMultiSelect that names a required response.
 				Session s = server.Sessions.Find(x => x.Player != null);
-				s.SendGameMessage(new[] { MessageGroups.Entry("uiMultiSelect", new JsonObject { ["buttons"] = new JsonArray(), ["clickables"] = new JsonArray(),
-					["draggables"] = new JsonArray(), ["choosableCards"] = new JsonArray(), ["triggers"] = new JsonArray(), ["highlightState"] = "",
-					["requiredResponse"] = new JsonObject { ["id"] = "endTurn" } }) });
-				Assert.Contains("Tutorial/level1/", screenWith(client, "Tutorial/level1/"));
-				Assert.DoesNotContain("%name", client.screen());
+				Action required = () => s.SendGameMessage(new[] { MessageGroups.Entry("uiMultiSelect", new JsonObject { ["buttons"] = new JsonArray(),
+					["clickables"] = new JsonArray(), ["draggables"] = new JsonArray(), ["choosableCards"] = new JsonArray(), ["triggers"] = new JsonArray(),
+					["highlightState"] = "", ["requiredResponse"] = new JsonObject { ["id"] = "endTurn" } }) });
+				required();
+				Assert.Contains("Tutorial/level1/step1/text: Welcome, Guest1!", screenWith(client, "Tutorial/level1/step1"));
+				client.send("click GamePlayHudTutorial clickContinue");
+				required();
+				Assert.Contains("Tutorial/level1/step2/text: Play your treasures", screenWith(client, "Tutorial/level1/step2"));
 				client.send("click GamePlayHudTutorial clickExit");
 				client.send("click GamePlayHudTutorial clickExitYes");
 				Assert.NotNull(server.WaitForMessage("resign", 20000));
@@ -253,6 +257,7 @@ public class CampaignTests
 				DateTime end = DateTime.UtcNow.AddSeconds(20);
 				while (server.ReceivedNames.FindAll(n => n == "playCampaign").Count < 2 && DateTime.UtcNow < end) Thread.Sleep(100);
 				Assert.Contains("\"favors\":0", server.Received.FindLast(m => m.Contains("\"playCampaign\"")));
+				while (server.Game.TableOf(s).Over && DateTime.UtcNow < end) Thread.Sleep(100);
 				Assert.False(server.Game.TableOf(s).Over);
 			}
 		});

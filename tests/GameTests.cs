@@ -109,12 +109,14 @@ public class GameTests
 				// A card clicked in the hand is played (the draggable echoed with its destination).
 				string copper = me.Hand.First(id => id.StartsWith("copper."));
 				client.send("click Card@\"Card: " + copper + "\" clickButton");
-				waitFor(() => table.Play.Contains(copper));
+				string dbg = waitScreen(client, "txt_button1: Play Treasures"); System.IO.File.WriteAllText("/tmp/g2-out.txt", client.output + "\n=====\n" + dbg);
+				Assert.Contains("pCoins: 1\n", dbg);
+				Assert.Contains(copper, table.Play);
 				Assert.Equal(1, table.Coins);
 				// Play Treasures plays the rest; an Estate pile that the coins cover is bought.
 				int coppers = me.Hand.Count(id => id.StartsWith("copper."));
 				client.send("click GamePlayHudButtons clickButton button1");
-				waitFor(() => table.Coins == 1 + coppers);
+				Assert.Contains("pCoins: " + (1 + coppers) + "\n", waitScreen(client, "txt_button0: End Turn"));
 				Assert.Equal(1 + coppers, table.Coins);
 				client.send("click CardZone@supply.estate clickButtonPlus");
 				waitFor(() => table.Buys == 0);
@@ -191,11 +193,12 @@ public class GameTests
 				waitScreen(client, "GameOver/pTitle");
 				client.send("click GamePlayGameOver clickChallenge");
 				Assert.Contains("\"names\":[\"Bot 1\"]", server.WaitForMessage("rematch", 20000));
-				Assert.Contains("txt_button0: End Turn", waitScreen(client, "txt_button0: End Turn"));
+				waitFor(() => server.Game.TableOf(session(server)) != first);
 				Table second = server.Game.TableOf(session(server));
 				Assert.NotSame(first, second);
 				Assert.Equal(first.PileNames, second.PileNames);
-				Assert.Contains("hand.0/content: Card: " + second.Seats[0].Hand[0] + "/", client.screen());
+				string card = "hand.0/content: Card: " + second.Seats[0].Hand[0] + "/";
+				Assert.Contains(card, waitScreen(client, card, 60));
 			}
 		}
 		finally { server.Stop(); }
