@@ -207,6 +207,10 @@ public static class Scenes
 		// The game-over screen comes from its prefab at the end (createGameOver), none is there before.
 		Object.DestroyImmediate(hud.pGameOver.gameObject);
 		hud.pGameOver = null;
+		// Each prompt button's label sits on the button, so it shows only while the button does.
+		hud.pButtons.txt_button0.transform.SetParent(hud.pButtons.button0.transform, false);
+		hud.pButtons.txt_button1.transform.SetParent(hud.pButtons.button1.transform, false);
+		hud.pButtons.txt_button2.transform.SetParent(hud.pButtons.button2.transform, false);
 		// The chat field sends on Enter, in the game's conversation.
 		hud.pChat.pInputField.onEndEdit.AddListener(hud.pChat.EndChat);
 		hud.pChat.context = "gameConversation";

@@ -109,8 +109,7 @@ public class GameTests
 				// A card clicked in the hand is played (the draggable echoed with its destination).
 				string copper = me.Hand.First(id => id.StartsWith("copper."));
 				client.send("click Card@\"Card: " + copper + "\" clickButton");
-				string dbg = waitScreen(client, "txt_button1: Play Treasures"); System.IO.File.WriteAllText("/tmp/g2-out.txt", client.output + "\n=====\n" + dbg);
-				Assert.Contains("pCoins: 1\n", dbg);
+				Assert.Contains("pCoins: 1\n", waitScreen(client, "txt_button1: Play Treasures"));
 				Assert.Contains(copper, table.Play);
 				Assert.Equal(1, table.Coins);
 				// Play Treasures plays the rest; an Estate pile that the coins cover is bought.

@@ -49,7 +49,10 @@ namespace UnityEngine
 		{
 			try
 			{
-				using (HttpResponseMessage r = await client.GetAsync(m_url, m_cancel.Token))
+				// This machine reaches only itself: an address elsewhere answers as a network with no route.
+				Uri uri = new Uri(m_url);
+				if (!uri.IsLoopback) throw new HttpRequestException("Network is unreachable: " + uri.Host);
+				using (HttpResponseMessage r = await client.GetAsync(uri, m_cancel.Token))
 				{
 					byte[] data = await r.Content.ReadAsByteArrayAsync(m_cancel.Token);
 					m_bytes = data;
