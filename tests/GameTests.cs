@@ -41,7 +41,7 @@ public class GameTests
 		openPlay(server, client);
 		client.send("click SeekGame clickBots");
 		client.send("click SeekGame clickSeekGame");
-		Assert.Contains("pButtons/txt_button0: End Turn", waitScreen(client, "txt_button0: End Turn", 60));
+		Assert.Contains("txt_button0: End Turn", waitScreen(client, "txt_button0: End Turn", 60));
 		return server.Game.TableOf(session(server));
 	}
 
