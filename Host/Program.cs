@@ -106,6 +106,20 @@ public static class Host
 		return m.Invoke(m.IsStatic ? null : on, values);
 	}
 
+	/// <summary>drag Type@object targetObject: the pointer drags that component's object onto where the target
+	/// object is on the screen, as the event system sends it (begin, drag, end).</summary>
+	public static void drag(string typeAndName, string target)
+	{
+		Component c = live(typeAndName).FirstOrDefault();
+		GameObject to = EngineHost.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == target);
+		if (c == null || to == null) throw new ArgumentException("no live " + (c == null ? typeAndName : target));
+		UnityEngine.EventSystems.PointerEventData e = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = Camera.main.WorldToScreenPoint(c.transform.position) };
+		((UnityEngine.EventSystems.IBeginDragHandler)c).OnBeginDrag(e);
+		e.position = Camera.main.WorldToScreenPoint(to.transform.position);
+		((UnityEngine.EventSystems.IDragHandler)c).OnDrag(e);
+		((UnityEngine.EventSystems.IEndDragHandler)c).OnEndDrag(e);
+	}
+
 	/// <summary>type objectName text: types text into the live InputField on that object.</summary>
 	public static void type(string objectName, string text)
 	{
@@ -153,10 +167,11 @@ public static class Host
 					if (value != null) Console.WriteLine("= " + value);
 					break;
 				case "type": type(words[1], words.Length > 2 ? words[2] : ""); break;
+				case "drag": drag(words[1], words[2]); break;
 				case "wait": wait(double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "screen": Console.Write("--- screen\n" + screen() + "---\n"); break;
 				case "quit": return false;
-				default: Console.WriteLine("commands: click Type[@object] method [args] | type object text | wait seconds | screen | quit"); break;
+				default: Console.WriteLine("commands: click Type[@object] method [args] | type object text | drag Type@object target | wait seconds | screen | quit"); break;
 			}
 		}
 		catch (Exception e)

@@ -214,12 +214,41 @@ public static class Scenes
 		// The chat field sends on Enter, in the game's conversation.
 		hud.pChat.pInputField.onEndEdit.AddListener(hud.pChat.EndChat);
 		hud.pChat.context = "gameConversation";
+		// The trigger row template (under a hidden holder): its two buttons, its half-card template, card places that take clicks.
+		GamePlayMenuTrigger trigger = hud.pTriggers.pPrefabTrigger.gameObject.AddComponent<GamePlayMenuTrigger>();
+		GameObject templates = new GameObject("templates");
+		templates.transform.SetParent(hud.pTriggers.transform, false);
+		templates.SetActive(false);
+		trigger.transform.SetParent(templates.transform, false);
+		trigger.pButton0 = own<GamePlayMenuTriggerButton>(trigger.transform, "pButton0");
+		trigger.pButton1 = own<GamePlayMenuTriggerButton>(trigger.transform, "pButton1");
+		trigger.pPrefabCard = prefab("cardBuilder");
+		foreach (RectTransform place in new[] { trigger.pContent1Card1, trigger.pContent2Card1, trigger.pContent2Card2 })
+		{
+			place.gameObject.AddComponent<UnityEngine.UI.Image>();
+			place.gameObject.AddComponent<UnityEngine.UI.Button>();
+		}
+		// Each seat's tavern mat background (shown while the mat holds cards).
+		for (int i = 0; i < hud.pPlayerCounters.Length; i++) hud.pMats.pBgTavernMat.Add(own<UnityEngine.UI.Image>(hud.pMats.transform, "bgTavernMat" + i));
+		// Where a dragged card may be dropped: a region around the play area and around the player's discard pile
+		// (over the zones the card manager lays out), each named after its zone.
+		DragZoneChecker checker = root<DragZoneChecker>();
+		BoxCollider2D[] drops = { drop(hud.pCardManager.pObjZones, "play", 0f, -60f, 400f, 200f), drop(hud.pCardManager.pObjZones, "discard.0", 430f, -300f, 300f, 300f) };
+		set(checker, "zoneColliders", drops);
 		// The side log keeps a log container of its own.
 		hud.sideLog.logContainer = own<GamePlayLogContainer>(hud.sideLog.transform, "logContainer");
 		// Renders each card of the game once (GameManager.loadCards); the camera must be orthographic.
 		GameObject bgCamera = new GameObject("CardBGCamera");
 		bgCamera.AddComponent<Camera>().orthographic = true;
 		bgCamera.AddComponent<CardBGCamera>();
+	}
+
+	static BoxCollider2D drop(GameObject parent, string zone, float x, float y, float width, float height)
+	{
+		BoxCollider2D c = child(parent, "rectDrag_" + zone).AddComponent<BoxCollider2D>();
+		c.transform.localPosition = new Vector3(x, y, 0f);
+		c.size = new Vector2(width, height);
+		return c;
 	}
 
 	/// <summary>A new T of its own under parent (the blank scene would give it the one already there).</summary>

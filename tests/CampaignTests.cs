@@ -239,15 +239,11 @@ public class CampaignTests
 				screenWith(client, "CampaignPreScreen(Clone)/title");
 				client.send("click Button@playButton");
 				screenWith(client, "Play Treasures");
-				// The tutorial's next step comes with a uiMultiSelect that names a required response.
+				// Each of the game's choices names the response the tutorial expects: each shows the next step.
 				Session s = server.Sessions.Find(x => x.Player != null);
-				Action required = () => s.SendGameMessage(new[] { MessageGroups.Entry("uiMultiSelect", new JsonObject { ["buttons"] = new JsonArray(),
-					["clickables"] = new JsonArray(), ["draggables"] = new JsonArray(), ["choosableCards"] = new JsonArray(), ["triggers"] = new JsonArray(),
-					["highlightState"] = "", ["requiredResponse"] = new JsonObject { ["id"] = "endTurn" } }) });
-				required();
 				Assert.Contains("Tutorial/level1/step1/text: Welcome, Guest1!", screenWith(client, "Tutorial/level1/step1"));
 				client.send("click GamePlayHudTutorial clickContinue");
-				required();
+				client.send("click GamePlayHudButtons clickButton button1");
 				Assert.Contains("Tutorial/level1/step2/text: Play your treasures", screenWith(client, "Tutorial/level1/step2"));
 				client.send("click GamePlayHudTutorial clickExit");
 				client.send("click GamePlayHudTutorial clickExitYes");

@@ -293,4 +293,163 @@ public class GameTests
 		}
 		finally { server.Stop(); }
 	}
+
+	// ---- choices that kingdom cards ask ----
+
+	static JsonArray array(params string[] items)
+	{
+		JsonArray a = new JsonArray();
+		foreach (string i in items) a.Add(i);
+		return a;
+	}
+
+	/// <summary>A game against a bot with the given kingdom cards, starting decks (the bot's null: the usual one) and
+	/// turns each; waits for the player's first prompt.</summary>
+	static Table choiceGame(Server server, Client client, string[] kingdom, string[] mine, string[] bot, int turns)
+	{
+		openPlay(server, client);
+		server.Game.StartGame(new List<Session> { session(server) }, 1, new JsonObject { ["kingdom"] = array(kingdom),
+			["startingDecks"] = new JsonArray { array(mine), array(bot ?? new string[0]) }, ["turnLimit"] = turns });
+		Assert.Contains("txt_button0: End Turn", waitScreen(client, "txt_button0: End Turn", 60));
+		return server.Game.TableOf(session(server));
+	}
+
+	static string card(Seat seat, string face) { return seat.Hand.First(id => id.StartsWith(face + ".")); }
+
+	static bool received(Server server, string part) { return server.Received.Any(m => m.Contains(part)); }
+
+	[Fact]
+	public void pawnChecksTwoButtonsAndWorkshopChoosesACard()
+	{
+		Server server = new Server();
+		server.Start(0);
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				Table table = choiceGame(server, client, new[] { "pawn", "workshop" }, new[] { "pawn", "workshop", "copper", "copper", "copper" }, null, 2);
+				Seat me = table.Seats[0];
+				// Pawn: four check buttons, the answer goes when two are checked.
+				client.send("click Card@\"Card: " + card(me, "pawn") + "\" clickButton");
+				Assert.Contains("pMessage: Choose two", waitScreen(client, "pMessage: Choose two"));
+				client.send("click GamePlayHudButtonsCheck clickButton button1");
+				client.send("click GamePlayHudButtonsCheck clickButton button2");
+				waitFor(() => table.Buys == 2);
+				Assert.True(received(server, "\"data\":{\"ids\":[\"action\",\"buy\"]}"));
+				Assert.Equal(1, table.Actions);
+				Assert.Equal(0, table.Coins);
+				// Workshop (once the turn's prompt, which clears the status line, is back): a list of the cards costing
+				// up to 4; the one clicked is gained.
+				waitFor(() => !client.screen().Contains("pMessage: Choose two"));
+				client.send("click Card@\"Card: " + card(me, "workshop") + "\" clickButton");
+				string screen = waitScreen(client, "pMessage: Gain a card");
+				Assert.Contains("showMore", screen);
+				client.send("click Card@\"Card: silver\" clickButton");
+				waitFor(() => me.Discard.Count == 1);
+				Assert.True(received(server, "\"data\":{\"chooseCard\":\"silver\"}"));
+				Assert.StartsWith("silver.", me.Discard[0]);
+				Assert.Equal(39, table.Piles["silver"].Count);
+			}
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void militiaGivesAMoatTriggerAndDiscardsByDragOrClick()
+	{
+		Server server = new Server();
+		server.Start(0);
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				Table table = choiceGame(server, client, new[] { "militia", "moat" }, new[] { "moat", "copper", "copper", "copper", "copper" },
+					new[] { "militia", "curse", "curse", "curse", "curse" }, 3);
+				Seat me = table.Seats[0];
+				// The bot's Militia: the Moat in hand is a trigger; Done declines it, then two cards are discarded (dragged, clicked).
+				client.send("click GamePlayHudButtons clickButton button0");
+				Assert.Contains("pTitle: Militia: reveal a reaction?", waitScreen(client, "reveal a reaction?"));
+				client.send("click GamePlayMenuTriggerButton@pDone click");
+				waitScreen(client, "pMessage: Discard 2 cards");
+				Assert.True(received(server, "\"data\":{\"id\":\"done\"}"));
+				string dragged = me.Hand[1];
+				client.send("drag Card@\"Card: " + dragged + "\" rectDrag_discard.0");
+				waitScreen(client, "pMessage: Discard 1 card");
+				Assert.Equal(new[] { dragged }, me.Discard);
+				client.send("click Card@\"Card: " + me.Hand[1] + "\" clickButton");
+				Assert.Contains("Turn 2 - tester", waitScreen(client, "Turn 2 - tester"));
+				waitScreen(client, "txt_button0: End Turn");
+				Assert.Equal(3, me.Hand.Count);
+				Assert.Equal(2, me.Discard.Count);
+				// The next Militia: the trigger's own button reveals the Moat, and nothing is discarded.
+				client.send("click GamePlayHudButtons clickButton button0");
+				waitScreen(client, "reveal a reaction?");
+				client.send("click GamePlayMenuTriggerButton@pButton0 click");
+				Assert.Contains("tester</Color> - reveals Moat", waitScreen(client, "Turn 3 - tester"));
+				Assert.True(received(server, "\"data\":{\"id\":\"moat\"}"));
+				Assert.Equal(5, me.Hand.Count);
+			}
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void teacherIsCalledFromTheTavernMatAndMovesAToken()
+	{
+		Server server = new Server();
+		server.Start(0);
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				Table table = choiceGame(server, client, new[] { "teacher", "pawn" }, new[] { "teacher", "copper", "copper", "copper", "copper" }, null, 3);
+				Seat me = table.Seats[0];
+				client.send("click Card@\"Card: " + card(me, "teacher") + "\" clickButton");
+				waitFor(() => me.Tavern.Count == 1);
+				Assert.Contains("tester</Color> - plays Teacher", waitScreen(client, "plays Teacher"));
+				client.send("click GamePlayHudButtons clickButton button0");
+				// Next turn: the Teacher is called with its call button, a token is picked, then its pile.
+				Assert.Contains("pMessage: Call Teacher?", waitScreen(client, "Call Teacher?"));
+				client.send("click GamePlayMenuCallButton click");
+				waitScreen(client, "pMessage: Choose a token");
+				Assert.True(received(server, "\"data\":{\"id\":\"call_teacher\"}"));
+				Assert.Empty(me.Tavern);
+				client.send("click GamePlayHudButtonsTeacher clickButton button1");
+				waitScreen(client, "pMessage: Choose a pile");
+				client.send("click CardZone@supply.pawn clickButtonPlus");
+				waitFor(() => me.Tokens.Count == 1);
+				Assert.Equal("pawn", me.Tokens["+1action"]);
+				Assert.Contains("tester</Color> - puts the +1action token on Pawn", waitScreen(client, "token on Pawn"));
+			}
+		}
+		finally { server.Stop(); }
+	}
+
+	[Fact]
+	public void stashIsPlacedInTheDeckOnAShuffle()
+	{
+		Server server = new Server();
+		server.Start(0);
+		try
+		{
+			using (Client client = new Client(server.Port))
+			{
+				string[] deck = { "stash", "copper", "copper", "copper", "copper", "copper", "copper", "copper", "copper", "copper" };
+				Table table = choiceGame(server, client, new[] { "stash" }, deck, null, 3);
+				Seat me = table.Seats[0];
+				client.send("click GamePlayHudButtons clickButton button0");
+				waitScreen(client, "Turn 2 - tester");
+				waitScreen(client, "txt_button0: End Turn");
+				client.send("click GamePlayHudButtons clickButton button0");
+				// The second clean-up shuffles all ten: the Stash goes below the nine others.
+				Assert.Contains("pMessage: Place your Stash", waitScreen(client, "Place your Stash"));
+				client.send("click GamePlayMenuStashes clickRight");
+				waitFor(() => me.Hand.Count == 5);
+				Assert.True(received(server, "\"data\":{\"stashLocations\":[9]}"));
+				Assert.Equal(5, me.Deck.Count);
+				Assert.StartsWith("stash.", me.Deck[0]);
+			}
+		}
+		finally { server.Stop(); }
+	}
 }

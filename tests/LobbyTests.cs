@@ -121,6 +121,16 @@ public class LobbyTests
 	});
 
 	[Fact]
+	public void aChallengerWhoDisconnectsCancelsTheChallenge() => run(new[] { "ann", "bob" }, (server, c) =>
+	{
+		challenge(c[0], "bob");
+		Assert.True(shows(c[1], "descriptionText: ann challenges you to a game."), c[1].output);
+		sessionOf(server, "ann").Drop();
+		Assert.True(shows(c[1], "cancelReasonText: ann has disconnected."), c[1].output);
+		Assert.Empty(server.Challenges.Open);
+	});
+
+	[Fact]
 	public void challengeNamesThatCannotPlayAreShownAtTheirField() => run(new[] { "ann" }, (server, c) =>
 	{
 		challenge(c[0], "nobody");

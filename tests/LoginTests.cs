@@ -74,21 +74,32 @@ public class LoginTests
 	});
 
 	[Fact]
-	public void inAGameTheReconnectRejoinsAndResendsTheLastAnswer() => run(server =>
+	public void inAGameTheReconnectRejoinsTheSeatAndTheGameGoesOn() => run(server =>
 	{
 		using (Client client = start(server, 1))
 		{
 			signIn(client, "tester", "password");
 			Session first = sessionOf(server, "tester");
 			server.Game.StartGame(new List<Session> { first }, 1, null);
-			Assert.True(waitUntil(() => client.screen().Contains("Play Treasures"), 30), client.output);
-			// The socket drops as the player's answer arrives, before any reply.
+			Table table = server.Game.TableOf(first);
+			Assert.True(waitUntil(() => client.screen().Contains("txt_button0: End Turn"), 30), client.output);
+			// The socket drops as the player's End Turn arrives: it is taken, but the frame it brings is lost.
 			server.MessageReceived += (s, name, text) => { if (name == "uiMultiSelectResponse" && s == first) s.Drop(); };
-			client.send("click UISend uiMultiSelectResponseButton playTreasures");
+			client.send("click GamePlayHudButtons clickButton button0");
+			// The client logs in with "reconnect":true and sends the same answer again 2 s later.
 			Assert.True(waitUntil(() => count(server, "uiMultiSelectResponse") == 2, 30), client.output);
 			Assert.Contains("\"reconnect\":true", server.Received.FindLast(m => m.Contains("\"login\"")));
 			List<string> answers = server.Received.FindAll(m => m.Contains("\"uiMultiSelectResponse\""));
 			Assert.Equal(answers[0], answers[1]);
+			Session second = sessionOf(server, "tester");
+			Assert.NotSame(first, second);
+			Assert.Same(table, server.Game.TableOf(second));
+			// The lost frame reaches the new session; the next End Turn is taken there, the repeat was not.
+			Assert.True(waitUntil(() => client.screen().Contains("Turn 2 - tester"), 20), client.output);
+			client.send("click GamePlayHudButtons clickButton button0");
+			Assert.True(waitUntil(() => table.Seats[1].Turns == 2), client.output);
+			Assert.Equal(3, table.Seats[0].Turns);
+			Assert.True(waitUntil(() => client.screen().Contains("Turn 3 - tester"), 20), client.output);
 		}
 	});
 

@@ -19,7 +19,7 @@ namespace GameServer
         readonly Dictionary<Session, JsonObject> pSeeks = new Dictionary<Session, JsonObject>();
         int pNextId;
 
-        public Challenges(Server server) { pServer = server; }
+        public Challenges(Server server) { pServer = server; pServer.SessionClosed += Closed; }
 
         /// <summary>An open challenge: its players (the challenger first) and who has accepted.</summary>
         public class Challenge
@@ -154,6 +154,20 @@ namespace GameServer
             string reason = Str(m["reason"]);
             if (string.IsNullOrEmpty(reason)) reason = s.Player.Name + (c.Players[0] == s ? " withdrew the challenge." : " declined the challenge.");
             SendOthers(c, s, new JsonObject { ["message"] = "challengeCancelled", ["challengeId"] = c.Id, ["name"] = s.Player.Name, ["reason"] = reason });
+        }
+
+        // A connection closes: each open challenge of that player ends and the others are told why.
+        void Closed(Session s)
+        {
+            List<Challenge> gone;
+            lock (pLock)
+            {
+                gone = pChallenges.FindAll(c => c.Players.Contains(s));
+                pChallenges.RemoveAll(c => c.Players.Contains(s));
+            }
+            string name = s.Player != null ? s.Player.Name : "";
+            foreach (Challenge c in gone)
+                SendOthers(c, s, new JsonObject { ["message"] = "challengeCancelled", ["challengeId"] = c.Id, ["name"] = name, ["reason"] = name + " has disconnected." });
         }
 
         /// <summary>The game's options from the challenge: its VP setting and its kingdom's cards and bane (the

@@ -1,6 +1,9 @@
 // Stand-in for the game's server: the plain card game: seeks, bot games, turns, game messages.
 // A game here has the base cards and ten kingdom piles; treasures give coins, piles are bought,
-// victory cards score; kingdom actions do nothing but can be bought. Card data (names, costs,
+// victory cards score. A few kingdom cards act, each asking one kind of choice: Pawn (check two
+// buttons), Workshop (choose a card), Militia with Moat (a reaction trigger, then discards by
+// dragging), Teacher (a reserve called with a call button, then the teacher's token buttons),
+// Stash (placed on a shuffle); other kingdom actions do nothing. Card data (names, costs,
 // types, coins, points, sets) comes from the client's own src/Resources/json/cards.json.
 using System;
 using System.Collections.Generic;
@@ -45,7 +48,8 @@ namespace GameServer
             {
                 s.Send(new JsonObject { ["message"] = "uiMultiSelectResponseResult" });
                 Table t = TableOf(s);
-                if (t != null) t.Respond(s, m["data"] as JsonObject);
+                // A repeat of an answer already taken (resent after a reconnect) is not applied again.
+                if (t != null && s.TakeAnswer(Server.AsInt(m["sequenceNumber"], int.MaxValue))) t.Respond(s, m["data"] as JsonObject);
             };
             h["resign"] = (s, m) => { Table t = TableOf(s); if (t != null) t.Resign(s); };
             h["rematch"] = (s, m) => { Table t = TableOf(s); if (t != null && t.Over) StartGame(t.Humans(), t.Bots, t.Options); };
@@ -83,6 +87,24 @@ namespace GameServer
         }
 
         public int ActiveSeeks { get { lock (pLock) return pSeeks.Count; } }
+
+        /// <summary>A player back after a dropped connection (login with "reconnect":true): their seat in a
+        /// running game moves from the old session to this one, which carries on its game messages.</summary>
+        public void Rejoin(Session s, Player p)
+        {
+            List<Table> live;
+            lock (pLock) live = new List<Table>(pLive);
+            foreach (Table t in live)
+                lock (t)
+                {
+                    Seat seat = t.Over ? null : t.Seats.Find(x => x.Session != null && x.Session != s && x.Session.Player == p);
+                    if (seat == null) continue;
+                    Session old = seat.Session;
+                    seat.Session = s;
+                    lock (pLock) { pTables.Remove(old); pTables[s] = t; }
+                    s.TakeGameMessages(old);
+                }
+        }
 
         internal void Ended(Table t)
         {
@@ -233,7 +255,9 @@ namespace GameServer
         public Session Session;
         public bool Resigned;
         public int Turns;
-        public readonly List<string> Deck = new List<string>(), Hand = new List<string>(), Discard = new List<string>();
+        public readonly List<string> Deck = new List<string>(), Hand = new List<string>(), Discard = new List<string>(), Tavern = new List<string>();
+        // The Teacher's tokens (+1card, +1action, +1buy, +1coin) and the pile each is on.
+        public readonly Dictionary<string, string> Tokens = new Dictionary<string, string>();
     }
 
     /// <summary>One game: seats, supply, whose turn, and the game messages it sends.</summary>
@@ -379,7 +403,7 @@ namespace GameServer
                     Shuffle(Seats[i].Deck);
                 }
                 Emit("gameEvent2", new JsonObject { ["code"] = "system.startGame" });
-                for (int i = 0; i < n; i++) Draw(i, 5);
+                for (int i = 0; i < n; i++) Draw(i, 5, null);
                 if (Bots > 0) Emit("addChat", new JsonObject { ["text"] = "Good luck, have fun!", ["color"] = "#ffffff", ["playerName"] = Seats[n - 1].Name, ["lockVisible"] = false });
                 StartTurn(0);
                 Flush();
@@ -388,12 +412,20 @@ namespace GameServer
 
         // ---- turns ----
 
+        static readonly string[] TokenNames = { "+1card", "+1action", "+1buy", "+1coin" };
+        int pAskSeat = -1;
+        Action<JsonObject> pAsk;
+        bool pBuyPhase;
+
+        static bool IsAction(string id) { return CardData.Get(Face(id)).Type.Contains("action"); }
+
         void StartTurn(int seat)
         {
             Current = seat;
             Coins = 0;
             Buys = 1;
             Actions = 1;
+            pBuyPhase = false;
             Seats[seat].Turns++;
             JsonArray states = new JsonArray();
             for (int i = 0; i < Seats.Count; i++) states.Add(new JsonObject { ["playerIndex"] = i, ["state"] = i == seat ? "turn" : "normal" });
@@ -402,7 +434,7 @@ namespace GameServer
             Log("Turn " + Seats[seat].Turns + " - " + Seats[seat].Name);
             UpdateState();
             if (Seats[seat].Session == null) BotTurn();
-            else Prompt();
+            else CallReserves(Prompt);
         }
 
         int Turn()
@@ -415,34 +447,79 @@ namespace GameServer
         void UpdateState()
         {
             Emit("updateState", new JsonObject { ["numBuys"] = Buys, ["numActions"] = Actions, ["numCoins"] = Coins, ["numPotions"] = 0,
-                ["numPlayerTurns"] = Turn(), ["dominionPhase"] = "buy" });
+                ["numPlayerTurns"] = Turn(), ["dominionPhase"] = pBuyPhase ? "buy" : "action" });
         }
 
-        // The choice the player whose turn it is may make: play a treasure, buy an affordable pile, end the turn.
+        /// <summary>Asks a seat for a choice (the uiMultiSelect fields in prompt) and runs then with the answer; a bot
+        /// answers botAnswer at once. In a tutorial game every choice names the response the tutorial expects. The
+        /// status line (after the prompt) tells what is asked.</summary>
+        void Ask(int seat, string status, JsonObject prompt, JsonObject botAnswer, Action<JsonObject> then)
+        {
+            if (Seats[seat].Session == null) { then(botAnswer ?? new JsonObject()); return; }
+            foreach (string key in new[] { "buttons", "clickables", "draggables", "choosableCards", "triggers" })
+                if (prompt[key] == null) prompt[key] = new JsonArray();
+            if (prompt["highlightState"] == null) prompt["highlightState"] = "";
+            if (Server.AsInt(Options["tutorialLevel"], 0) > 0 && prompt["requiredResponse"] == null)
+                prompt["requiredResponse"] = botAnswer != null ? botAnswer.DeepClone() : new JsonObject();
+            pAskSeat = seat;
+            pAsk = then;
+            EmitTo(Seats[seat].Session, "uiMultiSelect", prompt);
+            EmitTo(Seats[seat].Session, "showStatusMessage", new JsonObject { ["message"] = status, ["summaryMessage"] = false, ["fadeOut"] = false });
+        }
+
+        // The turn's own choice: play an action (action phase) or a treasure, buy an affordable pile, end the turn.
         void Prompt()
         {
             Seat seat = Seats[Current];
             JsonArray draggables = new JsonArray(), clickables = new JsonArray();
             bool treasures = false;
             foreach (string id in seat.Hand)
-                if (CardData.Get(Face(id)).IsTreasure)
-                {
-                    treasures = true;
+            {
+                bool treasure = CardData.Get(Face(id)).IsTreasure;
+                treasures |= treasure;
+                if (treasure || (IsAction(id) && !pBuyPhase && Actions > 0))
                     draggables.Add(new JsonObject { ["card"] = id, ["source"] = Area("hand", Current), ["destinations"] = new JsonArray { Area("play", -1) } });
-                }
+            }
             if (Buys > 0)
                 foreach (string pile in PileNames)
                     if (Piles[pile].Count > 0 && CardData.Get(pile).Cost <= Coins)
-                        clickables.Add(new JsonObject { ["type"] = "buy", ["target"] = new JsonObject { ["area"] = new JsonObject { ["name"] = "supply", ["supplyDeck"] = pile } } });
+                        clickables.Add(SupplyClickable(pile));
             JsonArray buttons = new JsonArray { Button("endTurn", "end_turn", "End Turn") };
             if (treasures) buttons.Add(Button("playTreasures", "play_all", "Play Treasures"));
-            EmitTo(seat.Session, "uiMultiSelect", new JsonObject { ["buttons"] = buttons, ["clickables"] = clickables, ["draggables"] = draggables,
-                ["choosableCards"] = new JsonArray(), ["triggers"] = new JsonArray(), ["highlightState"] = "" });
+            Ask(Current, "", new JsonObject { ["buttons"] = buttons, ["clickables"] = clickables, ["draggables"] = draggables,
+                ["requiredResponse"] = new JsonObject { ["id"] = treasures ? "playTreasures" : "endTurn" } }, null, Answer);
+        }
+
+        void Answer(JsonObject data)
+        {
+            Seat seat = Seats[Current];
+            string id = Game.Str(data["id"]);
+            string card = Game.Str(data["card"]);
+            JsonObject area = data["area"] as JsonObject;
+            if (id == "endTurn")
+            {
+                EndTurn();
+                return;
+            }
+            if (card != null && seat.Hand.Contains(card) && IsAction(card) && !pBuyPhase && Actions > 0)
+            {
+                PlayAction(card, Prompt);
+                return;
+            }
+            if (id == "playTreasures") PlayTreasures(new List<string>(seat.Hand));
+            else if (card != null) PlayTreasures(new List<string> { card });
+            else if (area != null) Buy(Game.Str(area["supplyDeck"]));
+            Prompt();
         }
 
         static JsonObject Button(string id, string image, string text)
         {
             return new JsonObject { ["id"] = id, ["name"] = text, ["image"] = image, ["text"] = text };
+        }
+
+        static JsonObject SupplyClickable(string pile)
+        {
+            return new JsonObject { ["type"] = "buy", ["target"] = new JsonObject { ["area"] = new JsonObject { ["name"] = "supply", ["supplyDeck"] = pile } } };
         }
 
         static JsonObject Area(string name, int playerIndex)
@@ -452,27 +529,17 @@ namespace GameServer
             return new JsonObject { ["area"] = area };
         }
 
-        /// <summary>A uiMultiSelectResponse: {"id":...} for a button, the draggable with its destination for a
-        /// card played, the clickable's target for a pile bought. Scalars may come quoted.</summary>
+        /// <summary>A uiMultiSelectResponse from the seat that was asked: {"id"}/{"ids"} for buttons, the draggable with
+        /// its destination for a card moved, the clickable's target for a pile, {"chooseCard"}, {"stashLocations"}.
+        /// Scalars may come quoted.</summary>
         public void Respond(Session s, JsonObject data)
         {
             lock (this)
             {
-                if (Over || data == null || SeatOf(s) != Current) return;
-                string id = Game.Str(data["id"]);
-                string card = Game.Str(data["card"]);
-                JsonObject area = data["area"] as JsonObject;
-                if (id == "endTurn")
-                {
-                    EndTurn();
-                }
-                else
-                {
-                    if (id == "playTreasures") PlayTreasures(new List<string>(Seats[Current].Hand));
-                    else if (card != null) PlayTreasures(new List<string> { card });
-                    else if (area != null) Buy(Game.Str(area["supplyDeck"]));
-                    Prompt();
-                }
+                if (Over || data == null || pAsk == null || SeatOf(s) != pAskSeat) return;
+                Action<JsonObject> then = pAsk;
+                pAsk = null;
+                then(data);
                 Flush();
             }
         }
@@ -506,6 +573,7 @@ namespace GameServer
                 moves.Add(Move(id, Area("hand", Current), Area("play", -1)));
             }
             if (moves.Count == 0) return;
+            pBuyPhase = true;
             Emit("moveCards", new JsonObject { ["moves"] = moves });
             Log(seat.Name + " - plays " + string.Join(", ", names));
             UpdateState();
@@ -514,20 +582,25 @@ namespace GameServer
         bool Buy(string pile)
         {
             if (pile == null || !Piles.ContainsKey(pile) || Piles[pile].Count == 0 || Buys < 1 || CardData.Get(pile).Cost > Coins) return false;
-            Seat seat = Seats[Current];
+            Coins -= CardData.Get(pile).Cost;
+            Buys--;
+            pBuyPhase = true;
+            Gain(Current, pile);
+            UpdateState();
+            return true;
+        }
+
+        void Gain(int s, string pile)
+        {
             List<string> cards = Piles[pile];
             string id = cards[cards.Count - 1];
             cards.RemoveAt(cards.Count - 1);
-            seat.Discard.Add(id);
-            Coins -= CardData.Get(pile).Cost;
-            Buys--;
+            Seats[s].Discard.Add(id);
             if (pile == "gold" || pile == "province") Emit("gameEvent2", new JsonObject { ["code"] = pile + ".onBeforeGain" });
             JsonObject source = Area("supply", -1);
             source["area"]["supplyDeck"] = pile;
-            Emit("moveCards", new JsonObject { ["moves"] = new JsonArray { Move(id, source, Area("discard", Current)) } });
-            Log(seat.Name + " - gains " + Name(id));
-            UpdateState();
-            return true;
+            Emit("moveCards", new JsonObject { ["moves"] = new JsonArray { Move(id, source, Area("discard", s)) } });
+            Log(Seats[s].Name + " - gains " + Name(id));
         }
 
         static JsonObject Move(string id, JsonObject source, JsonObject destination)
@@ -535,8 +608,188 @@ namespace GameServer
             return new JsonObject { ["sourceCard"] = id, ["source"] = source, ["destination"] = destination };
         }
 
-        // Buys the best card the coins cover: Province, Gold, Duchy late in the game, Silver.
+        void MoveOne(string id, JsonObject source, JsonObject destination)
+        {
+            Emit("moveCards", new JsonObject { ["moves"] = new JsonArray { Move(id, source, destination) } });
+        }
+
+        // ---- kingdom cards that ask something ----
+
+        // Plays an action from the current player's hand; a Teacher token on its pile adds its bonus first.
+        void PlayAction(string id, Action done)
+        {
+            Seat seat = Seats[Current];
+            seat.Hand.Remove(id);
+            Play.Add(id);
+            Actions--;
+            MoveOne(id, Area("hand", Current), Area("play", -1));
+            Log(seat.Name + " - plays " + Name(id));
+            string face = Face(id), drawToken;
+            foreach (KeyValuePair<string, string> t in seat.Tokens)
+                if (t.Value == face)
+                {
+                    if (t.Key == "+1action") Actions++;
+                    else if (t.Key == "+1buy") Buys++;
+                    else if (t.Key == "+1coin") Coins++;
+                }
+            Draw(Current, seat.Tokens.TryGetValue("+1card", out drawToken) && drawToken == face ? 1 : 0, () => Effect(id, () => { UpdateState(); done(); }));
+        }
+
+        void Effect(string id, Action done)
+        {
+            Seat seat = Seats[Current];
+            switch (Face(id))
+            {
+                case "moat": Draw(Current, 2, done); break;
+                case "militia": Coins += 2; Militia(1, done); break;
+                case "workshop": Workshop(done); break;
+                case "pawn": Pawn(done); break;
+                case "teacher":
+                    // A reserve: it waits on the tavern mat until called.
+                    Play.Remove(id);
+                    seat.Tavern.Add(id);
+                    MoveOne(id, Area("play", -1), Area("tavernMat", Current));
+                    done();
+                    break;
+                default: done(); break;
+            }
+        }
+
+        // Each other player in turn may reveal a Moat from hand (a trigger); else they discard down to 3 cards.
+        void Militia(int k, Action done)
+        {
+            if (k >= Seats.Count) { done(); return; }
+            int o = (Current + k) % Seats.Count;
+            Action next = () => Militia(k + 1, done);
+            if (Seats[o].Hand.Find(id => Face(id) == "moat") == null) { DiscardDown(o, next); return; }
+            JsonObject trigger = new JsonObject { ["card"] = "moat", ["count"] = 1, ["buttons"] = new JsonArray { Button("moat", "reveal", "Reveal") } };
+            Ask(o, "Reveal a reaction?", new JsonObject { ["prompt"] = "Militia: reveal a reaction?", ["triggers"] = new JsonArray { trigger },
+                ["buttons"] = new JsonArray { Button("done", "done", "Done"), Button("resolveAll", "resolve_all", "Resolve All") } },
+                new JsonObject { ["id"] = "moat" }, a =>
+                {
+                    if (Game.Str(a["id"]) == "done") { DiscardDown(o, next); return; }
+                    Log(Seats[o].Name + " - reveals Moat");
+                    next();
+                });
+        }
+
+        // The player drags (or clicks) one card at a time from hand to their discard pile until 3 are left.
+        void DiscardDown(int o, Action done)
+        {
+            Seat seat = Seats[o];
+            if (seat.Hand.Count <= 3) { done(); return; }
+            JsonArray draggables = new JsonArray();
+            foreach (string id in seat.Hand) draggables.Add(new JsonObject { ["card"] = id, ["source"] = Area("hand", o), ["destinations"] = new JsonArray { Area("discard", o) } });
+            Ask(o, "Discard " + (seat.Hand.Count - 3) + (seat.Hand.Count == 4 ? " card" : " cards"), new JsonObject { ["draggables"] = draggables }, new JsonObject { ["card"] = seat.Hand[0] }, a =>
+            {
+                string card = Game.Str(a["card"]);
+                if (card != null && seat.Hand.Remove(card))
+                {
+                    seat.Discard.Add(card);
+                    MoveOne(card, Area("hand", o), Area("discard", o));
+                    Log(seat.Name + " - discards " + Name(card));
+                }
+                DiscardDown(o, done);
+            });
+        }
+
+        // Gain a card costing up to 4, chosen from the list of such piles.
+        void Workshop(Action done)
+        {
+            JsonArray faces = new JsonArray();
+            foreach (string pile in PileNames) if (Piles[pile].Count > 0 && CardData.Get(pile).Cost <= 4) faces.Add(pile);
+            Ask(Current, "Gain a card costing up to 4", new JsonObject { ["choosableCards"] = faces }, new JsonObject { ["chooseCard"] = "silver" }, a =>
+            {
+                string face = Game.Str(a["chooseCard"]);
+                if (face != null && Piles.ContainsKey(face) && Piles[face].Count > 0 && CardData.Get(face).Cost <= 4) Gain(Current, face);
+                done();
+            });
+        }
+
+        // Two different of +1 Card, +1 Action, +1 Buy, +1 Coin, checked on four buttons.
+        void Pawn(Action done)
+        {
+            JsonArray choices = new JsonArray();
+            foreach (string t in TokenNames) choices.Add(Button(t.Substring(2), "pawn_" + t.Substring(2), t));
+            Ask(Current, "Choose two", new JsonObject { ["buttons"] = choices, ["numButtonsToCheck"] = 2 }, new JsonObject { ["ids"] = new JsonArray { "card", "action" } }, a =>
+            {
+                List<string> picked = new List<string>();
+                JsonArray ids = a["ids"] as JsonArray;
+                if (ids != null) foreach (JsonNode n in ids) { if (!picked.Contains(Game.Str(n)) && picked.Count < 2) picked.Add(Game.Str(n)); }
+                else if (Game.Str(a["id"]) != null) picked.Add(Game.Str(a["id"]));
+                foreach (string p in picked)
+                {
+                    if (p == "action") Actions++;
+                    else if (p == "buy") Buys++;
+                    else if (p == "coin") Coins++;
+                }
+                Log(Seats[Current].Name + " - chooses " + string.Join(", ", picked));
+                Draw(Current, picked.Contains("card") ? 1 : 0, done);
+            });
+        }
+
+        // At the start of a turn a Teacher on the player's tavern mat may be called (a call button).
+        void CallReserves(Action then)
+        {
+            Seat seat = Seats[Current];
+            string teacher = seat.Tavern.Find(id => Face(id) == "teacher");
+            if (teacher == null) { then(); return; }
+            Ask(Current, "Call Teacher?", new JsonObject { ["buttons"] = new JsonArray { Button("call_teacher", "call_teacher", "Call"), Button("done", "done", "Done") } },
+                new JsonObject { ["id"] = "done" }, a =>
+                {
+                    if (Game.Str(a["id"]) != "call_teacher") { then(); return; }
+                    seat.Tavern.Remove(teacher);
+                    Play.Add(teacher);
+                    MoveOne(teacher, Area("tavernMat", Current), Area("play", -1));
+                    Log(seat.Name + " - calls Teacher");
+                    Teach(then);
+                });
+        }
+
+        // Teacher: one of the four +1 tokens (teacher buttons) goes onto an action supply pile (a clickable pile)
+        // that holds none of the player's tokens.
+        void Teach(Action then)
+        {
+            Seat seat = Seats[Current];
+            JsonArray tokens = new JsonArray();
+            foreach (string t in TokenNames) tokens.Add(Button(t, "plus_1_" + t.Substring(2) + "_token", t));
+            Ask(Current, "Choose a token", new JsonObject { ["buttons"] = tokens }, new JsonObject { ["id"] = "+1card" }, a =>
+            {
+                string token = Game.Str(a["id"]);
+                JsonArray piles = new JsonArray();
+                foreach (string pile in PileNames)
+                    if (Piles[pile].Count > 0 && IsAction(pile) && !seat.Tokens.ContainsValue(pile)) piles.Add(SupplyClickable(pile));
+                if (Array.IndexOf(TokenNames, token) < 0 || piles.Count == 0) { then(); return; }
+                Ask(Current, "Choose a pile for the token", new JsonObject { ["clickables"] = piles }, (JsonObject)piles[0]["target"].DeepClone(), b =>
+                {
+                    string pile = Game.Str(b["area"] is JsonObject ? b["area"]["supplyDeck"] : null);
+                    if (pile != null && Piles.ContainsKey(pile) && IsAction(pile) && !seat.Tokens.ContainsValue(pile))
+                    {
+                        JsonObject state = new JsonObject();
+                        string old;
+                        if (seat.Tokens.TryGetValue(token, out old)) state[token] = new JsonObject { ["playerIndex"] = Current, ["deckName"] = old, ["exists"] = false };
+                        Emit("updateState", state);
+                        seat.Tokens[token] = pile;
+                        Emit("updateState", new JsonObject { [token] = new JsonObject { ["playerIndex"] = Current, ["deckName"] = pile, ["exists"] = true } });
+                        Log(seat.Name + " - puts the " + token + " token on " + Name(pile));
+                    }
+                    then();
+                });
+            });
+        }
+
+        // ---- bots, end of turn, drawing ----
+
+        // Plays an action if it holds one, then buys the best card the coins cover: Province, Gold, Duchy late in
+        // the game, Silver.
         void BotTurn()
+        {
+            string action = Seats[Current].Hand.Find(id => IsAction(id));
+            if (action != null) PlayAction(action, BotBuys);
+            else BotBuys();
+        }
+
+        void BotBuys()
         {
             PlayTreasures(new List<string>(Seats[Current].Hand));
             string[] wishes = { "province", "gold", Piles["province"].Count <= 4 ? "duchy" : null, "silver" };
@@ -556,13 +809,17 @@ namespace GameServer
             Play.Clear();
             seat.Hand.Clear();
             if (moves.Count > 0) Emit("moveCards", new JsonObject { ["moves"] = moves });
-            Draw(Current, 5);
-            int next = (Current + 1) % Seats.Count;
-            if (Piles["province"].Count == 0 || Seats[next].Turns >= TurnLimit) GameOver();
-            else StartTurn(next);
+            Draw(Current, 5, () =>
+            {
+                int next = (Current + 1) % Seats.Count;
+                if (Piles["province"].Count == 0 || Seats[next].Turns >= TurnLimit) GameOver();
+                else StartTurn(next);
+            });
         }
 
-        void Draw(int s, int count)
+        // Draws count cards, shuffling the discard pile into the deck when it runs out; a player whose shuffled
+        // deck holds Stashes first places them (placeStashes). then runs once the cards are drawn.
+        void Draw(int s, int count, Action then)
         {
             Seat seat = Seats[s];
             JsonArray moves = new JsonArray();
@@ -581,6 +838,16 @@ namespace GameServer
                     seat.Deck.AddRange(seat.Discard);
                     seat.Discard.Clear();
                     Shuffle(seat.Deck);
+                    int stashes = seat.Deck.FindAll(id => Face(id) == "stash").Count, left = count - k;
+                    if (stashes > 0 && seat.Session != null)
+                    {
+                        Ask(s, "Place your Stash", new JsonObject { ["placeStashes"] = stashes }, null, a =>
+                        {
+                            PlaceStashes(seat, a["stashLocations"] as JsonArray);
+                            Draw(s, left, then);
+                        });
+                        return;
+                    }
                 }
                 string card = seat.Deck[seat.Deck.Count - 1];
                 seat.Deck.RemoveAt(seat.Deck.Count - 1);
@@ -590,6 +857,23 @@ namespace GameServer
                 moves.Add(Move(card, Area("deck", s), hand));
             }
             if (moves.Count > 0) Emit("moveCards", new JsonObject { ["moves"] = moves });
+            if (then != null) then();
+        }
+
+        // Puts the Stashes at the chosen places of the deck, counted from the top.
+        void PlaceStashes(Seat seat, JsonArray places)
+        {
+            List<string> fromTop = new List<string>(seat.Deck), stashes = fromTop.FindAll(id => Face(id) == "stash");
+            fromTop.Reverse();
+            fromTop.RemoveAll(id => Face(id) == "stash");
+            List<int> at = new List<int>();
+            if (places != null) foreach (JsonNode n in places) at.Add(Server.AsInt(n, 0));
+            at.Sort();
+            for (int i = 0; i < stashes.Count; i++) fromTop.Insert(Math.Max(0, Math.Min(i < at.Count ? at[i] : 0, fromTop.Count)), stashes[i]);
+            fromTop.Reverse();
+            seat.Deck.Clear();
+            seat.Deck.AddRange(fromTop);
+            Log(seat.Name + " - places " + stashes.Count + " Stash");
         }
 
         void Shuffle(List<string> cards)
@@ -617,6 +901,7 @@ namespace GameServer
             List<string> all = new List<string>(Seats[s].Deck);
             all.AddRange(Seats[s].Hand);
             all.AddRange(Seats[s].Discard);
+            all.AddRange(Seats[s].Tavern);
             if (s == Current) all.AddRange(Play);
             return all;
         }

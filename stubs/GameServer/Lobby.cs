@@ -155,7 +155,8 @@ namespace GameServer
             return new JsonObject { ["message"] = "getDucatsTiersResult", ["body"] = new JsonObject { ["tiers"] = tiers } };
         }
 
-        // login: name+password, guest (appleId), or secret (a token); "reconnect":true logs in the same way.
+        // login: name+password, guest (appleId), or secret (a token); "reconnect":true (after a dropped
+        // connection in a game) logs in the same way and moves the player's seat to this session.
         void Login(Session s, JsonObject m)
         {
             string name = Str(m, "name");
@@ -186,6 +187,7 @@ namespace GameServer
                     p.AppleId = appleId;
                 }
             }
+            if (p != null && Str(m, "reconnect") == "true") s.Server.Game.Rejoin(s, p);
             LoginReply(s, p, "loginResult", error);
         }
 

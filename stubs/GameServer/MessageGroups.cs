@@ -100,7 +100,39 @@ namespace GameServer
         // A new game starts at sequence number 0 again (the client resets to -1 between games).
         public void ResetGameMessages()
         {
-            lock (pGameLock) { pGameFrames.Clear(); }
+            lock (pGameLock) { pGameFrames.Clear(); pAnswerFrom = 0; }
+        }
+
+        int pAnswerFrom;   // first frame sent after the last answer taken
+
+        /// <summary>Whether an answer (uiMultiSelectResponse) made when the client had game message
+        /// sequenceNumber is new. One made before the client saw what the last answer taken brought is a
+        /// repeat (after a reconnect the client sends its last answer again).</summary>
+        public bool TakeAnswer(int sequenceNumber)
+        {
+            lock (pGameLock)
+            {
+                if (sequenceNumber < pAnswerFrom) return false;
+                pAnswerFrom = pGameFrames.Count;
+                return true;
+            }
+        }
+
+        /// <summary>After a reconnect this session carries on the old one's game messages (the client keeps
+        /// its sequence numbers) and sends the newest frame again: the client drops it if it had it, applies
+        /// it if it was the one missed, or asks for the rest (pollGameMessages) when it missed more.</summary>
+        public void TakeGameMessages(Session old)
+        {
+            string last = null;
+            lock (old.pGameLock)
+                lock (pGameLock)
+                {
+                    pGameFrames.Clear();
+                    pGameFrames.AddRange(old.pGameFrames);
+                    pAnswerFrom = old.pAnswerFrom;
+                    if (pGameFrames.Count > 0) last = pGameFrames[pGameFrames.Count - 1];
+                }
+            if (last != null) Send(last);
         }
 
         // pollGameMessagesResult {messages:[frames with a sequence number above the one given]}

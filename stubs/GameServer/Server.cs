@@ -36,6 +36,8 @@ namespace GameServer
 
         // Raised (on a socket thread) for every received message: session, message name, raw text.
         public event Action<Session, string, string> MessageReceived;
+        // Raised (on a socket thread) when a connection has closed.
+        public event Action<Session> SessionClosed;
 
         public int Port { get; private set; }
 
@@ -200,6 +202,7 @@ namespace GameServer
         {
             lock (pLock) { pSessions.Remove(s); }
             Log("close " + s.Id);
+            SessionClosed?.Invoke(s);
         }
 
         static readonly Regex MessageName = new Regex("\"message\"\\s*:\\s*\"([^\"]*)\"");

@@ -134,6 +134,12 @@ namespace UnityEngine
 			Vector3 c = transform.position;
 			return new Vector3(c.x + (p.x / Screen.width - 0.5f) * w, c.y + (p.y / Screen.height - 0.5f) * h, c.z + p.z);
 		}
+		public Vector3 WorldToScreenPoint(Vector3 p)
+		{
+			float h = orthographicSize * 2f, w = h * aspect;
+			Vector3 c = transform.position;
+			return new Vector3(((p.x - c.x) / w + 0.5f) * Screen.width, ((p.y - c.y) / h + 0.5f) * Screen.height, p.z - c.z);
+		}
 		public void Render() { }
 	}
 
