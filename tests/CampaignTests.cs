@@ -5,6 +5,7 @@ using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static Client;
 
 public class CampaignTests
 {
@@ -28,39 +29,17 @@ public class CampaignTests
 		Assert.NotNull(server.WaitForMessage("login", 20000));
 	}
 
-	/// <summary>The screen once it shows the text (or the last one seen).</summary>
-	static string screenWith(Client client, string text, int seconds = 20)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-		string screen;
-		do
-		{
-			screen = client.screen();
-			if (screen.Contains(text)) break;
-			Thread.Sleep(300);
-		} while (DateTime.UtcNow < end);
-		return screen;
-	}
-
 	/// <summary>Opens an act's sub-map from the map and presses a level button.</summary>
 	static void openLevel(Client client, Server server, string area, int level)
 	{
 		Assert.NotNull(server.WaitForMessage("getOwnedExpansions", 20000));
-		screenWith(client, "tutorial1Banner");
+		client.screenWith("tutorial1Banner");
 		client.send("click CampaignMapArea@" + area + " OnMouseUpAsButton");
-		screenWith(client, "subMap/level" + level + "/");
+		client.screenWith("subMap/level" + level + "/");
 		client.send("click Button@level" + level);
 	}
 
 	static Session sessionOf(Server server, Player p) { return server.Sessions.Find(s => s.Player == p); }
-
-	static void run(Action<Server> test)
-	{
-		Server server = new Server();
-		server.Start(0);
-		try { test(server); }
-		finally { server.Stop(); }
-	}
 
 	[Fact]
 	public void mapShowsOwnedAreasAndProgressFromTheServer()
@@ -74,13 +53,13 @@ public class CampaignTests
 			{
 				begin(client, server);
 				client.send("click MainMenu clickAdventures");
-				string screen = screenWith(client, "base1Banner/progress/counter: 3/20");
+				string screen = client.screenWith("base1Banner/progress/counter: 3/20");
 				Assert.Contains("base1Banner/progress/counter: 3/20", screen);
 				Assert.Contains("seaside1Banner/progress/counter: 0/20", screen);
 				Assert.DoesNotContain("intrigue1Banner", screen);
 				// A locked set leads a player to its store page.
 				client.send("click CampaignMap OnLockedIconClick Intrigue");
-				Assert.Contains("you must purchase the Intrigue set", screenWith(client, "you must purchase"));
+				Assert.Contains("you must purchase the Intrigue set", client.screenWith("you must purchase"));
 			}
 		});
 	}
@@ -96,11 +75,11 @@ public class CampaignTests
 				Assert.Contains("\"appleId\"", server.WaitForMessage("login", 1000));
 				Assert.NotNull(server.WaitForMessage("getOwnedExpansions", 20000));
 				client.send("wait 2");
-				string screen = screenWith(client, "base1Banner");
+				string screen = client.screenWith("base1Banner");
 				Assert.Contains("pPlayerName: Guest", screen);
 				Assert.DoesNotContain("base2Banner", screen);
 				client.send("click CampaignMap OnLockedIconClick Intrigue");
-				Assert.Contains("pPleaseLoginText: Please sign in or sign up to continue.", screenWith(client, "pPleaseLoginText"));
+				Assert.Contains("pPleaseLoginText: Please sign in or sign up to continue.", client.screenWith("pPleaseLoginText"));
 			}
 		});
 	}
@@ -115,13 +94,13 @@ public class CampaignTests
 				begin(client, server);
 				client.send("click MainMenu clickAdventures");
 				openLevel(client, server, "base1", 1);
-				string screen = screenWith(client, "CampaignPreScreen(Clone)/title");
+				string screen = client.screenWith("CampaignPreScreen(Clone)/title");
 				Assert.Contains("CampaignPreScreen(Clone)/title: Base: Act 1, Game 1", screen);
 				Assert.Contains("botName: Lord Rattington", screen);
 				Assert.Contains("Card: chapel", screen);
 				client.send("click Button@playButton");
 				Assert.Contains("\"level\":1", server.WaitForMessage("playCampaign", 20000));
-				Assert.Contains("GamePlayHud", screenWith(client, "supply.chapel"));
+				Assert.Contains("GamePlayHud", client.screenWith("supply.chapel"));
 				Table t = server.Game.TableOf(sessionOf(server, server.Lobby.FindPlayer("tester")));
 				Assert.Equal(string.Join(",", Campaign.Kingdom("Base", 1, 1)), string.Join(",", t.Options["kingdom"].AsArray()));
 			}
@@ -141,17 +120,17 @@ public class CampaignTests
 				client.send("click MainMenu clickAdventures");
 				// Act 2 before act 1 is mastered.
 				openLevel(client, server, "base2", 1);
-				Assert.Contains("Finish act 1 of Base first.", screenWith(client, "Finish act 1"));
+				Assert.Contains("Finish act 1 of Base first.", client.screenWith("Finish act 1"));
 				// A set given up between the level's data and its play (code 19: "title:message").
 				client.send("click NotificationUI Close");
 				client.send("click CampaignMap clickCloseSubMap");
 				client.send("click CampaignMapArea@seaside1 OnMouseUpAsButton");
-				screenWith(client, "Seaside - Act 1");
+				client.screenWith("Seaside - Act 1");
 				client.send("click Button@level1");
-				screenWith(client, "Seaside: Act 1, Game 1");
+				client.screenWith("Seaside: Act 1, Game 1");
 				p.OwnedSets.Remove("Seaside");
 				client.send("click Button@playButton");
-				string screen = screenWith(client, "You do not own Seaside");
+				string screen = client.screenWith("You do not own Seaside");
 				Assert.Contains("Locked Campaign", screen);
 				Assert.Contains("You do not own Seaside yet.", screen);
 				Assert.Null(server.Game.TableOf(sessionOf(server, p)));
@@ -169,16 +148,16 @@ public class CampaignTests
 			{
 				begin(client, server, true);
 				openLevel(client, server, "base1", 1);
-				screenWith(client, "CampaignPreScreen(Clone)/title");
+				client.screenWith("CampaignPreScreen(Clone)/title");
 				client.send("click Button@playButton");
-				screenWith(client, "Play Treasures");
+				client.screenWith("Play Treasures");
 				// Two Coppers at least buy an Estate: 4 points to the bot's 3 when the one turn is up.
 				client.send("click UISend uiMultiSelectResponseButton playTreasures");
 				client.send("wait 1");
 				client.send("click UISend uiMultiSelectResponse {\"area\":{\"name\":\"supply\",\"supplyDeck\":\"estate\"}}");
 				client.send("wait 1");
 				client.send("click UISend uiMultiSelectResponseButton endTurn");
-				Assert.Contains("You Win!", screenWith(client, "You Win!"));
+				Assert.Contains("You Win!", client.screenWith("You Win!"));
 				Player guest = server.Lobby.Players.Find(x => x.IsGuest);
 				Assert.Equal(2, server.Campaign.NextLevel(guest, "Base", 1));
 				client.send("wait 1");
@@ -186,7 +165,7 @@ public class CampaignTests
 				Assert.Equal("[{\"set\":\"Base\", \"act\":1, \"level\":2}]", saved);
 				// Continue returns to the map, which shows the new progress.
 				client.send("click GamePlayGameOver clickContinue");
-				Assert.Contains("base1Banner/progress/counter: 1/20", screenWith(client, "counter: 1/20"));
+				Assert.Contains("base1Banner/progress/counter: 1/20", client.screenWith("counter: 1/20"));
 			}
 		});
 	}
@@ -202,10 +181,10 @@ public class CampaignTests
 				begin(client, server);
 				client.send("click MainMenu clickAdventures");
 				openLevel(client, server, "base1", 1);
-				Assert.Contains("You have 2 favors to use for extra turns", screenWith(client, "favorText"));
+				Assert.Contains("You have 2 favors to use for extra turns", client.screenWith("favorText"));
 				client.send("click CampaignPreScreen ClickFavorsButton");
 				client.send("click CampaignPreScreen ClickFavorsButton");
-				string screen = screenWith(client, "2 Extra Turns");
+				string screen = client.screenWith("2 Extra Turns");
 				Assert.Contains("ducatsBtnText: Purchase 10 Favors", screen);
 				// Buying ten goes to the billing service, which answers unpaid: nothing reaches the server.
 				client.send("click CampaignPreScreen ClickFavorsButton");
@@ -215,12 +194,12 @@ public class CampaignTests
 				server.Campaign.AddFavors(p, 11);
 				Session s = sessionOf(server, p);
 				s.Send(new JsonObject { ["message"] = "standalonePurchaseResult", ["result"] = "OK", ["ducats"] = 4 });
-				Assert.Contains("2 Extra Turns. You have 10 favors left", screenWith(client, "10 favors left"));
+				Assert.Contains("2 Extra Turns. You have 10 favors left", client.screenWith("10 favors left"));
 				s.Send(new JsonObject { ["message"] = "purchaseResult", ["result"] = "OK", ["product"] = "Favor", ["ducatsPaid"] = 1, ["ducatsCost"] = 1, ["ducatsRemaining"] = 3 });
-				Assert.Contains("3 Extra Turns. You have 10 favors left", screenWith(client, "3 Extra Turns"));
+				Assert.Contains("3 Extra Turns. You have 10 favors left", client.screenWith("3 Extra Turns"));
 				client.send("click Button@playButton");
 				Assert.Contains("\"favors\":3", server.WaitForMessage("playCampaign", 20000));
-				screenWith(client, "Play Treasures");
+				client.screenWith("Play Treasures");
 				Assert.Equal(server.Campaign.TurnLimit + 3, server.Game.TableOf(s).TurnLimit);
 				Assert.Equal(10, server.Campaign.Favors(p));
 			}
@@ -236,19 +215,19 @@ public class CampaignTests
 			{
 				begin(client, server, true);
 				openLevel(client, server, "tutorial1", 1);
-				screenWith(client, "CampaignPreScreen(Clone)/title");
+				client.screenWith("CampaignPreScreen(Clone)/title");
 				client.send("click Button@playButton");
-				screenWith(client, "Play Treasures");
+				client.screenWith("Play Treasures");
 				// Each of the game's choices names the response the tutorial expects: each shows the next step.
 				Session s = server.Sessions.Find(x => x.Player != null);
-				Assert.Contains("Tutorial/level1/step1/text: Welcome, Guest1!", screenWith(client, "Tutorial/level1/step1"));
+				Assert.Contains("Tutorial/level1/step1/text: Welcome, Guest1!", client.screenWith("Tutorial/level1/step1"));
 				client.send("click GamePlayHudTutorial clickContinue");
 				client.send("click GamePlayHudButtons clickButton button1");
-				Assert.Contains("Tutorial/level1/step2/text: Play your treasures", screenWith(client, "Tutorial/level1/step2"));
+				Assert.Contains("Tutorial/level1/step2/text: Play your treasures", client.screenWith("Tutorial/level1/step2"));
 				client.send("click GamePlayHudTutorial clickExit");
 				client.send("click GamePlayHudTutorial clickExitYes");
 				Assert.NotNull(server.WaitForMessage("resign", 20000));
-				screenWith(client, "You Resign");
+				client.screenWith("You Resign");
 				client.send("click GamePlayGameOver clickChallenge");
 				DateTime end = DateTime.UtcNow.AddSeconds(20);
 				while (server.ReceivedNames.FindAll(n => n == "playCampaign").Count < 2 && DateTime.UtcNow < end) Thread.Sleep(100);

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Threading;
+using GameServer;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -69,6 +71,53 @@ public sealed class Client : IDisposable
 		int start = text.IndexOf("--- screen\n", StringComparison.Ordinal);
 		int end = text.IndexOf("\n---\n", StringComparison.Ordinal);
 		return start < 0 || end < start ? text : text.Substring(start + 11, end - start - 10);
+	}
+
+	/// <summary>The screen once it shows the text, or the last one seen when the time is up.</summary>
+	public string screenWith(string text, int seconds = 30)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		string shown;
+		while (!(shown = screen()).Contains(text) && DateTime.UtcNow < end) Thread.Sleep(300);
+		return shown;
+	}
+
+	// ---- shared by the test classes (using static Client) ----
+
+	public static int count(Server server, string name) { return server.ReceivedNames.FindAll(n => n == name).Count; }
+
+	public static bool waitUntil(Func<bool> condition, int seconds = 20)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		while (!condition())
+		{
+			if (DateTime.UtcNow > end) return false;
+			Thread.Sleep(50);
+		}
+		return true;
+	}
+
+	/// <summary>Starts a client (the n-th of this server) and waits until it shows the lobby.</summary>
+	public static Client start(Server server, int n, string prefs = null)
+	{
+		Client client = new Client(server.Port, prefs);
+		Assert.True(waitUntil(() => count(server, "getDucatsTiers") >= n, 60), client.output);
+		client.send("wait 2");
+		return client;
+	}
+
+	public static Session sessionOf(Server server, string name)
+	{
+		return server.Sessions.Find(s => s.Player != null && s.Player.Name == name);
+	}
+
+	/// <summary>Runs the test against a server stand-in of its own.</summary>
+	public static void run(Action<Server> test)
+	{
+		Server server = new Server();
+		server.Start(0);
+		try { test(server); }
+		finally { server.Stop(); }
 	}
 
 	public void Dispose()

@@ -5,25 +5,11 @@ using System.Text.Json.Nodes;
 using System.Threading;
 using GameServer;
 using Xunit;
+using static Client;
 
 /// <summary>The game: seek, table, choices, bot turns, game over, rematch, game messages, chat, save kingdom.</summary>
 public class GameTests
 {
-	// Screen until it shows the text (or the time is up); returns the last screen.
-	static string waitScreen(Client client, string text, int seconds = 30)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-		string screen;
-		while (!(screen = client.screen()).Contains(text) && DateTime.UtcNow < end) Thread.Sleep(300);
-		return screen;
-	}
-
-	static void waitFor(Func<bool> condition, int seconds = 20)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-		while (!condition() && DateTime.UtcNow < end) Thread.Sleep(100);
-	}
-
 	static void openPlay(Server server, Client client)
 	{
 		Assert.NotNull(server.WaitForMessage("getDucatsTiers", 60000));
@@ -41,7 +27,7 @@ public class GameTests
 		openPlay(server, client);
 		client.send("click SeekGame clickBots");
 		client.send("click SeekGame clickSeekGame");
-		Assert.Contains("txt_button0: End Turn", waitScreen(client, "txt_button0: End Turn", 60));
+		Assert.Contains("txt_button0: End Turn", client.screenWith("txt_button0: End Turn", 60));
 		return server.Game.TableOf(session(server));
 	}
 
@@ -83,11 +69,11 @@ public class GameTests
 				client.send("click SeekGame clickHumans");
 				client.send("click SeekGame clickSeekGame");
 				Assert.Contains("\"humansBots\":\"humans\"", server.WaitForMessage("seekGame", 20000));
-				Assert.Contains("1 players online. 0 games in progress. 1 active seek", waitScreen(client, "1 active seek"));
+				Assert.Contains("1 players online. 0 games in progress. 1 active seek", client.screenWith("1 active seek"));
 				Assert.Equal(1, server.Game.ActiveSeeks);
 				client.send("click SeekGame clickCancelSeek");
 				Assert.NotNull(server.WaitForMessage("cancelSeek", 20000));
-				waitFor(() => server.Game.ActiveSeeks == 0);
+				waitUntil(() => server.Game.ActiveSeeks == 0);
 				Assert.Equal(0, server.Game.ActiveSeeks);
 				Assert.Null(server.Game.TableOf(session(server)));
 			}
@@ -109,20 +95,20 @@ public class GameTests
 				// A card clicked in the hand is played (the draggable echoed with its destination).
 				string copper = me.Hand.First(id => id.StartsWith("copper."));
 				client.send("click Card@\"Card: " + copper + "\" clickButton");
-				Assert.Contains("pCoins: 1\n", waitScreen(client, "txt_button1: Play Treasures"));
+				Assert.Contains("pCoins: 1\n", client.screenWith("txt_button1: Play Treasures"));
 				Assert.Contains(copper, table.Play);
 				Assert.Equal(1, table.Coins);
 				// Play Treasures plays the rest; an Estate pile that the coins cover is bought.
 				int coppers = me.Hand.Count(id => id.StartsWith("copper."));
 				client.send("click GamePlayHudButtons clickButton button1");
-				Assert.Contains("pCoins: " + (1 + coppers) + "\n", waitScreen(client, "txt_button0: End Turn"));
+				Assert.Contains("pCoins: " + (1 + coppers) + "\n", client.screenWith("txt_button0: End Turn"));
 				Assert.Equal(1 + coppers, table.Coins);
 				client.send("click CardZone@supply.estate clickButtonPlus");
-				waitFor(() => table.Buys == 0);
+				waitUntil(() => table.Buys == 0);
 				Assert.Equal(7, table.Piles["estate"].Count);
 				Assert.Single(me.Discard, id => id.StartsWith("estate."));
 				Assert.Equal(coppers - 1, table.Coins);
-				Assert.Contains("tester</Color> - gains Estate", waitScreen(client, "tester</Color> - gains Estate"));
+				Assert.Contains("tester</Color> - gains Estate", client.screenWith("tester</Color> - gains Estate"));
 			}
 		}
 		finally { server.Stop(); }
@@ -140,13 +126,13 @@ public class GameTests
 			{
 				Table table = botGame(server, client);
 				client.send("click GamePlayHudButtons clickButton button0");
-				Assert.Contains("Turn 2 - tester", waitScreen(client, "Turn 2 - tester"));
+				Assert.Contains("Turn 2 - tester", client.screenWith("Turn 2 - tester"));
 				Assert.Equal(1, table.Seats[1].Turns);
 				Assert.Equal(0, table.Current);
 				Assert.Equal(5, table.Seats[0].Hand.Count);
 				Assert.Contains("Bot 1</Color> - plays Copper", client.screen());
 				client.send("click GamePlayHudButtons clickButton button0");
-				string screen = waitScreen(client, "GameOver/pTitle");
+				string screen = client.screenWith("GameOver/pTitle");
 				Assert.True(table.Over);
 				Assert.Equal(2, table.Seats[1].Turns);
 				Assert.Contains("GameOver/player1/pName: Bot 1", screen);
@@ -167,12 +153,12 @@ public class GameTests
 			{
 				Table table = botGame(server, client);
 				client.send("click GamePlayMenuResign clickYes");
-				Assert.Contains("GameOver/pTitle: Game Over", waitScreen(client, "GameOver/pTitle"));
+				Assert.Contains("GameOver/pTitle: Game Over", client.screenWith("GameOver/pTitle"));
 				Assert.True(table.Over);
 				Assert.True(table.Seats[0].Resigned);
 				client.send("click GamePlayGameOver clickContinue");
 				Assert.NotNull(server.WaitForMessage("joinConversation", 20000));
-				Assert.Contains("MainMenu/pPlayerName: tester", waitScreen(client, "MainMenu/pPlayerName"));
+				Assert.Contains("MainMenu/pPlayerName: tester", client.screenWith("MainMenu/pPlayerName"));
 			}
 		}
 		finally { server.Stop(); }
@@ -189,15 +175,15 @@ public class GameTests
 			{
 				Table first = botGame(server, client);
 				client.send("click GamePlayMenuResign clickYes");
-				waitScreen(client, "GameOver/pTitle");
+				client.screenWith("GameOver/pTitle");
 				client.send("click GamePlayGameOver clickChallenge");
 				Assert.Contains("\"names\":[\"Bot 1\"]", server.WaitForMessage("rematch", 20000));
-				waitFor(() => server.Game.TableOf(session(server)) != first);
+				waitUntil(() => server.Game.TableOf(session(server)) != first);
 				Table second = server.Game.TableOf(session(server));
 				Assert.NotSame(first, second);
 				Assert.Equal(first.PileNames, second.PileNames);
 				string card = "hand.0/content: Card: " + second.Seats[0].Hand[0] + "/";
-				Assert.Contains(card, waitScreen(client, card, 60));
+				Assert.Contains(card, client.screenWith(card, 60));
 			}
 		}
 		finally { server.Stop(); }
@@ -229,11 +215,11 @@ public class GameTests
 				// A frame past the next number is not applied; the client asks for what it missed.
 				int polls = count(server.ReceivedNames, "pollGameMessages");
 				s.Send(MessageGroups.Envelope(next + 1, new[] { MessageGroups.Entry("addLog", new JsonObject { ["text"] = "second line" }) }));
-				waitFor(() => count(server.ReceivedNames, "pollGameMessages") > polls);
+				waitUntil(() => count(server.ReceivedNames, "pollGameMessages") > polls);
 				Assert.Contains("\"sequenceNumber\":" + (next - 1), server.Received.Last(x => x.Contains("pollGameMessages")));
 				s.SendGameMessage(new[] { MessageGroups.Entry("addLog", new JsonObject { ["text"] = "first line" }) });
 				s.SendGameMessage(new[] { MessageGroups.Entry("addLog", new JsonObject { ["text"] = "second line" }) });
-				string text = log(waitScreen(client, "second line"));
+				string text = log(client.screenWith("second line"));
 				Assert.True(text.IndexOf("first line") < text.IndexOf("second line"));
 				Assert.Equal(1, occurrences(text, "second line"));
 			}
@@ -253,7 +239,7 @@ public class GameTests
 				botGame(server, client);
 				client.send("type pInputField hello table");
 				Assert.Contains("\"context\":\"gameConversation\"", server.WaitForMessage("sendChat", 20000));
-				Assert.Contains("tester: </color><color=white>hello table</color>", waitScreen(client, "hello table</color>"));
+				Assert.Contains("tester: </color><color=white>hello table</color>", client.screenWith("hello table</color>"));
 			}
 		}
 		finally { server.Stop(); }
@@ -274,21 +260,21 @@ public class GameTests
 				JsonArray cards = new JsonArray();
 				foreach (string c in kingdom) cards.Add(c);
 				server.Game.StartGame(new List<Session> { session(server) }, 1, new JsonObject { ["kingdom"] = cards });
-				waitScreen(client, "txt_button0: End Turn", 60);
+				client.screenWith("txt_button0: End Turn", 60);
 				client.send("click GamePlayMenuResign clickYes");
-				waitScreen(client, "GameOver/pTitle");
+				client.screenWith("GameOver/pTitle");
 				client.send("click GamePlayGameOver clickSaveKingdom");
 				string check = server.WaitForMessage("checkCardsOwnership", 20000);
 				foreach (string c in kingdom) Assert.Contains("\"" + c + "\"", check);
-				Assert.Contains("kingdomSaveDialog/kingdomGrid/halfCard(Clone)/Card: witch/", waitScreen(client, "kingdomSaveDialog/kingdomGrid"));
+				Assert.Contains("kingdomSaveDialog/kingdomGrid/halfCard(Clone)/Card: witch/", client.screenWith("kingdomSaveDialog/kingdomGrid"));
 				// An Intrigue card the player does not own: the dialog names it instead.
 				cards[9] = "courtyard";
 				server.Game.StartGame(new List<Session> { session(server) }, 1, new JsonObject { ["kingdom"] = cards.DeepClone() });
-				waitScreen(client, "txt_button0: End Turn", 60);
+				client.screenWith("txt_button0: End Turn", 60);
 				client.send("click GamePlayMenuResign clickYes");
-				waitScreen(client, "GameOver/pTitle");
+				client.screenWith("GameOver/pTitle");
 				client.send("click GamePlayGameOver clickSaveKingdom");
-				Assert.Contains("This kingdom contains the Courtyard card from Intrigue", waitScreen(client, "Courtyard card from"));
+				Assert.Contains("This kingdom contains the Courtyard card from Intrigue", client.screenWith("Courtyard card from"));
 			}
 		}
 		finally { server.Stop(); }
@@ -310,7 +296,7 @@ public class GameTests
 		openPlay(server, client);
 		server.Game.StartGame(new List<Session> { session(server) }, 1, new JsonObject { ["kingdom"] = array(kingdom),
 			["startingDecks"] = new JsonArray { array(mine), array(bot ?? new string[0]) }, ["turnLimit"] = turns });
-		Assert.Contains("txt_button0: End Turn", waitScreen(client, "txt_button0: End Turn", 60));
+		Assert.Contains("txt_button0: End Turn", client.screenWith("txt_button0: End Turn", 60));
 		return server.Game.TableOf(session(server));
 	}
 
@@ -331,21 +317,21 @@ public class GameTests
 				Seat me = table.Seats[0];
 				// Pawn: four check buttons, the answer goes when two are checked.
 				client.send("click Card@\"Card: " + card(me, "pawn") + "\" clickButton");
-				Assert.Contains("pMessage: Choose two", waitScreen(client, "pMessage: Choose two"));
+				Assert.Contains("pMessage: Choose two", client.screenWith("pMessage: Choose two"));
 				client.send("click GamePlayHudButtonsCheck clickButton button1");
 				client.send("click GamePlayHudButtonsCheck clickButton button2");
-				waitFor(() => table.Buys == 2);
+				waitUntil(() => table.Buys == 2);
 				Assert.True(received(server, "\"data\":{\"ids\":[\"action\",\"buy\"]}"));
 				Assert.Equal(1, table.Actions);
 				Assert.Equal(0, table.Coins);
 				// Workshop (once the turn's prompt, which clears the status line, is back): a list of the cards costing
 				// up to 4; the one clicked is gained.
-				waitFor(() => !client.screen().Contains("pMessage: Choose two"));
+				waitUntil(() => !client.screen().Contains("pMessage: Choose two"));
 				client.send("click Card@\"Card: " + card(me, "workshop") + "\" clickButton");
-				string screen = waitScreen(client, "pMessage: Gain a card");
+				string screen = client.screenWith("pMessage: Gain a card");
 				Assert.Contains("showMore", screen);
 				client.send("click Card@\"Card: silver\" clickButton");
-				waitFor(() => me.Discard.Count == 1);
+				waitUntil(() => me.Discard.Count == 1);
 				Assert.True(received(server, "\"data\":{\"chooseCard\":\"silver\"}"));
 				Assert.StartsWith("silver.", me.Discard[0]);
 				Assert.Equal(39, table.Piles["silver"].Count);
@@ -368,24 +354,24 @@ public class GameTests
 				Seat me = table.Seats[0];
 				// The bot's Militia: the Moat in hand is a trigger; Done declines it, then two cards are discarded (dragged, clicked).
 				client.send("click GamePlayHudButtons clickButton button0");
-				Assert.Contains("pTitle: Militia: reveal a reaction?", waitScreen(client, "reveal a reaction?"));
+				Assert.Contains("pTitle: Militia: reveal a reaction?", client.screenWith("reveal a reaction?"));
 				client.send("click GamePlayMenuTriggerButton@pDone click");
-				waitScreen(client, "pMessage: Discard 2 cards");
+				client.screenWith("pMessage: Discard 2 cards");
 				Assert.True(received(server, "\"data\":{\"id\":\"done\"}"));
 				string dragged = me.Hand[1];
 				client.send("drag Card@\"Card: " + dragged + "\" rectDrag_discard.0");
-				waitScreen(client, "pMessage: Discard 1 card");
+				client.screenWith("pMessage: Discard 1 card");
 				Assert.Equal(new[] { dragged }, me.Discard);
 				client.send("click Card@\"Card: " + me.Hand[1] + "\" clickButton");
-				Assert.Contains("Turn 2 - tester", waitScreen(client, "Turn 2 - tester"));
-				waitScreen(client, "txt_button0: End Turn");
+				Assert.Contains("Turn 2 - tester", client.screenWith("Turn 2 - tester"));
+				client.screenWith("txt_button0: End Turn");
 				Assert.Equal(3, me.Hand.Count);
 				Assert.Equal(2, me.Discard.Count);
 				// The next Militia: the trigger's own button reveals the Moat, and nothing is discarded.
 				client.send("click GamePlayHudButtons clickButton button0");
-				waitScreen(client, "reveal a reaction?");
+				client.screenWith("reveal a reaction?");
 				client.send("click GamePlayMenuTriggerButton@pButton0 click");
-				Assert.Contains("tester</Color> - reveals Moat", waitScreen(client, "Turn 3 - tester"));
+				Assert.Contains("tester</Color> - reveals Moat", client.screenWith("Turn 3 - tester"));
 				Assert.True(received(server, "\"data\":{\"id\":\"moat\"}"));
 				Assert.Equal(5, me.Hand.Count);
 			}
@@ -405,21 +391,21 @@ public class GameTests
 				Table table = choiceGame(server, client, new[] { "teacher", "pawn" }, new[] { "teacher", "copper", "copper", "copper", "copper" }, null, 3);
 				Seat me = table.Seats[0];
 				client.send("click Card@\"Card: " + card(me, "teacher") + "\" clickButton");
-				waitFor(() => me.Tavern.Count == 1);
-				Assert.Contains("tester</Color> - plays Teacher", waitScreen(client, "plays Teacher"));
+				waitUntil(() => me.Tavern.Count == 1);
+				Assert.Contains("tester</Color> - plays Teacher", client.screenWith("plays Teacher"));
 				client.send("click GamePlayHudButtons clickButton button0");
 				// Next turn: the Teacher is called with its call button, a token is picked, then its pile.
-				Assert.Contains("pMessage: Call Teacher?", waitScreen(client, "Call Teacher?"));
+				Assert.Contains("pMessage: Call Teacher?", client.screenWith("Call Teacher?"));
 				client.send("click GamePlayMenuCallButton click");
-				waitScreen(client, "pMessage: Choose a token");
+				client.screenWith("pMessage: Choose a token");
 				Assert.True(received(server, "\"data\":{\"id\":\"call_teacher\"}"));
 				Assert.Empty(me.Tavern);
 				client.send("click GamePlayHudButtonsTeacher clickButton button1");
-				waitScreen(client, "pMessage: Choose a pile");
+				client.screenWith("pMessage: Choose a pile");
 				client.send("click CardZone@supply.pawn clickButtonPlus");
-				waitFor(() => me.Tokens.Count == 1);
+				waitUntil(() => me.Tokens.Count == 1);
 				Assert.Equal("pawn", me.Tokens["+1action"]);
-				Assert.Contains("tester</Color> - puts the +1action token on Pawn", waitScreen(client, "token on Pawn"));
+				Assert.Contains("tester</Color> - puts the +1action token on Pawn", client.screenWith("token on Pawn"));
 			}
 		}
 		finally { server.Stop(); }
@@ -438,13 +424,13 @@ public class GameTests
 				Table table = choiceGame(server, client, new[] { "stash" }, deck, null, 3);
 				Seat me = table.Seats[0];
 				client.send("click GamePlayHudButtons clickButton button0");
-				waitScreen(client, "Turn 2 - tester");
-				waitScreen(client, "txt_button0: End Turn");
+				client.screenWith("Turn 2 - tester");
+				client.screenWith("txt_button0: End Turn");
 				client.send("click GamePlayHudButtons clickButton button0");
 				// The second clean-up shuffles all ten: the Stash goes below the nine others.
-				Assert.Contains("pMessage: Place your Stash", waitScreen(client, "Place your Stash"));
+				Assert.Contains("pMessage: Place your Stash", client.screenWith("Place your Stash"));
 				client.send("click GamePlayMenuStashes clickRight");
-				waitFor(() => me.Hand.Count == 5);
+				waitUntil(() => me.Hand.Count == 5);
 				Assert.True(received(server, "\"data\":{\"stashLocations\":[9]}"));
 				Assert.Equal(5, me.Deck.Count);
 				Assert.StartsWith("stash.", me.Deck[0]);

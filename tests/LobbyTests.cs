@@ -4,24 +4,10 @@ using System.Text.Json.Nodes;
 using System.Threading;
 using GameServer;
 using Xunit;
+using static Client;
 
 public class LobbyTests
 {
-	static int count(Server server, string name) { return server.ReceivedNames.FindAll(n => n == name).Count; }
-
-	static bool waitUntil(Func<bool> condition, int seconds = 20)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-		while (!condition())
-		{
-			if (DateTime.UtcNow > end) return false;
-			Thread.Sleep(50);
-		}
-		return true;
-	}
-
-	static Session sessionOf(Server server, string name) { return server.Sessions.Find(s => s.Player != null && s.Player.Name == name); }
-
 	// Signs in through the login form and opens the play view.
 	static void signIn(Client client, string name)
 	{
@@ -57,7 +43,7 @@ public class LobbyTests
 		}
 	}
 
-	static bool shows(Client client, string text, int seconds = 15) { return waitUntil(() => client.screen().Contains(text), seconds); }
+	static bool shows(Client client, string text, int seconds = 15) { return client.screenWith(text, seconds).Contains(text); }
 
 	// ann names players in the challenge tab's first field and sends the challenge.
 	static void challenge(Client ann, string name)

@@ -4,31 +4,10 @@ using System.IO;
 using System.Threading;
 using GameServer;
 using Xunit;
+using static Client;
 
 public class LoginTests
 {
-	static int count(Server server, string name) { return server.ReceivedNames.FindAll(n => n == name).Count; }
-
-	static bool waitUntil(Func<bool> condition, int seconds = 20)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-		while (!condition())
-		{
-			if (DateTime.UtcNow > end) return false;
-			Thread.Sleep(50);
-		}
-		return true;
-	}
-
-	// Starts a client (the n-th of this server) and waits until it shows the lobby.
-	static Client start(Server server, int n, string prefs = null)
-	{
-		Client client = new Client(server.Port, prefs);
-		Assert.True(waitUntil(() => count(server, "getDucatsTiers") >= n, 60), client.output);
-		client.send("wait 2");
-		return client;
-	}
-
 	// The login form, as a player fills it in; waits until the client has signed in.
 	static void signIn(Client client, string name, string password, bool rememberMe = false)
 	{
@@ -39,19 +18,6 @@ public class LoginTests
 		client.send("click Toggle@pLoginRememberMe set_isOn " + rememberMe);
 		client.send("click MainMenu clickLoginButton");
 		Assert.True(client.waitForOutput("event gameStarted", 20, from), client.output);
-	}
-
-	static Session sessionOf(Server server, string name)
-	{
-		return server.Sessions.Find(s => s.Player != null && s.Player.Name == name);
-	}
-
-	static void run(Action<Server> test)
-	{
-		Server server = new Server();
-		server.Start(0);
-		try { test(server); }
-		finally { server.Stop(); }
 	}
 
 	[Fact]

@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using GameServer;
 using Xunit;
+using static Client;
 
 public class MenuTests
 {
@@ -18,11 +19,6 @@ public class MenuTests
 			client.send("wait 2");
 		}
 		return client;
-	}
-
-	static int count(Server server, string name)
-	{
-		return server.ReceivedNames.FindAll(n => n == name).Count;
 	}
 
 	[Fact]
