@@ -120,6 +120,9 @@ public class StoreTests
 			pSocket.SslConfiguration.EnabledSslProtocols = System.Security.Authentication.SslProtocols.Tls12;
 			pSocket.OnMessage += (s, e) => { JsonObject m = JsonNode.Parse(e.Data) as JsonObject; if (m["message"].ToString() != "ping") pReplies.Add(m); };
 			pSocket.Connect();
+			// websocket-sharp's server loses (and closes on) a message that comes in while it still opens
+			// the session on this runtime, so the first one waits a moment.
+			System.Threading.Thread.Sleep(300);
 		}
 
 		public JsonObject ask(string json)
