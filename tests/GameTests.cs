@@ -86,9 +86,12 @@ public class GameTests
 	{
 		Server server = new Server();
 		server.Start(0);
+		// The seek asks for VP counters, which the table tallies from the log's lines.
+		string prefs = System.IO.Path.GetTempFileName();
+		System.IO.File.WriteAllText(prefs, "{\"seek_vpCounters\":\"always\"}");
 		try
 		{
-			using (Client client = new Client(server.Port))
+			using (Client client = new Client(server.Port, prefs))
 			{
 				Table table = botGame(server, client);
 				Seat me = table.Seats[0];
@@ -108,7 +111,7 @@ public class GameTests
 				Assert.Equal(7, table.Piles["estate"].Count);
 				Assert.Single(me.Discard, id => id.StartsWith("estate."));
 				Assert.Equal(coppers - 1, table.Coins);
-				Assert.Contains("tester</Color> - gains Estate", client.screenWith("tester</Color> - gains Estate"));
+				Assert.Contains("player0/pCounters/vpCounter: 4\n", client.screenWith("tester</Color> - gains Estate"));
 			}
 		}
 		finally { server.Stop(); }
