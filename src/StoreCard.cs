@@ -192,7 +192,7 @@ public class StoreCard : MonoBehaviour
 		switch(setName)
 		{
 		case "Seaside 1": return new List<string>(new string[]{"ambassador","bazaar","caravan","cutpurse","embargo","nativeVillage","outpost","pearlDiver",
-				"salvager","smuggler","treasury","warehouse","wharf"});
+				"salvager","smugglers","treasury","warehouse","wharf"});
 		case "Seaside 2": return new List<string>(new string[]{"explorer","fishingVillage","ghostShip","haven","island","lighthouse","lookout","merchantShip",
 				"navigator","pirateShip","seaHag","tactician","treasureMap"});
 
