@@ -273,7 +273,7 @@ public class GameTests
 				// An Intrigue card the player does not own: the dialog names it instead.
 				cards[9] = "courtyard";
 				server.Game.StartGame(new List<Session> { session(server) }, 1, new JsonObject { ["kingdom"] = cards.DeepClone() });
-				client.screenWith("txt_button0: End Turn", 60);
+				Assert.True(waitUntil(() => { string shown = client.screen(); return !shown.Contains("GameOver/pTitle") && shown.Contains("txt_button0: End Turn"); }, 60));
 				client.send("click GamePlayMenuResign clickYes");
 				client.screenWith("GameOver/pTitle");
 				client.send("click GamePlayGameOver clickSaveKingdom");
@@ -396,6 +396,8 @@ public class GameTests
 				client.send("click Card@\"Card: " + card(me, "teacher") + "\" clickButton");
 				waitUntil(() => me.Tavern.Count == 1);
 				Assert.Contains("tester</Color> - plays Teacher", client.screenWith("plays Teacher"));
+				// The turn's prompt comes again after the card's flight; End Turn answers that one.
+				client.send("wait 2");
 				client.send("click GamePlayHudButtons clickButton button0");
 				// Next turn: the Teacher is called with its call button, a token is picked, then its pile.
 				Assert.Contains("pMessage: Call Teacher?", client.screenWith("Call Teacher?"));
