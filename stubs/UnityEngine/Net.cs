@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: WWW over HttpClient, asset bundles in the plain JSON form of contracts.md, Hash128.
+// Stand-in for the Unity engine: WWW over HttpClient, asset bundles as plain JSON (a manifest {"manifest":{"<bundle>":{"hash":..,"dependencies":[..]}}, or {"name":..,"assets":[..]}), Hash128.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

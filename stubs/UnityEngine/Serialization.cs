@@ -56,7 +56,9 @@ namespace UnityEngine
 		}
 
 		// ---- blank scene ----
-		// Gives every null serialized field of a project component a blank value (rules in contracts.md).
+		// Gives every null serialized field of a project component a blank value, as Unity fills them from a
+		// scene: "" for a string, empty arrays and lists, a child object for a GameObject or a component
+		// (a project component's live instance where there is one), a placeholder for art.
 		internal static void Fill(Component c)
 		{
 			FieldInfo[] fields = Fields(c.GetType()).project;
