@@ -1,4 +1,3 @@
-// Stand-in for the missing MainMenu: the lobby hub of scene 1, written from its callers in src.
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
