@@ -38,9 +38,7 @@ public class GameTests
 	[Fact]
 	public void botSeekStartsAGameAndTheTableShowsHandAndSupply()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = new Client(server.Port))
 			{
@@ -52,16 +50,13 @@ public class GameTests
 				foreach (string id in table.Seats[0].Hand) Assert.Contains("hand.0/content: Card: " + id + "/", screen);
 				foreach (string pile in table.PileNames) Assert.Contains("supply." + pile + "/_Info/txt_count: ", screen);
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void humanSeekIsCountedAndCancelled()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = new Client(server.Port))
 			{
@@ -77,20 +72,17 @@ public class GameTests
 				Assert.Equal(0, server.Game.ActiveSeeks);
 				Assert.Null(server.Game.TableOf(session(server)));
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void playingTreasuresAndBuyingChangesTheServerState()
 	{
-		Server server = new Server();
-		server.Start(0);
-		// The seek asks for VP counters, which the table tallies from the log's lines.
-		string prefs = System.IO.Path.GetTempFileName();
-		System.IO.File.WriteAllText(prefs, "{\"seek_vpCounters\":\"always\"}");
-		try
+		run(server =>
 		{
+			// The seek asks for VP counters, which the table tallies from the log's lines.
+			string prefs = System.IO.Path.GetTempFileName();
+			System.IO.File.WriteAllText(prefs, "{\"seek_vpCounters\":\"always\"}");
 			using (Client client = new Client(server.Port, prefs))
 			{
 				Table table = botGame(server, client);
@@ -113,18 +105,15 @@ public class GameTests
 				Assert.Equal(coppers - 1, table.Coins);
 				Assert.Contains("player0/pCounters/vpCounter: 4\n", client.screenWith("tester</Color> - gains Estate"));
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void endTurnLetsTheBotPlayThenTheTurnLimitEndsTheGame()
 	{
-		Server server = new Server();
-		server.Start(0);
-		server.Game.TurnLimit = 2;
-		try
+		run(server =>
 		{
+			server.Game.TurnLimit = 2;
 			using (Client client = new Client(server.Port))
 			{
 				Table table = botGame(server, client);
@@ -141,16 +130,13 @@ public class GameTests
 				Assert.Contains("GameOver/player1/pName: Bot 1", screen);
 				Assert.Contains("GameOver/player0/pVP: " + table.VictoryPoints(0), screen);
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void resignShowsGameOverAndContinueGoesBackToTheLobby()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = new Client(server.Port))
 			{
@@ -163,16 +149,13 @@ public class GameTests
 				Assert.NotNull(server.WaitForMessage("joinConversation", 20000));
 				Assert.Contains("MainMenu/pPlayerName: tester", client.screenWith("MainMenu/pPlayerName"));
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void rematchStartsTheSameGameAgain()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = new Client(server.Port))
 			{
@@ -188,8 +171,7 @@ public class GameTests
 				string card = "hand.0/content: Card: " + second.Seats[0].Hand[0] + "/";
 				Assert.Contains(card, client.screenWith(card, 60));
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	static string log(string screen)
@@ -202,9 +184,7 @@ public class GameTests
 	[Fact]
 	public void gameMessagesPollOnAGapAndDropRepeats()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = new Client(server.Port))
 			{
@@ -226,16 +206,13 @@ public class GameTests
 				Assert.True(text.IndexOf("first line") < text.IndexOf("second line"));
 				Assert.Equal(1, occurrences(text, "second line"));
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void chatInTheGameGoesToTheTable()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = new Client(server.Port))
 			{
@@ -244,16 +221,13 @@ public class GameTests
 				Assert.Contains("\"context\":\"gameConversation\"", server.WaitForMessage("sendChat", 20000));
 				Assert.Contains("tester: </color><color=white>hello table</color>", client.screenWith("hello table</color>"));
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void saveKingdomChecksTheCardsOwnership()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = new Client(server.Port))
 			{
@@ -279,8 +253,7 @@ public class GameTests
 				client.send("click GamePlayGameOver clickSaveKingdom");
 				Assert.Contains("This kingdom contains the Courtyard card from Intrigue", client.screenWith("Courtyard card from"));
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	// ---- choices that kingdom cards ask ----
@@ -310,9 +283,7 @@ public class GameTests
 	[Fact]
 	public void pawnChecksTwoButtonsAndWorkshopChoosesACard()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = new Client(server.Port))
 			{
@@ -339,16 +310,13 @@ public class GameTests
 				Assert.StartsWith("silver.", me.Discard[0]);
 				Assert.Equal(39, table.Piles["silver"].Count);
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void militiaGivesAMoatTriggerAndDiscardsByDragOrClick()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = new Client(server.Port))
 			{
@@ -378,16 +346,13 @@ public class GameTests
 				Assert.True(received(server, "\"data\":{\"id\":\"moat\"}"));
 				Assert.Equal(5, me.Hand.Count);
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void teacherIsCalledFromTheTavernMatAndMovesAToken()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = new Client(server.Port))
 			{
@@ -412,16 +377,13 @@ public class GameTests
 				Assert.Equal("pawn", me.Tokens["+1action"]);
 				Assert.Contains("tester</Color> - puts the +1action token on Pawn", client.screenWith("token on Pawn"));
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void stashIsPlacedInTheDeckOnAShuffle()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = new Client(server.Port))
 			{
@@ -440,7 +402,6 @@ public class GameTests
 				Assert.Equal(5, me.Deck.Count);
 				Assert.StartsWith("stash.", me.Deck[0]);
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 }

@@ -24,11 +24,9 @@ public class MenuTests
 	[Fact]
 	public void leaderboardShowsTheOwnPageAndPagesToTheTop()
 	{
-		Server server = new Server();
-		server.Start(0);
-		for (int i = 1; i <= 11; i++) server.Lobby.AddPlayer("p" + i, "pw").Rating = i * 100;
-		try
+		run(server =>
 		{
+			for (int i = 1; i <= 11; i++) server.Lobby.AddPlayer("p" + i, "pw").Rating = i * 100;
 			using (Client client = lobby(server, "tester", "password"))
 			{
 				client.send("click MainMenu clickLeaderboardView True");
@@ -45,23 +43,20 @@ public class MenuTests
 				Assert.Contains("pLeaderboard/row9/rating: 200", screen);
 				Assert.DoesNotContain("tester", screen.Replace("pPlayerName: tester", ""));
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void leaderboardSharesRanksOnTiesAndLeavesOutGuests()
 	{
-		Server server = new Server();
-		server.Start(0);
-		server.Lobby.AddPlayer("a", "pw").Rating = 500;
-		server.Lobby.AddPlayer("b", "pw").Rating = 500;
-		server.Lobby.AddPlayer("c", "pw").Rating = 400;
-		Player guest = server.Lobby.AddPlayer("Guest1", "pw");
-		guest.Rating = 900;
-		guest.IsGuest = true;
-		try
+		run(server =>
 		{
+			server.Lobby.AddPlayer("a", "pw").Rating = 500;
+			server.Lobby.AddPlayer("b", "pw").Rating = 500;
+			server.Lobby.AddPlayer("c", "pw").Rating = 400;
+			Player guest = server.Lobby.AddPlayer("Guest1", "pw");
+			guest.Rating = 900;
+			guest.IsGuest = true;
 			using (StoreTests.Raw raw = new StoreTests.Raw(server))
 			{
 				JsonArray rows = raw.ask("{\"message\":\"getLeaderboard\",  \"ratingSystem\":\"casual\"}")["leaderboard"].AsArray();
@@ -70,16 +65,13 @@ public class MenuTests
 				Assert.Equal("c", rows[2]["name"].ToString());
 				Assert.Empty(raw.ask("{\"message\":\"getLeaderboard\",  \"ratingSystem\":\"casual\", \"startIndex\":10}")["leaderboard"].AsArray());
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void lobbyAndGameSettingsAreReadBackAtTheNextStart()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			string prefs;
 			using (Client first = lobby(server, "tester", "password"))
@@ -109,18 +101,15 @@ public class MenuTests
 				second.send("click Toggle@soundFXToggle get_isOn");
 				Assert.True(second.waitForOutput("= True\n= True\n", 20, from), second.output.Substring(from));
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void startupMessageIsShownOnceAndNotToPayingPlayers()
 	{
-		Server server = new Server();
-		server.Start(0);
-		server.Lobby.AddPlayer("payer", "pw").Paid = true;
-		try
+		run(server =>
 		{
+			server.Lobby.AddPlayer("payer", "pw").Paid = true;
 			string prefs;
 			using (Client first = lobby(server))
 			{
@@ -145,8 +134,7 @@ public class MenuTests
 				Assert.Equal(1, count(server, "getStartupMessage"));
 				Assert.Contains("\"firstRun\":false", server.WaitForMessage("getStartupMessage", 1));
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
@@ -167,9 +155,7 @@ public class MenuTests
 	[Fact]
 	public void welcomePopupLeadsToSignInAndPlatformsPopupSavesItsChoice()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = lobby(server))
 			{
@@ -184,16 +170,13 @@ public class MenuTests
 				client.send("click NotificationUI closeMobilePlatformsPopup");
 				Assert.Contains("showMobilePlatformsPopup:0", server.WaitForMessage("crossDevicePlayerPref", 20000));
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void backButtonClosesTheTopScreenFirst()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = lobby(server, "tester", "password"))
 			{
@@ -210,16 +193,13 @@ public class MenuTests
 				client.send("click NodeConnectorTest simulateBackButton");
 				Assert.DoesNotContain("pDucats", client.screen());
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void debugOverlayButtonsDriveTheClient()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = lobby(server, "tester", "password"))
 			{
@@ -231,7 +211,6 @@ public class MenuTests
 				Assert.Contains("StoreTopMenu(Clone)/pDucats: 0", screen);
 				Assert.Contains("messageText: asdfasdf", screen);
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 }

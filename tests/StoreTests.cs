@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Text.Json.Nodes;
 using GameServer;
 using Xunit;
+using static Client;
 
 public class StoreTests
 {
@@ -25,13 +26,11 @@ public class StoreTests
 	[Fact]
 	public void storeListsProductsWithThePlayersDucats()
 	{
-		Server server = new Server();
-		server.Start(0);
-		Player tester = server.Lobby.FindPlayer("tester");
-		tester.Ducats = 120;
-		tester.OwnedSets.Add("Seaside");
-		try
+		run(server =>
 		{
+			Player tester = server.Lobby.FindPlayer("tester");
+			tester.Ducats = 120;
+			tester.OwnedSets.Add("Seaside");
 			using (Client client = openStore(server))
 			{
 				client.send("click StoreTopSets@pSetsSubscriptions setInfo Alchemy");
@@ -43,19 +42,16 @@ public class StoreTests
 				client.send("click StoreTopSets@pSetsSubscriptions setInfo Seaside");
 				Assert.DoesNotContain("pTextUnlock", client.screen()); // owned: no unlock button
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void ducatBuyIsRefusedWhenShortAndPaidWhenCovered()
 	{
-		Server server = new Server();
-		server.Start(0);
-		Player tester = server.Lobby.FindPlayer("tester");
-		tester.Ducats = 100;
-		try
+		run(server =>
 		{
+			Player tester = server.Lobby.FindPlayer("tester");
+			tester.Ducats = 100;
 			using (Client client = openStore(server))
 			{
 				client.send("click StoreTopSets@pSetsSubscriptions setInfo Seaside");
@@ -82,16 +78,13 @@ public class StoreTests
 				Assert.Contains("pSetInfo/pTitle: Alchemy", screen);
 				Assert.DoesNotContain("pTextUnlock", screen);
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void moneyBuyGoesToBillingAndShowsUnpaid()
 	{
-		Server server = new Server();
-		server.Start(0);
-		try
+		run(server =>
 		{
 			using (Client client = openStore(server))
 			{
@@ -103,8 +96,7 @@ public class StoreTests
 				Assert.DoesNotContain("verifyAppleReceipt", server.ReceivedNames);
 				Assert.DoesNotContain("purchase", server.ReceivedNames);
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 
 	/// <summary>A bare socket to the server, for its rules without a client.</summary>
@@ -139,11 +131,9 @@ public class StoreTests
 	[Fact]
 	public void collectionPriceFollowsOwnedSetsAndPurchaseRulesHold()
 	{
-		Server server = new Server();
-		server.Start(0);
-		Player tester = server.Lobby.FindPlayer("tester");
-		try
+		run(server =>
 		{
+			Player tester = server.Lobby.FindPlayer("tester");
 			using (Raw raw = new Raw(server))
 			{
 				// Not signed in: prices are listed, nothing can be bought.
@@ -177,7 +167,6 @@ public class StoreTests
 				Assert.Equal(180, (int)raw.ask("{\"message\":\"verifyAppleReceipt\", \"productId\":\"ducats_160\", \"product\":\"ducats_160\", \"receipt\":\"r\", \"transactionId\":\"t\"}")["ducats"]);
 				Assert.True(tester.Paid);
 			}
-		}
-		finally { server.Stop(); }
+		});
 	}
 }
