@@ -117,6 +117,13 @@ public class DomClient : MonoBehaviour
 
 	void Update()
 	{
+		// The socket's close event (a close the server made) is handed on to the connector here.
+		WebSocket socket = conn.wsController;
+		if (socket != null && socket.closed != null)
+		{
+			conn.OnClose(socket, socket.closed);
+		}
+
 		if (!pBackgroundEnable)
 		{
 			string backgrounds = BackgroundLoader.isHD() ? "backgrounds_hd" : "backgrounds_sd";

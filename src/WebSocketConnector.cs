@@ -509,7 +509,7 @@ public class WebSocketConnector : NodeConnector
 		resetTimeout();
 		
 		closeController();
-		StartCoroutine(waitConnection());
+		handleConnectionClosed();
 	}
 	
 	public void resetTimeout()

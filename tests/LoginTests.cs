@@ -40,6 +40,22 @@ public class LoginTests
 	});
 
 	[Fact]
+	public void afterASilencePastTheTimeoutTheClientReconnectsAndAnswersPings() => run(server =>
+	{
+		using (Client client = start(server, 1))
+		{
+			signIn(client, "tester", "password");
+			// The server stops answering; after 45 s of silence the client opens a new socket and logs in again.
+			sessionOf(server, "tester").Silent = true;
+			Assert.True(waitUntil(() => count(server, "login") == 2, 80), client.output);
+			Assert.True(waitUntil(() => sessionOf(server, "tester") != null));
+			int pings = count(server, "pingResult");
+			sessionOf(server, "tester").Send("{\"message\":\"ping\"}");
+			Assert.True(waitUntil(() => count(server, "pingResult") > pings), client.output);
+		}
+	});
+
+	[Fact]
 	public void inAGameTheReconnectRejoinsTheSeatAndTheGameGoesOn() => run(server =>
 	{
 		using (Client client = start(server, 1))

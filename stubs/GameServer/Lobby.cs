@@ -217,5 +217,8 @@ namespace GameServer
     {
         // For tests: the server drops this connection, as a network fault would.
         public void Drop() { pSocket.Context.WebSocket.Close(); }
+
+        // For tests: the server stops answering on this connection, as a paused server would.
+        public bool Silent;
     }
 }

@@ -294,7 +294,7 @@ namespace GameServer
         {
             Match m = Regex.Match(text, "\"message\"\\s*:\\s*\"([^\"]*)\"");
             Server.Log("send " + Id + " " + (m.Success ? m.Groups[1].Value : "?"));
-            pSocket.SendText(text);
+            if (!Silent) pSocket.SendText(text);
         }
     }
 }

@@ -2,8 +2,8 @@
 // built on websocket-sharp (package WebSocketSharp-netstandard). Connect() is a coroutine that opens the
 // socket on a background task; received text messages are queued by websocket-sharp's thread and
 // taken one per call by RecvString(); `error` becomes non-null when connecting fails or the open
-// socket errors or drops. Server certificates are accepted as they are (the local game server
-// stand-in uses a self-signed one).
+// socket errors, and `closed` holds the close event when the other side closes it. Server
+// certificates are accepted as they are (the local game server stand-in uses a self-signed one).
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -20,6 +20,7 @@ public class WebSocket
 	private volatile bool mConnectDone;
 	private volatile bool mClosedByUs;
 	private volatile string mError;
+	private volatile WebSocketSharp.CloseEventArgs mClosed;
 
 	public WebSocket(Uri url)
 	{
@@ -33,6 +34,12 @@ public class WebSocket
 	public string error
 	{
 		get { return mError; }
+	}
+
+	// The close the other side made (its close event), null while open or when closed by us.
+	public WebSocketSharp.CloseEventArgs closed
+	{
+		get { return mClosed; }
 	}
 
 	public IEnumerator Connect()
@@ -62,7 +69,7 @@ public class WebSocket
 		mSocket.OnClose += (sender, e) =>
 		{
 			mIsConnected = false;
-			if (!mClosedByUs && mError == null) mError = "Connection closed. Code: " + e.Code + ", Reason: " + e.Reason;
+			if (!mClosedByUs) mClosed = e;
 		};
 
 		WebSocketSharp.WebSocket socket = mSocket;
