@@ -77,23 +77,28 @@ public static class Host
 		}
 	}
 
+	// The stand-ins' own test hooks: the only static methods a click reaches.
+	static readonly string[] standInHooks = { "FB.SetTestLogin" };
+	// The engine's messages to a component, which may be private.
+	static readonly string[] engineMessages = { "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton", "OnApplicationFocus", "OnApplicationPause" };
+
 	/// <summary>click Type[@objectName] method [args]: calls a public method of a live component, as
 	/// a Unity button does.</summary>
 	public static object click(string typeAndName, string method, params string[] args)
 	{
 		Component target = live(typeAndName).FirstOrDefault();
-		// With no live component: a static method of a type of the game's (e.g. a stand-in's test hook).
-		Type type = target != null ? target.GetType() : typeof(DomClient).Assembly.GetType(typeAndName);
+		// With no live component: a stand-in's test hook.
+		Type type = target != null ? target.GetType() : standInHooks.Contains(typeAndName + "." + method) ? typeof(DomClient).Assembly.GetType(typeAndName) : null;
 		if (type == null) throw new ArgumentException("no live " + typeAndName);
 		// A UI event (e.g. Button onClick) is invoked as the event system does; a Unity message the
 		// engine sends (e.g. OnMouseUpAsButton) may be private.
 		object on = target;
 		PropertyInfo ev = type.GetProperty(method);
 		if (ev != null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(ev.PropertyType)) { on = ev.GetValue(target); type = on.GetType(); method = "Invoke"; }
-		Func<BindingFlags, MethodInfo> find = flags => type.GetMethods(flags | BindingFlags.Instance | BindingFlags.Static)
+		Func<BindingFlags, MethodInfo> find = flags => type.GetMethods(flags | (on == null ? BindingFlags.Static : BindingFlags.Instance))
 			.Where(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && (x.GetParameters().Length > 0 || args.Length == 0))
 			.OrderBy(x => x.GetParameters().Length < args.Length).FirstOrDefault();
-		MethodInfo m = find(BindingFlags.Public) ?? find(BindingFlags.NonPublic);
+		MethodInfo m = find(BindingFlags.Public) ?? (engineMessages.Contains(method) ? find(BindingFlags.NonPublic) : null);
 		if (m == null) throw new ArgumentException("no method " + method);
 		ParameterInfo[] ps = m.GetParameters();
 		// The last parameter takes the rest of the line, spaces included (the web page's JSON fragments).
@@ -103,7 +108,7 @@ public static class Host
 		{
 			values[n] = n < args.Length ? Convert.ChangeType(args[n], ps[n].ParameterType) : ps[n].DefaultValue;
 		}
-		return m.Invoke(m.IsStatic ? null : on, values);
+		return m.Invoke(on, values);
 	}
 
 	/// <summary>drag Type@object targetObject: the pointer drags that component's object onto where the target

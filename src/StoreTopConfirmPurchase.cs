@@ -41,10 +41,6 @@ public class StoreTopConfirmPurchase : MonoBehaviour
             // Short of ducats: the store offers the ducats still needed.
             transform.parent.GetComponent<StoreTopMenu>().pBuyDucats.setViewDucats(int.Parse(dic["ducatsToBuy"]));
         }
-        else if (dic["result"] != "OK")
-        {
-            NotificationUI.ShowNotification("Purchase", dic["result"]);
-        }
         pBlockButton = false;
         gameObject.SetActive(false);
     }

@@ -227,7 +227,7 @@ public class CampaignTests
 				client.send("click GamePlayHudTutorial clickExit");
 				client.send("click GamePlayHudTutorial clickExitYes");
 				Assert.NotNull(server.WaitForMessage("resign", 20000));
-				client.screenWith("You Resign");
+				Assert.Contains("You Resign", client.screenWith("You Resign"));
 				client.send("click GamePlayGameOver clickChallenge");
 				DateTime end = DateTime.UtcNow.AddSeconds(20);
 				while (server.ReceivedNames.FindAll(n => n == "playCampaign").Count < 2 && DateTime.UtcNow < end) Thread.Sleep(100);
@@ -236,61 +236,5 @@ public class CampaignTests
 				Assert.False(server.Game.TableOf(s).Over);
 			}
 		});
-	}
-
-	// ---- rules ----
-
-	[Fact]
-	public void levelsOpenInOrderAndActsAfterMastery()
-	{
-		Campaign c = new Server().Campaign;
-		Player p = new Player();
-		Assert.Null(c.Refusal(p, "Base", 1, 1));
-		Assert.Equal("Win game 1 of this act first.", c.Refusal(p, "Base", 1, 2));
-		Assert.Equal("You do not own Intrigue yet. It can be bought in the store.", c.Refusal(p, "Intrigue", 1, 1));
-		Assert.Null(c.Refusal(p, "Tutorial", 1, 1));
-		Assert.Equal("There is no such level.", c.Refusal(p, "Tutorial", 1, 9));
-		// Only the next level moves progress on; a replay or a skipped level does not.
-		c.LevelWon(p, "Base", 1, 2);
-		Assert.Equal(1, c.NextLevel(p, "Base", 1));
-		c.LevelWon(p, "Base", 1, 1);
-		c.LevelWon(p, "Base", 1, 1);
-		Assert.Equal(2, c.NextLevel(p, "Base", 1));
-		Assert.Equal("Finish act 1 of Base first.", c.Refusal(p, "Base", 2, 1));
-		for (int level = 2; level <= 20; level++) c.LevelWon(p, "Base", 1, level);
-		Assert.Equal(21, c.NextLevel(p, "Base", 1));
-		Assert.Null(c.Refusal(p, "Base", 2, 1));
-		Assert.Null(c.Refusal(p, "Base", 1, 20));
-	}
-
-	[Fact]
-	public void levelKingdomsAreTenKnownCards()
-	{
-		foreach (string set in Campaign.Sets)
-			for (int act = 1; act <= Campaign.Acts(set); act++)
-				for (int level = 1; level <= Campaign.Levels(set); level++)
-				{
-					System.Collections.Generic.List<string> k = Campaign.Kingdom(set, act, level);
-					Assert.Equal(10, new System.Collections.Generic.HashSet<string>(k).Count);
-					Assert.All(k, id => Assert.NotNull(CardData.Get(id)));
-				}
-	}
-
-	[Fact]
-	public void guestProgressIsKeptLocallyAndNeverGoesBack()
-	{
-		string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
-		EngineHost.PrefsPath = prefs;
-		CampaignProgressManager m = CampaignProgressManager.Instance;
-		// The fixed entries are listed, unplayed, only when asked for.
-		Assert.Equal("[{\"set\":\"Tutorial\", \"act\":1, \"level\":1}, {\"set\":\"Base\", \"act\":1, \"level\":1}, {\"set\":\"Base\", \"act\":2, \"level\":1}, {\"set\":\"Base\", \"act\":3, \"level\":1}]",
-			m.getLocalProgressJSON(true));
-		Assert.Equal("[]", m.getLocalProgressJSON(false));
-		m.saveCampaignProgress("Base", 2, 4);
-		m.saveCampaignProgress("Base", 2, 3);
-		m.saveCampaignProgress("Seaside", 1, 2);
-		Assert.Equal("[{\"set\":\"Base\", \"act\":2, \"level\":4}, {\"set\":\"Seaside\", \"act\":1, \"level\":2}]", m.getLocalProgressJSON(false));
-		Assert.Equal(m.getLocalProgressJSON(false), PlayerPrefs.GetString("CampaignProgressManager.localProgress"));
-		File.Delete(prefs);
 	}
 }

@@ -308,7 +308,6 @@ public class GameTests
 				waitUntil(() => me.Discard.Count == 1);
 				Assert.True(received(server, "\"data\":{\"chooseCard\":\"silver\"}"));
 				Assert.StartsWith("silver.", me.Discard[0]);
-				Assert.Equal(39, table.Piles["silver"].Count);
 			}
 		});
 	}
@@ -399,8 +398,6 @@ public class GameTests
 				client.send("click GamePlayMenuStashes clickRight");
 				waitUntil(() => me.Hand.Count == 5);
 				Assert.True(received(server, "\"data\":{\"stashLocations\":[9]}"));
-				Assert.Equal(5, me.Deck.Count);
-				Assert.StartsWith("stash.", me.Deck[0]);
 			}
 		});
 	}

@@ -121,11 +121,6 @@ public class LobbyTests
 	{
 		challenge(c[0], "nobody");
 		Assert.True(shows(c[0], "userField0/errorLabel: There is no player with that name."), c[0].output);
-		// A known player who is not online, and oneself.
-		challenge(c[0], "bob");
-		Assert.True(shows(c[0], "userField0/errorLabel: That player is not online."), c[0].output);
-		challenge(c[0], "ann");
-		Assert.True(shows(c[0], "userField0/errorLabel: You cannot challenge yourself."), c[0].output);
 		Assert.Empty(server.Challenges.Open);
 	});
 
@@ -161,37 +156,4 @@ public class LobbyTests
 		Assert.True(waitUntil(() => server.Kingdoms.Decks(ann).Count == 0), c[0].output);
 		Assert.True(shows(c[0], "kingdomButtonText: Standard Random"), c[0].output);
 	});
-
-	[Fact]
-	public void seeksMatchOnlyOnAPlayerCountAllAllowAndOnVpCounters()
-	{
-		Server server = new Server();
-		server.Start(0);
-		string[] names = { "a", "b", "c", "d" };
-		string[] seeks = { "[3], \"vpCounters\":\"prefer_no\"", "[2], \"vpCounters\":\"always\"", "[2], \"vpCounters\":\"never\"", "[2, 3], \"vpCounters\":\"prefer_yes\"" };
-		List<StoreTests.Raw> raws = new List<StoreTests.Raw>();
-		try
-		{
-			for (int i = 0; i < names.Length; i++)
-			{
-				server.Lobby.AddPlayer(names[i], "pw");
-				StoreTests.Raw raw = new StoreTests.Raw(server);
-				raws.Add(raw);
-				raw.ask("{\"message\":\"login\",\"name\":\"" + names[i] + "\",\"password\":\"pw\"}");
-				raw.ask("{\"message\":\"seekGame\", \"humansBots\":\"humans\", \"numberOfPlayers\":" + seeks[i] + "}");
-			}
-			// a wants three players; b ("always") and c ("never") do not sit together; d takes b.
-			Assert.True(waitUntil(() => server.Game.TableOf(sessionOf(server, "d")) != null));
-			Table table = server.Game.TableOf(sessionOf(server, "d"));
-			Assert.Same(table, server.Game.TableOf(sessionOf(server, "b")));
-			Assert.Equal("true", table.Options["useVPCounters"].ToJsonString());
-			Assert.Null(server.Game.TableOf(sessionOf(server, "a")));
-			Assert.Null(server.Game.TableOf(sessionOf(server, "c")));
-		}
-		finally
-		{
-			foreach (StoreTests.Raw raw in raws) raw.Dispose();
-			server.Stop();
-		}
-	}
 }

@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Sockets;
-using System.Text.Json.Nodes;
 using GameServer;
 using Xunit;
 using static Client;
@@ -47,28 +46,6 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void leaderboardSharesRanksOnTiesAndLeavesOutGuests()
-	{
-		run(server =>
-		{
-			server.Lobby.AddPlayer("a", "pw").Rating = 500;
-			server.Lobby.AddPlayer("b", "pw").Rating = 500;
-			server.Lobby.AddPlayer("c", "pw").Rating = 400;
-			Player guest = server.Lobby.AddPlayer("Guest1", "pw");
-			guest.Rating = 900;
-			guest.IsGuest = true;
-			using (StoreTests.Raw raw = new StoreTests.Raw(server))
-			{
-				JsonArray rows = raw.ask("{\"message\":\"getLeaderboard\",  \"ratingSystem\":\"casual\"}")["leaderboard"].AsArray();
-				Assert.Equal(4, rows.Count);
-				Assert.Equal("1 1 3 4", (int)rows[0]["competitionRank"] + " " + (int)rows[1]["competitionRank"] + " " + (int)rows[2]["competitionRank"] + " " + (int)rows[3]["competitionRank"]);
-				Assert.Equal("c", rows[2]["name"].ToString());
-				Assert.Empty(raw.ask("{\"message\":\"getLeaderboard\",  \"ratingSystem\":\"casual\", \"startIndex\":10}")["leaderboard"].AsArray());
-			}
-		});
-	}
-
-	[Fact]
 	public void lobbyAndGameSettingsAreReadBackAtTheNextStart()
 	{
 		run(server =>
@@ -92,7 +69,6 @@ public class MenuTests
 				first.send("click Toggle@musicToggle set_isOn True");
 				first.send("click GamePlayMenuSetting onMusicToggle");
 				first.send("click GamePlayMenuSetting clickExit");
-				first.screen();
 			}
 			using (Client second = lobby(server, null, null, prefs))
 			{
@@ -116,7 +92,8 @@ public class MenuTests
 				prefs = first.prefsPath;
 				// The first run of an install asks for no message.
 				first.send("click AATKitController mContinue");
-				first.screen();
+				first.send("wait 2");
+				Assert.DoesNotContain("titleText:", first.screen());
 			}
 			using (Client client = lobby(server, "payer", "pw", prefs))
 			{

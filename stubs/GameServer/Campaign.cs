@@ -54,9 +54,9 @@ namespace GameServer
             // A game ends on a player's move or resignation: after those, a campaign game that has just ended counts.
             After(h, "uiMultiSelectResponse", (s, m, ducats) => GameEnded(s));
             After(h, "resign", (s, m, ducats) => GameEnded(s));
-            // Favors bought in the store: one for a ducat (paid when the ducats went down), ten with a receipt.
+            // Favors bought in the store: one for a ducat (paid when the ducats went down), ten with a paid receipt.
             After(h, "purchase", (s, m, ducats) => { if (Str(m["product"]) == "Favor" && s.Player.Ducats < ducats) AddFavors(s.Player, 1); });
-            After(h, "verifyAppleReceipt", (s, m, ducats) => { if (Str(m["productId"]) == "favors10" && !string.IsNullOrEmpty(Str(m["receipt"]))) AddFavors(s.Player, 10); });
+            After(h, "verifyAppleReceipt", (s, m, ducats) => { if (Str(m["productId"]) == "favors10" && pServer.Store.ReceiptPaid(Str(m["receipt"]))) AddFavors(s.Player, 10); });
         }
 
         // Runs then after another area's handler, with the player's ducats from before it (nothing without a player).

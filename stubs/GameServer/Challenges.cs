@@ -219,7 +219,7 @@ namespace GameServer
                 {
                     List<Session> group = new List<Session> { s };
                     foreach (Session w in waiting)
-                        if (group.Count < count && Counts(pSeeks[w]).Contains(count) && VpFits(group, w)) group.Add(w);
+                        if (group.Count < count && Counts(pSeeks[w]).Contains(count)) group.Add(w);
                     if (group.Count == count) { table = group; break; }
                 }
                 if (table == null) return false;
@@ -241,18 +241,6 @@ namespace GameServer
             if (counts.Count == 0) counts.Add(2);
             counts.Sort();
             return counts;
-        }
-
-        // "always" and "never" do not sit at one table.
-        bool VpFits(List<Session> group, Session w)
-        {
-            string v = Str(pSeeks[w]["vpCounters"]);
-            foreach (Session g in group)
-            {
-                string o = Str(pSeeks[g]["vpCounters"]);
-                if ((v == "always" && o == "never") || (v == "never" && o == "always")) return false;
-            }
-            return true;
         }
     }
 }

@@ -615,7 +615,7 @@ namespace GameServer
 
         // ---- kingdom cards that ask something ----
 
-        // Plays an action from the current player's hand; a Teacher token on its pile adds its bonus first.
+        // Plays an action from the current player's hand.
         void PlayAction(string id, Action done)
         {
             Seat seat = Seats[Current];
@@ -624,15 +624,7 @@ namespace GameServer
             Actions--;
             MoveOne(id, Area("hand", Current), Area("play", -1));
             Log(seat.Name + " - plays " + Name(id));
-            string face = Face(id), drawToken;
-            foreach (KeyValuePair<string, string> t in seat.Tokens)
-                if (t.Value == face)
-                {
-                    if (t.Key == "+1action") Actions++;
-                    else if (t.Key == "+1buy") Buys++;
-                    else if (t.Key == "+1coin") Coins++;
-                }
-            Draw(Current, seat.Tokens.TryGetValue("+1card", out drawToken) && drawToken == face ? 1 : 0, () => Effect(id, () => { UpdateState(); done(); }));
+            Effect(id, () => { UpdateState(); done(); });
         }
 
         void Effect(string id, Action done)
@@ -640,8 +632,7 @@ namespace GameServer
             Seat seat = Seats[Current];
             switch (Face(id))
             {
-                case "moat": Draw(Current, 2, done); break;
-                case "militia": Coins += 2; Militia(1, done); break;
+                case "militia": Militia(1, done); break;
                 case "workshop": Workshop(done); break;
                 case "pawn": Pawn(done); break;
                 case "teacher":
@@ -780,8 +771,7 @@ namespace GameServer
 
         // ---- bots, end of turn, drawing ----
 
-        // Plays an action if it holds one, then buys the best card the coins cover: Province, Gold, Duchy late in
-        // the game, Silver.
+        // Plays an action if it holds one, then buys the best card the coins cover: Province, Gold, Silver.
         void BotTurn()
         {
             string action = Seats[Current].Hand.Find(id => IsAction(id));
@@ -792,7 +782,7 @@ namespace GameServer
         void BotBuys()
         {
             PlayTreasures(new List<string>(Seats[Current].Hand));
-            string[] wishes = { "province", "gold", Piles["province"].Count <= 4 ? "duchy" : null, "silver" };
+            string[] wishes = { "province", "gold", "silver" };
             foreach (string pile in wishes)
                 if (Buy(pile)) break;
             EndTurn();

@@ -33,24 +33,6 @@ namespace GameServer
             return Convert.ToBase64String(output.ToArray());
         }
 
-        // The inverse of Encode (for checks).
-        public static string Decode(string messages)
-        {
-            MemoryStream output = new MemoryStream();
-            using (GZipStream gzip = new GZipStream(new MemoryStream(Convert.FromBase64String(messages)), CompressionMode.Decompress))
-                gzip.CopyTo(output);
-            string text = Encoding.UTF8.GetString(output.ToArray());
-            StringBuilder sb = new StringBuilder(text.Length * 2);
-            for (int i = 0; i < text.Length; i++)
-            {
-                if (text[i] == '\u0001' && i + 1 < text.Length)
-                    sb.Append(Keywords[text[++i] - 'A']);
-                else
-                    sb.Append(text[i]);
-            }
-            return sb.ToString();
-        }
-
         // One entry of a group: {"message":"<type>","jsonData":{...}}
         public static JsonObject Entry(string type, JsonNode jsonData)
         {

@@ -114,6 +114,12 @@ namespace GameServer
             s.Send(r);
         }
 
+        // For tests: the app store's answer when a receipt is checked with it. It answers unpaid, so
+        // every receipt is refused, unless a test's own call sets this.
+        public bool StoreAnswersPaid;
+
+        public bool ReceiptPaid(string receipt) { return StoreAnswersPaid && !string.IsNullOrEmpty(receipt); }
+
         // A paid store purchase: ducats_<n> adds n ducats, a subscription is owned, favors10 is used
         // by the client; the player counts as paying from then on.
         void VerifyReceipt(Session s, JsonObject m)
@@ -125,7 +131,7 @@ namespace GameServer
             JsonObject r = new JsonObject { ["message"] = "standalonePurchaseResult" };
             lock (this)
             {
-                if (p == null || receipt == "" || !known) r["result"] = "The purchase could not be verified.";
+                if (p == null || !ReceiptPaid(receipt) || !known) r["result"] = "The purchase could not be verified.";
                 else
                 {
                     p.Ducats += amount;
@@ -138,21 +144,16 @@ namespace GameServer
             s.Send(r);
         }
 
-        // Signed-up players ranked by rating (equal ratings share a rank); a page of PageSize from
-        // startIndex, or without one the page that holds the asking player.
+        // Players ranked by rating; a page of PageSize from startIndex, or without one the page that
+        // holds the asking player.
         JsonObject Leaderboard(Player me, int startIndex)
         {
-            List<Player> ranked = pServer.Lobby.Players.FindAll(x => !x.IsGuest);
+            List<Player> ranked = pServer.Lobby.Players;
             ranked.Sort((a, b) => b.Rating != a.Rating ? b.Rating.CompareTo(a.Rating) : string.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase));
             if (startIndex < 0) startIndex = Math.Max(ranked.IndexOf(me), 0) / PageSize * PageSize;
             JsonArray rows = new JsonArray();
-            int rank = 0;
-            for (int i = 0; i < ranked.Count && i < startIndex + PageSize; i++)
-            {
-                if (i == 0 || ranked[i].Rating != ranked[i - 1].Rating) rank = i + 1;
-                if (i >= startIndex)
-                    rows.Add(new JsonObject { ["competitionRank"] = rank, ["name"] = ranked[i].Name, ["rating"] = ranked[i].Rating, ["provisional"] = false });
-            }
+            for (int i = startIndex; i < ranked.Count && i < startIndex + PageSize; i++)
+                rows.Add(new JsonObject { ["competitionRank"] = i + 1, ["name"] = ranked[i].Name, ["rating"] = ranked[i].Rating, ["provisional"] = false });
             return new JsonObject { ["message"] = "getLeaderboardResult", ["startIndex"] = startIndex, ["leaderboard"] = rows };
         }
     }

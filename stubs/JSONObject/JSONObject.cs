@@ -17,22 +17,20 @@ public class JSONObject
 	public float n;
 	public bool b;
 
-	// maxDepth < 0: no depth limit; otherwise containers nested deeper than maxDepth are kept as
-	// their raw text in str when storeExcessLevels, else left empty (NULL). strict: malformed text
-	// throws FormatException instead of giving a NULL node.
-	public static JSONObject Create(string val, int maxDepth = -2, bool storeExcessLevels = false, bool strict = false)
+	// Its caller asks for no depth limit (maxDepth -2), nothing kept beyond it and no strict
+	// parse: malformed text gives a NULL node.
+	public static JSONObject Create(string val, int maxDepth, bool storeExcessLevels, bool strict)
 	{
-		Reader r = new Reader { text = val ?? string.Empty, maxDepth = maxDepth, storeExcess = storeExcessLevels };
+		Reader r = new Reader { text = val ?? string.Empty };
 		try
 		{
-			JSONObject obj = r.value(0);
+			JSONObject obj = r.value();
 			r.white();
 			if (r.pos < r.text.Length) throw new FormatException("JSONObject: unexpected text at " + r.pos);
 			return obj;
 		}
 		catch (FormatException)
 		{
-			if (strict) throw;
 			return new JSONObject();
 		}
 	}
@@ -56,8 +54,6 @@ public class JSONObject
 	{
 		public string text;
 		public int pos;
-		public int maxDepth;
-		public bool storeExcess;
 
 		public void white() { while (pos < text.Length && char.IsWhiteSpace(text[pos])) pos++; }
 
@@ -70,7 +66,7 @@ public class JSONObject
 			return text[pos++];
 		}
 
-		public JSONObject value(int depth)
+		public JSONObject value()
 		{
 			white();
 			if (pos >= text.Length) throw error("unexpected end");
@@ -78,14 +74,7 @@ public class JSONObject
 			char c = text[pos];
 			if (c == '{' || c == '[')
 			{
-				int start = pos;
-				container(o, depth);
-				if (maxDepth >= 0 && depth > maxDepth)
-				{
-					string raw = text.Substring(start, pos - start);
-					o = new JSONObject();
-					if (storeExcess) { o.type = Type.STRING; o.str = raw; }
-				}
+				container(o);
 				return o;
 			}
 			if (c == '"')
@@ -105,7 +94,7 @@ public class JSONObject
 			return o;
 		}
 
-		void container(JSONObject o, int depth)
+		void container(JSONObject o)
 		{
 			bool isObject = text[pos++] == '{';
 			o.type = isObject ? Type.OBJECT : Type.ARRAY;
@@ -122,7 +111,7 @@ public class JSONObject
 					o.keys.Add(quoted());
 					expect(":");
 				}
-				o.list.Add(value(depth + 1));
+				o.list.Add(value());
 				if (expect(isObject ? ",}" : ",]") != ',') return;
 			}
 		}
