@@ -137,6 +137,7 @@ public static class Scenes
 		template.SetActive(false);
 		template.AddComponent<UnityEngine.UI.Button>();
 		StoreCard card = template.AddComponent<StoreCard>();
+		card.pPrefabCard = child(template, "card").AddComponent<CardBuilderCard>();
 		card.pPrefabCard.gameObject.SetActive(false);
 		object selected = get(builder, "selectedCards");
 		set(selected, "eventsButton", get(builder, "eventsButton"));
