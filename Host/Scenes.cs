@@ -242,6 +242,8 @@ public static class Scenes
 		GameObject bgCamera = new GameObject("CardBGCamera");
 		bgCamera.AddComponent<Camera>().orthographic = true;
 		bgCamera.AddComponent<CardBGCamera>();
+		// The debug overlay, live at the table too.
+		root<NodeConnectorTest>();
 	}
 
 	static BoxCollider2D drop(GameObject parent, string zone, float x, float y, float width, float height)
