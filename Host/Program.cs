@@ -90,6 +90,8 @@ public static class Host
 		object on = target;
 		PropertyInfo ev = type.GetProperty(method);
 		if (ev != null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(ev.PropertyType)) { on = ev.GetValue(target); type = on.GetType(); method = "Invoke"; }
+		// A control with no onClick event (e.g. a Toggle, which flips) takes the event system's click.
+		else if (ev == null && method == "onClick" && target is UnityEngine.EventSystems.IPointerClickHandler) { ((UnityEngine.EventSystems.IPointerClickHandler)target).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)); return null; }
 		Func<BindingFlags, MethodInfo> find = flags => type.GetMethods(flags | BindingFlags.Instance | BindingFlags.Static)
 			.Where(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && (x.GetParameters().Length > 0 || args.Length == 0))
 			.OrderBy(x => x.GetParameters().Length < args.Length).FirstOrDefault();

@@ -110,7 +110,8 @@ public static class Scenes
 	}
 
 	/// <summary>The play view's lobby chat (context "globalChat", sent when its input field ends
-	/// editing) and the challenge tab's five name fields.</summary>
+	/// editing), the challenge tab's five name fields and the seek's toggles (the rating toggles one
+	/// group), each calling its handler when it changes.</summary>
 	static void playView(PlayView view)
 	{
 		view.pChatText.context = "globalChat";
@@ -122,11 +123,24 @@ public static class Scenes
 			fields[i].index = i;
 		}
 		set(view.pChallengePlayers, "userFields", fields);
+		SeekGame seek = view.pSeekGame;
+		UnityEngine.UI.ToggleGroup ratings = seek.oponentRatingPanel.gameObject.AddComponent<UnityEngine.UI.ToggleGroup>();
+		foreach (System.Reflection.FieldInfo f in typeof(SeekGame).GetFields())
+		{
+			string handler = f.Name.StartsWith("pSet") ? "clickSet_" + f.Name.Substring(4).Replace("DarkAges", "Dark_Ages")
+				: f.Name == "pCompatibleRatingIfAvailableToggle" ? "clickCompatible_rating_if_available" : f.Name == "pCompatibleRatingToggle" ? "clickCompatible_rating" : f.Name == "pAnyRatingToggle" ? "clickAny_rating" : null;
+			if (handler == null) continue;
+			UnityEngine.UI.Toggle toggle = (UnityEngine.UI.Toggle)f.GetValue(seek);
+			UnityEngine.Events.UnityAction click = (UnityEngine.Events.UnityAction)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), seek, handler);
+			toggle.onValueChanged.AddListener(on => click());
+			if (!f.Name.StartsWith("pSet")) toggle.group = ratings;
+		}
 	}
 
 	/// <summary>The kingdom builder as its Inspector holds it: the option lists of its toggle buttons
 	/// (each grid its own sort button), the eleven card and two event holders, three checks per
-	/// expansion button, and the card template its holders and grids copy.</summary>
+	/// expansion button, the card template (with its own card face) its holders and grids copy, and
+	/// each grid's search field running its search as its text changes.</summary>
 	static void kingdomBuilder(KingdomBuilder builder)
 	{
 		string[] randomize = { "Randomize", "Always", "Never" };
@@ -159,6 +173,7 @@ public static class Scenes
 			set(sort, "options", new System.Collections.Generic.List<string> { "A-Z", "cost" });
 			set(g, "sortButton", sort);
 			set(g, "storeCardPrefab", card);
+			((UnityEngine.UI.InputField)get(g, "searchField")).onValueChanged.AddListener(text => ((KingdomGrid)g).onSearchTextChange());
 		}
 		foreach (System.Reflection.FieldInfo f in typeof(KingdomExpansionRandomizer).GetFields(fieldFlags))
 		{

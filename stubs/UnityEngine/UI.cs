@@ -249,7 +249,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Toggle : Selectable
+	public class Toggle : Selectable, IPointerClickHandler
 	{
 		public class ToggleEvent : UnityEvent<bool> { }
 		bool m_IsOn;
@@ -268,6 +268,9 @@ namespace UnityEngine.UI
 
 		// Setting a new value runs the onValueChanged listeners; in a group, turning one on turns the others off.
 		public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
+
+		// A click flips it (an active, interactable one), as Unity's does.
+		public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
 
 		internal void Set(bool value, bool sendCallback)
 		{
