@@ -27,6 +27,8 @@ public static class Scenes
 		// The avatar picker's three slots: the previous look, the current one, the next.
 		MenuSelectYourAvatar picker = MainMenu.i().pSelectAvatar;
 		for (int i = 0; i < 3; i++) picker.pImgAvatar.Add(child(picker.gameObject, "avatar" + i).AddComponent<UnityEngine.UI.Image>());
+		// The sign-in prompt's text is part of its view.
+		MainMenu.i().pPleaseLoginText.transform.SetParent(MainMenu.i().pPleaseLoginView.transform, false);
 		root<DomFacebook>();
 		root<MainMenuOptions>();
 		// The debug overlay; IMGUI is not drawn here, its buttons are its public methods.
