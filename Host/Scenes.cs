@@ -211,6 +211,9 @@ public static class Scenes
 		hud.pCardManager.cardPrefab = prefab("card");
 		hud.pCardManager.cardSupplyPrefab = (RectTransform)prefab("cardSupply");
 		hud.pZoomCardPhone.pPrefabCard = prefab("cardZoom").GetComponent<CardBuildCardZoom>();
+		// The zoomed card is built from a hidden template of its own, beside which it is shown.
+		hud.pZoomCard.pPrefabCard = own<CardBuilderCard>(hud.pZoomCard.transform, "pPrefabCard");
+		hud.pZoomCard.pPrefabCard.gameObject.SetActive(false);
 		// The seat panels (seat 0 is the local player, the others slide out), each with its own counters.
 		hud.pPlayerCounters = new GamePlayHudPlayerCounters[6];
 		for (int i = 0; i < hud.pPlayerCounters.Length; i++)
@@ -225,6 +228,9 @@ public static class Scenes
 		// The game-over screen comes from its prefab at the end (createGameOver), none is there before.
 		Object.DestroyImmediate(hud.pGameOver.gameObject);
 		hud.pGameOver = null;
+		// Likewise the tutorial comes from its prefab in a tutorial game (createTutorial).
+		Object.DestroyImmediate(hud.pTutorial.gameObject);
+		hud.pTutorial = null;
 		// Each prompt button's label sits on the button, so it shows only while the button does.
 		hud.pButtons.txt_button0.transform.SetParent(hud.pButtons.button0.transform, false);
 		hud.pButtons.txt_button1.transform.SetParent(hud.pButtons.button1.transform, false);

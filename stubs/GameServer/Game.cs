@@ -400,7 +400,9 @@ namespace GameServer
                     List<string> names = new List<string>();
                     foreach (string id in Seats[i].Deck) names.Add(Name(id));
                     Log(Seats[i].Name + " - starting cards: " + string.Join(", ", names));
-                    Shuffle(Seats[i].Deck);
+                    // A tutorial deals its Coppers first (its steps name them); other games shuffle.
+                    if (Server.AsInt(Options["tutorialLevel"], 0) > 0) Seats[i].Deck.Reverse();
+                    else Shuffle(Seats[i].Deck);
                 }
                 Emit("gameEvent2", new JsonObject { ["code"] = "system.startGame" });
                 for (int i = 0; i < n; i++) Draw(i, 5, null);
@@ -459,7 +461,8 @@ namespace GameServer
             foreach (string key in new[] { "buttons", "clickables", "draggables", "choosableCards", "triggers" })
                 if (prompt[key] == null) prompt[key] = new JsonArray();
             if (prompt["highlightState"] == null) prompt["highlightState"] = "";
-            if (Server.AsInt(Options["tutorialLevel"], 0) > 0 && prompt["requiredResponse"] == null)
+            if (Server.AsInt(Options["tutorialLevel"], 0) == 0) prompt.Remove("requiredResponse");
+            else if (prompt["requiredResponse"] == null)
                 prompt["requiredResponse"] = botAnswer != null ? botAnswer.DeepClone() : new JsonObject();
             pAskSeat = seat;
             pAsk = then;
