@@ -80,6 +80,8 @@ public class CampaignTests
 				Assert.DoesNotContain("base2Banner", screen);
 				client.send("click CampaignMap OnLockedIconClick Intrigue");
 				Assert.Contains("pPleaseLoginText: Please sign in or sign up to continue.", client.screenWith("pPleaseLoginText"));
+				client.send("click MainMenu clickLogin");
+				Assert.DoesNotContain("pPleaseLoginText", client.screen());
 			}
 		});
 	}
@@ -220,10 +222,19 @@ public class CampaignTests
 				client.screenWith("Play Treasures");
 				// Each of the game's choices names the response the tutorial expects: each shows the next step.
 				Session s = server.Sessions.Find(x => x.Player != null);
-				Assert.Contains("Tutorial/level1/step1/text: Welcome, Guest1!", client.screenWith("Tutorial/level1/step1"));
+				string shown = client.screenWith("Tutorial/level1/step1");
+				Assert.Contains("Tutorial/level1/step1/text: Welcome, Guest1!", shown);
+				Assert.Contains("pZoomCard/Card: copper/", shown);
+				// The first step goes on by itself; the next ones play a Copper, then the other treasures, then buy a Silver.
 				client.send("click GamePlayHudTutorial clickContinue");
-				client.send("click GamePlayHudButtons clickButton button1");
 				Assert.Contains("Tutorial/level1/step2/text: Play your treasures", client.screenWith("Tutorial/level1/step2"));
+				client.send("click GamePlayHudTutorial clickContinue");
+				client.screenWith("Tutorial/level1/step3");
+				client.send("click GamePlayHudTutorial clickContinue");
+				client.screenWith("Tutorial/level1/step4");
+				client.send("click GamePlayHudTutorial clickContinue");
+				Assert.True(waitUntil(() => server.Game.TableOf(s).Seats[0].Discard.Exists(id => id.StartsWith("silver."))), client.output);
+				client.send("wait 1");
 				client.send("click GamePlayHudTutorial clickExit");
 				client.send("click GamePlayHudTutorial clickExitYes");
 				Assert.NotNull(server.WaitForMessage("resign", 20000));

@@ -49,6 +49,9 @@ public class GameTests
 				string screen = client.screen();
 				foreach (string id in table.Seats[0].Hand) Assert.Contains("hand.0/content: Card: " + id + "/", screen);
 				foreach (string pile in table.PileNames) Assert.Contains("supply." + pile + "/_Info/txt_count: ", screen);
+				// The debug overlay is at the table too.
+				client.send("click NodeConnectorTest showTriggers");
+				Assert.Contains("pTriggers/pTitle: text", client.screen());
 			}
 		});
 	}
@@ -62,8 +65,15 @@ public class GameTests
 			{
 				openPlay(server, client);
 				client.send("click SeekGame clickHumans");
+				// Its toggles, each clicked, change what is sought.
+				client.send("click Toggle@pSetIntrigue");
+				client.send("click Toggle@pCompatibleRatingToggle");
+				client.send("click Toggle@pAllow");
 				client.send("click SeekGame clickSeekGame");
-				Assert.Contains("\"humansBots\":\"humans\"", server.WaitForMessage("seekGame", 20000));
+				string seek = server.WaitForMessage("seekGame", 20000);
+				Assert.Contains("\"humansBots\":\"humans\", \"opponentRatings\":\"minimum\"", seek);
+				Assert.Contains("\"allowUnownedExpansions\": true", seek);
+				Assert.Contains("\"Intrigue\"", seek);
 				Assert.Contains("1 players online. 0 games in progress. 1 active seek", client.screenWith("1 active seek"));
 				Assert.Equal(1, server.Game.ActiveSeeks);
 				client.send("click SeekGame clickCancelSeek");
@@ -232,6 +242,9 @@ public class GameTests
 			using (Client client = new Client(server.Port))
 			{
 				openPlay(server, client);
+				// The store once, for the products list that the game-over screen's store reads.
+				client.send("click MainMenu clickStore");
+				Assert.NotNull(server.WaitForMessage("getProducts", 20000));
 				// Owned cards (the base set): the save dialog opens with the game's kingdom.
 				string[] kingdom = { "cellar", "chapel", "moat", "village", "workshop", "smithy", "militia", "market", "mine", "witch" };
 				JsonArray cards = new JsonArray();
@@ -244,14 +257,19 @@ public class GameTests
 				string check = server.WaitForMessage("checkCardsOwnership", 20000);
 				foreach (string c in kingdom) Assert.Contains("\"" + c + "\"", check);
 				Assert.Contains("kingdomSaveDialog/kingdomGrid/halfCard(Clone)/Card: witch/", client.screenWith("kingdomSaveDialog/kingdomGrid"));
-				// An Intrigue card the player does not own: the dialog names it instead.
-				cards[9] = "courtyard";
+				// A promo card the player does not own: the dialog names it instead, and its store button opens the promo page.
+				cards[9] = "stash";
 				server.Game.StartGame(new List<Session> { session(server) }, 1, new JsonObject { ["kingdom"] = cards.DeepClone() });
 				Assert.True(waitUntil(() => { string shown = client.screen(); return !shown.Contains("GameOver/pTitle") && shown.Contains("txt_button0: End Turn"); }, 60));
 				client.send("click GamePlayMenuResign clickYes");
 				client.screenWith("GameOver/pTitle");
 				client.send("click GamePlayGameOver clickSaveKingdom");
-				Assert.Contains("This kingdom contains the Courtyard card from Intrigue", client.screenWith("Courtyard card from"));
+				Assert.Contains("This kingdom contains the Stash card from Promos", client.screenWith("Stash card from"));
+				client.send("click GamePlayGameOver clickUnownedCardStoreButton");
+				Assert.Contains("pPromoCards/Stash/price: Unlock for $", client.screenWith("pPromoCards/Stash/price"));
+				client.send("click StoreTopPromoCards clickBuy 3");
+				client.send("click StoreTopConfirmPurchase clickAgree");
+				Assert.Contains("\"Stash\"", server.WaitForMessage("purchase", 20000));
 			}
 		});
 	}

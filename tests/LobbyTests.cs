@@ -136,6 +136,10 @@ public class LobbyTests
 		c[0].send("click PlayView clickChallenge");
 		c[0].send("click ChallengeKingdomManager createKingdom");
 		c[0].send("wait 1");
+		// The grid shows the cards' faces; its search field narrows them as it is typed in.
+		Assert.True(shows(c[0], "cardsGrid/contentRect/storeCardPrefab(Clone)/Card: cellar/"), c[0].output);
+		c[0].send("type searchField vill");
+		Assert.True(shows(c[0], "cardsGrid/title: Search Results"), c[0].output);
 		c[0].send("type nameField Mine");
 		c[0].send("click KingdomBuilder clickSave");
 		Assert.True(waitUntil(() => server.Kingdoms.Decks(ann).Count == 1), c[0].output);

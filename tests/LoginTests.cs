@@ -173,6 +173,9 @@ public class LoginTests
 			// The first client is told and signs out; the second one stays signed in.
 			Assert.True(waitUntil(() => count(server, "logout") == 1), first.output);
 			Assert.Contains("You have signed in on another device.", first.screen());
+			// Its menu button closes the notice, text and all.
+			first.send("click NotificationUI clickMenu");
+			Assert.DoesNotContain("another device", first.screenWith("pPlayerName: Guest"));
 			Assert.Equal(2, server.Sessions.Count);
 			Assert.NotNull(sessionOf(server, "tester"));
 		}

@@ -38,6 +38,10 @@ public class StoreTests
 				Assert.Contains("pDucats: 120", screen);
 				Assert.Contains("pSetInfo/pTitle: Alchemy", screen);
 				Assert.Contains("pTextUnlock: Unlock for $4.99", screen); // 75 ducats: the 80-ducat bundle's price
+				// Its cards, laid out in columns.
+				client.send("click StoreTopSetInfo clickSeeCards");
+				Assert.Contains("pSetInfoCards/card13 - vineyard/Card: vineyard/content/txt: Vineyard", client.screenWith("card13 - vineyard/Card"));
+				client.send("click StoreTopSetInfoCards clickBack");
 				client.send("click StoreTopSetInfo clickBack");
 				client.send("click StoreTopSets@pSetsSubscriptions setInfo Seaside");
 				Assert.DoesNotContain("pTextUnlock", client.screen()); // owned: no unlock button
