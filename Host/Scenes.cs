@@ -27,6 +27,8 @@ public static class Scenes
 		// The avatar picker's three slots: the previous look, the current one, the next.
 		MenuSelectYourAvatar picker = MainMenu.i().pSelectAvatar;
 		for (int i = 0; i < 3; i++) picker.pImgAvatar.Add(child(picker.gameObject, "avatar" + i).AddComponent<UnityEngine.UI.Image>());
+		// The sign-in prompt's text is part of its view.
+		MainMenu.i().pPleaseLoginText.transform.SetParent(MainMenu.i().pPleaseLoginView.transform, false);
 		root<DomFacebook>();
 		root<MainMenuOptions>();
 		// The debug overlay; IMGUI is not drawn here, its buttons are its public methods.
@@ -110,7 +112,8 @@ public static class Scenes
 	}
 
 	/// <summary>The play view's lobby chat (context "globalChat", sent when its input field ends
-	/// editing) and the challenge tab's five name fields.</summary>
+	/// editing), the challenge tab's five name fields and the seek's toggles (the rating toggles one
+	/// group), each calling its handler when it changes.</summary>
 	static void playView(PlayView view)
 	{
 		view.pChatText.context = "globalChat";
@@ -122,11 +125,24 @@ public static class Scenes
 			fields[i].index = i;
 		}
 		set(view.pChallengePlayers, "userFields", fields);
+		SeekGame seek = view.pSeekGame;
+		UnityEngine.UI.ToggleGroup ratings = seek.oponentRatingPanel.gameObject.AddComponent<UnityEngine.UI.ToggleGroup>();
+		foreach (System.Reflection.FieldInfo f in typeof(SeekGame).GetFields())
+		{
+			string handler = f.Name.StartsWith("pSet") ? "clickSet_" + f.Name.Substring(4).Replace("DarkAges", "Dark_Ages")
+				: f.Name == "pCompatibleRatingIfAvailableToggle" ? "clickCompatible_rating_if_available" : f.Name == "pCompatibleRatingToggle" ? "clickCompatible_rating" : f.Name == "pAnyRatingToggle" ? "clickAny_rating" : null;
+			if (handler == null) continue;
+			UnityEngine.UI.Toggle toggle = (UnityEngine.UI.Toggle)f.GetValue(seek);
+			UnityEngine.Events.UnityAction click = (UnityEngine.Events.UnityAction)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), seek, handler);
+			toggle.onValueChanged.AddListener(on => click());
+			if (!f.Name.StartsWith("pSet")) toggle.group = ratings;
+		}
 	}
 
 	/// <summary>The kingdom builder as its Inspector holds it: the option lists of its toggle buttons
 	/// (each grid its own sort button), the eleven card and two event holders, three checks per
-	/// expansion button, and the card template its holders and grids copy.</summary>
+	/// expansion button, the card template (with its own card face) its holders and grids copy, and
+	/// each grid's search field running its search as its text changes.</summary>
 	static void kingdomBuilder(KingdomBuilder builder)
 	{
 		string[] randomize = { "Randomize", "Always", "Never" };
@@ -137,6 +153,7 @@ public static class Scenes
 		template.SetActive(false);
 		template.AddComponent<UnityEngine.UI.Button>();
 		StoreCard card = template.AddComponent<StoreCard>();
+		card.pPrefabCard = child(template, "card").AddComponent<CardBuilderCard>();
 		card.pPrefabCard.gameObject.SetActive(false);
 		object selected = get(builder, "selectedCards");
 		set(selected, "eventsButton", get(builder, "eventsButton"));
@@ -158,6 +175,7 @@ public static class Scenes
 			set(sort, "options", new System.Collections.Generic.List<string> { "A-Z", "cost" });
 			set(g, "sortButton", sort);
 			set(g, "storeCardPrefab", card);
+			((UnityEngine.UI.InputField)get(g, "searchField")).onValueChanged.AddListener(text => ((KingdomGrid)g).onSearchTextChange());
 		}
 		foreach (System.Reflection.FieldInfo f in typeof(KingdomExpansionRandomizer).GetFields(fieldFlags))
 		{
@@ -193,6 +211,9 @@ public static class Scenes
 		hud.pCardManager.cardPrefab = prefab("card");
 		hud.pCardManager.cardSupplyPrefab = (RectTransform)prefab("cardSupply");
 		hud.pZoomCardPhone.pPrefabCard = prefab("cardZoom").GetComponent<CardBuildCardZoom>();
+		// The zoomed card is built from a hidden template of its own, beside which it is shown.
+		hud.pZoomCard.pPrefabCard = own<CardBuilderCard>(hud.pZoomCard.transform, "pPrefabCard");
+		hud.pZoomCard.pPrefabCard.gameObject.SetActive(false);
 		// The seat panels (seat 0 is the local player, the others slide out), each with its own counters.
 		hud.pPlayerCounters = new GamePlayHudPlayerCounters[6];
 		for (int i = 0; i < hud.pPlayerCounters.Length; i++)
@@ -207,6 +228,9 @@ public static class Scenes
 		// The game-over screen comes from its prefab at the end (createGameOver), none is there before.
 		Object.DestroyImmediate(hud.pGameOver.gameObject);
 		hud.pGameOver = null;
+		// Likewise the tutorial comes from its prefab in a tutorial game (createTutorial).
+		Object.DestroyImmediate(hud.pTutorial.gameObject);
+		hud.pTutorial = null;
 		// Each prompt button's label sits on the button, so it shows only while the button does.
 		hud.pButtons.txt_button0.transform.SetParent(hud.pButtons.button0.transform, false);
 		hud.pButtons.txt_button1.transform.SetParent(hud.pButtons.button1.transform, false);
@@ -241,6 +265,8 @@ public static class Scenes
 		GameObject bgCamera = new GameObject("CardBGCamera");
 		bgCamera.AddComponent<Camera>().orthographic = true;
 		bgCamera.AddComponent<CardBGCamera>();
+		// The debug overlay, live at the table too.
+		root<NodeConnectorTest>();
 	}
 
 	static BoxCollider2D drop(GameObject parent, string zone, float x, float y, float width, float height)
