@@ -242,6 +242,8 @@ public class MainMenu : MonoBehaviour
 			pSignUpView.SetActive(false);
 			pPleaseLoginView.SetActive(false);
 			refreshView();
+			// The store's screens, the game-over screen's too, read this account's products.
+			DomUser.i().sendGetProducts();
 
 			// The map shows what this account owns.
 			if (pAdventuresWaitLogin || pAdventures.gameObject.activeSelf)

@@ -242,9 +242,6 @@ public class GameTests
 			using (Client client = new Client(server.Port))
 			{
 				openPlay(server, client);
-				// The store once, for the products list that the game-over screen's store reads.
-				client.send("click MainMenu clickStore");
-				Assert.NotNull(server.WaitForMessage("getProducts", 20000));
 				// Owned cards (the base set): the save dialog opens with the game's kingdom.
 				string[] kingdom = { "cellar", "chapel", "moat", "village", "workshop", "smithy", "militia", "market", "mine", "witch" };
 				JsonArray cards = new JsonArray();

@@ -74,8 +74,8 @@ public class StoreTests
 				string screen = client.screen();
 				Assert.Contains("Alchemy", tester.OwnedSets);
 				Assert.Equal(25, tester.Ducats);
-				// The client asked for the products again: the balance and the owned set show.
-				Assert.Equal(2, server.ReceivedNames.FindAll(n => n == "getProducts").Count);
+				// The client asked for the products again (after the sign-in's and the store's): the balance and the owned set show.
+				Assert.Equal(3, server.ReceivedNames.FindAll(n => n == "getProducts").Count);
 				Assert.Contains("pDucats: 25", screen);
 				Assert.Contains("pSetInfo/pTitle: Alchemy", screen);
 				Assert.DoesNotContain("pTextUnlock", screen);
