@@ -187,7 +187,14 @@ public static class Scenes
 		// Card renders come from this template (art blank).
 		root<CardBuilderCardManager>().cardPrefab = prefab("cardBuilder");
 		root<GameManager>();
-		GamePlayHud hud = root<GamePlayHud>();
+		// The HUD's root is a canvas; its right-hand button rows (desktop, phone) hold the menu with the chat
+		// button, which its Awake picks up.
+		GameObject hudRoot = new GameObject("GamePlayHud", typeof(Canvas));
+		hudRoot.SetActive(false);
+		GamePlayHud hud = hudRoot.AddComponent<GamePlayHud>();
+		hud.pButtonsRight.AddComponent<GamePlayHudMenu>();
+		hud.pButtonsRightPhone.AddComponent<GamePlayHudMenu>();
+		hudRoot.SetActive(true);
 		// The reconnect-failed dialog is hidden until a reconnect fails.
 		hud.pReconnectFailed.gameObject.SetActive(false);
 		hud.pCardManager.cardPrefab = prefab("card");
@@ -237,6 +244,13 @@ public static class Scenes
 		set(checker, "zoneColliders", drops);
 		// The side log keeps a log container of its own.
 		hud.sideLog.logContainer = own<GamePlayLogContainer>(hud.sideLog.transform, "logContainer");
+		// Each log's view scrolls its content with its scrollbar.
+		foreach (GamePlayLogContainer log in new[] { hud.pLog.logContainer, hud.sideLog.logContainer })
+		{
+			UnityEngine.UI.ScrollRect view = ((RectTransform)get(log, "pRectParentContent")).gameObject.AddComponent<UnityEngine.UI.ScrollRect>();
+			view.content = (RectTransform)get(log, "pRectContent");
+			view.verticalScrollbar = (UnityEngine.UI.Scrollbar)get(log, "pScrollBarV");
+		}
 		// Renders each card of the game once (GameManager.loadCards); the camera must be orthographic.
 		GameObject bgCamera = new GameObject("CardBGCamera");
 		bgCamera.AddComponent<Camera>().orthographic = true;

@@ -366,11 +366,53 @@ namespace UnityEngine.UI
 		}
 	}
 
+	// Vertically the content (its top at the view's top at 1) moves up by the part of its height the view hides, as
+	// its scrollbar's value or verticalNormalizedPosition says (0: the bottom); each LateUpdate the scrollbar takes
+	// the position the content is at.
 	public class ScrollRect : UIBehaviour
 	{
+		Scrollbar m_VerticalScrollbar;
+		float m_Vertical = 1f;
 		public RectTransform content { get; set; }
+		public RectTransform viewport { get; set; }
 		public float horizontalNormalizedPosition { get; set; }
-		public float verticalNormalizedPosition { get; set; } = 1f;
+		public float verticalNormalizedPosition
+		{
+			get { float hidden = hiddenHeight(); return hidden > 0f ? 1f - content.localPosition.y / hidden : m_Vertical; }
+			set
+			{
+				m_Vertical = Mathf.Clamp01(value);
+				if (content == null) return;
+				Vector3 p = content.localPosition;
+				content.localPosition = new Vector3(p.x, (1f - m_Vertical) * hiddenHeight(), p.z);
+			}
+		}
+		public Scrollbar verticalScrollbar
+		{
+			get { return m_VerticalScrollbar; }
+			set
+			{
+				if (m_VerticalScrollbar != null) m_VerticalScrollbar.onValueChanged.RemoveListener(setVertical);
+				m_VerticalScrollbar = value;
+				if (value != null) value.onValueChanged.AddListener(setVertical);
+			}
+		}
+
+		void setVertical(float value) { verticalNormalizedPosition = value; }
+
+		float hiddenHeight()
+		{
+			RectTransform view = viewport ?? GetComponent<RectTransform>();
+			return content == null || view == null ? 0f : Mathf.Max(0f, content.sizeDelta.y - view.sizeDelta.y);
+		}
+
+		void LateUpdate()
+		{
+			if (m_VerticalScrollbar == null || content == null) return;
+			RectTransform view = viewport ?? GetComponent<RectTransform>();
+			if (view != null && content.sizeDelta.y > 0f) m_VerticalScrollbar.size = Mathf.Clamp01(view.sizeDelta.y / content.sizeDelta.y);
+			m_VerticalScrollbar.value = verticalNormalizedPosition;
+		}
 	}
 
 	public abstract class LayoutGroup : UIBehaviour { }
