@@ -229,7 +229,7 @@ namespace GameServer
                 vp = vps.Contains("always") || (!vps.Contains("never") && vps.Contains("prefer_yes"));
             }
             s.Send(new JsonObject { ["message"] = "seekGameResult", ["result"] = "OK" });
-            pServer.Game.StartGame(table, 0, new JsonObject { ["useVPCounters"] = vp });
+            pServer.Game.StartGame(table, 0, new JsonObject { ["useVPCounters"] = vp, ["expansionBias"] = seek["expansionBias"] == null ? null : seek["expansionBias"].DeepClone() });
             return true;
         }
 

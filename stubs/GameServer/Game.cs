@@ -23,6 +23,7 @@ namespace GameServer
         readonly Dictionary<Session, JsonObject> pSeeks = new Dictionary<Session, JsonObject>();
         readonly List<Session> pSeekInfo = new List<Session>();
         readonly List<Table> pLive = new List<Table>();
+        readonly Dictionary<int, Table> pGames = new Dictionary<int, Table>();
 
         // Turns each seat may take in a seek or rematch game that names no "turnLimit".
         public int TurnLimit = DefaultTurnLimit;
@@ -58,7 +59,7 @@ namespace GameServer
         }
 
         /// <summary>Starts a game for these players and this many bots. options may hold "kingdom" (card
-        /// names), "baneCard", "startingDecks", "tutorialLevel", "useVPCounters", "turnLimit".</summary>
+        /// names), "expansionBias" (sets to draw the rest from), "baneCard", "startingDecks", "tutorialLevel", "useVPCounters", "turnLimit".</summary>
         public void StartGame(List<Session> humans, int bots, JsonObject options)
         {
             if (humans.Count + bots < 2) throw new ArgumentException("a game needs at least 2 seats");
@@ -73,6 +74,7 @@ namespace GameServer
                     pTables[s] = t;
                 }
                 pLive.Add(t);
+                pGames[t.Id] = t;
             }
             foreach (Session s in humans) s.ResetGameMessages();
             t.Start();
@@ -87,6 +89,17 @@ namespace GameServer
         }
 
         public int ActiveSeeks { get { lock (pLock) return pSeeks.Count; } }
+
+        /// <summary>Where a game's log is served (this server's HTTPS port), and the log there: its lines, or null.</summary>
+        public string LogUrl(Table t) { return "https://127.0.0.1:" + pServer.Port + "/log/" + t.Id; }
+
+        public string LogOf(string id)
+        {
+            Table t;
+            int n;
+            lock (pLock) if (!int.TryParse(id, out n) || !pGames.TryGetValue(n, out t)) return null;
+            lock (t) return string.Join("\n", t.LogLines) + "\n";
+        }
 
         /// <summary>A player back after a dropped connection (login with "reconnect":true): their seat in a
         /// running game moves from the old session to this one, which carries on its game messages.</summary>
@@ -127,7 +140,8 @@ namespace GameServer
                 JsonArray counts = m["numberOfPlayers"] as JsonArray;
                 int players = counts != null && counts.Count > 0 ? Server.AsInt(counts[0], 2) : 2;
                 string vp = Game.Str(m["vpCounters"]);
-                StartGame(new List<Session> { s }, Math.Max(1, players - 1), new JsonObject { ["useVPCounters"] = vp == "always" || vp == "prefer_yes" });
+                StartGame(new List<Session> { s }, Math.Max(1, players - 1), new JsonObject { ["useVPCounters"] = vp == "always" || vp == "prefer_yes",
+                    ["expansionBias"] = m["expansionBias"] == null ? null : m["expansionBias"].DeepClone() });
                 return;
             }
             lock (pLock) pSeeks[s] = m;
@@ -195,7 +209,17 @@ namespace GameServer
         public int Cost, Coin, Vp;
         public bool IsTreasure { get { return Type.StartsWith("treasure"); } }
         public bool IsVictory { get { return Type.Contains("victory"); } }
-        public bool IsKingdom { get { return Set == "baseSet" && Type != "special" && Array.IndexOf(Game.BaseCards, Id) < 0; } }
+        public bool Marked;
+        // A kingdom pile's card: none of the base cards, Platinum, Colony, events, ruins, shelters, prizes, knights,
+        // travellers, potion cards, nor a card whose cost is marked (one that comes from outside the supply).
+        public bool IsKingdom
+        {
+            get
+            {
+                return Type != "special" && !Marked && Array.IndexOf(Game.BaseCards, Id) < 0 && Id != "platinum" && Id != "colony"
+                    && !System.Text.RegularExpressions.Regex.IsMatch(Type, "event|ruins|shelter|prize|knight|traveller|potion");
+            }
+        }
 
         /// <summary>The set as the store names it: "Base", "Intrigue", "Dark Ages", "Promos".</summary>
         public string StoreSet
@@ -238,7 +262,7 @@ namespace GameServer
                     int digits = 0;
                     while (digits < cost.Length && char.IsDigit(cost[digits])) digits++;
                     CardData c = new CardData { Id = Game.Str(n["nameId"]), Name = Game.Str(n["name"]["0"]), Type = Game.Str(n["type"]),
-                        Set = Game.Str(n["set"]), Cost = digits > 0 ? int.Parse(cost.Substring(0, digits)) : 0,
+                        Set = Game.Str(n["set"]), Cost = digits > 0 ? int.Parse(cost.Substring(0, digits)) : 0, Marked = cost.Contains("*"),
                         Coin = Server.AsInt(n["coin"], 0), Vp = Server.AsInt(n["vp"], 0) };
                     cards[c.Id] = c;
                     All.Add(c);
@@ -274,6 +298,10 @@ namespace GameServer
         public readonly List<string> PileNames = new List<string>();
         public readonly Dictionary<string, List<string>> Piles = new Dictionary<string, List<string>>();
         public readonly List<string> Play = new List<string>();
+        // The game's log as its lines were sent; served at its logUrl.
+        public readonly List<string> LogLines = new List<string>();
+        public readonly int Id = System.Threading.Interlocked.Increment(ref sGames);
+        static int sGames;
         public int Current, Coins, Buys, Actions;
         public bool Over;
 
@@ -303,6 +331,12 @@ namespace GameServer
 
         // ---- set-up ----
 
+        // The cards of a set that act here, each asking a choice.
+        static readonly Dictionary<string, string[]> ActingCards = new Dictionary<string, string[]>
+        {
+            ["Base"] = new[] { "workshop", "militia", "moat" }, ["Intrigue"] = new[] { "pawn" }, ["Adventures"] = new[] { "teacher" }, ["Promos"] = new[] { "stash" }
+        };
+
         List<string> ChooseKingdom()
         {
             JsonNode given = Options["kingdom"];
@@ -314,14 +348,25 @@ namespace GameServer
                     string id = Game.Str(n);
                     if (kingdom.Count < 10 && CardData.Get(id) != null && Array.IndexOf(Game.BaseCards, id) < 0 && !kingdom.Contains(id)) kingdom.Add(id);
                 }
-            List<string> pool = new List<string>();
+            // A seek's sets (expansionBias, as the store names them): each set's acting cards, then its other kingdom
+            // cards; the base set's fill the rest.
+            List<string> sets = new List<string>();
+            if (Options["expansionBias"] is JsonArray) foreach (JsonNode n in (JsonArray)Options["expansionBias"]) sets.Add(Game.Str(n));
+            string[] acting;
+            foreach (string set in sets)
+                if (ActingCards.TryGetValue(set ?? "", out acting))
+                    foreach (string id in acting) if (kingdom.Count < 10 && !kingdom.Contains(id)) kingdom.Add(id);
             CardData.Get("copper");
-            foreach (CardData c in CardData.All) if (c.IsKingdom && !kingdom.Contains(c.Id)) pool.Add(c.Id);
-            while (kingdom.Count < 10 && pool.Count > 0)
+            foreach (List<string> from in new[] { sets, new List<string> { "Base" } })
             {
-                int i = pRandom.Next(pool.Count);
-                kingdom.Add(pool[i]);
-                pool.RemoveAt(i);
+                List<string> pool = new List<string>();
+                foreach (CardData c in CardData.All) if (c.IsKingdom && from.Contains(c.StoreSet) && !kingdom.Contains(c.Id)) pool.Add(c.Id);
+                while (kingdom.Count < 10 && pool.Count > 0)
+                {
+                    int i = pRandom.Next(pool.Count);
+                    kingdom.Add(pool[i]);
+                    pool.RemoveAt(i);
+                }
             }
             JsonArray kept = new JsonArray();
             foreach (string id in kingdom) kept.Add(id);
@@ -390,7 +435,8 @@ namespace GameServer
                     if (Game.Str(Options["baneCard"]) != null) setup["baneCard"] = Game.Str(Options["baneCard"]);
                     EmitTo(Seats[i].Session, "gameSetup", setup);
                 }
-                Emit("addLog", new JsonObject { ["text"] = "--- Game Setup ---" });
+                Log("--- Game Setup ---");
+                Emit("addLog", new JsonObject { ["logUrl"] = pGame.LogUrl(this) });
                 foreach (string pile in PileNames)
                     Emit("putCards", new JsonObject { ["cards"] = Ids(Piles[pile]), ["target"] = new JsonObject { ["name"] = "supply", ["supplyDeck"] = pile } });
                 Emit("setCardCosts", new JsonObject { ["costs"] = costs });
@@ -458,7 +504,8 @@ namespace GameServer
             if (Seats[seat].Session == null) { then(botAnswer ?? new JsonObject()); return; }
             foreach (string key in new[] { "buttons", "clickables", "draggables", "choosableCards", "triggers" })
                 if (prompt[key] == null) prompt[key] = new JsonArray();
-            if (prompt["highlightState"] == null) prompt["highlightState"] = "";
+            // Cards that may be moved (draggables) are highlighted as sources: only a highlighted card can be dragged.
+            if (prompt["highlightState"] == null) prompt["highlightState"] = ((JsonArray)prompt["draggables"]).Count > 0 ? "highlightSource" : "";
             if (Server.AsInt(Options["tutorialLevel"], 0) > 0 && prompt["requiredResponse"] == null)
                 prompt["requiredResponse"] = botAnswer != null ? botAnswer.DeepClone() : new JsonObject();
             pAskSeat = seat;
@@ -602,6 +649,9 @@ namespace GameServer
             Emit("moveCards", new JsonObject { ["moves"] = new JsonArray { Move(id, source, Area("discard", s)) } });
             Log(Seats[s].Name + " - gains " + Name(id));
         }
+
+        // An area whose cards the other players see face down.
+        static JsonObject Hidden(JsonObject area) { area["area"]["opponentsSeeBacks"] = true; return area; }
 
         static JsonObject Move(string id, JsonObject source, JsonObject destination)
         {
@@ -831,7 +881,7 @@ namespace GameServer
                     if (moves.Count > 0) Emit("moveCards", new JsonObject { ["moves"] = moves });
                     moves = new JsonArray();
                     JsonArray back = new JsonArray();
-                    foreach (string id in seat.Discard) back.Add(Move(id, Area("discard", s), Area("deck", s)));
+                    foreach (string id in seat.Discard) back.Add(Move(id, Area("discard", s), Hidden(Area("deck", s))));
                     Emit("moveCards", new JsonObject { ["moves"] = back });
                     Emit("gameEvent2", new JsonObject { ["code"] = "system.onShuffle" });
                     Log(seat.Name + " - shuffles their deck");
@@ -852,9 +902,7 @@ namespace GameServer
                 string card = seat.Deck[seat.Deck.Count - 1];
                 seat.Deck.RemoveAt(seat.Deck.Count - 1);
                 seat.Hand.Add(card);
-                JsonObject hand = Area("hand", s);
-                hand["area"]["opponentsSeeBacks"] = true;
-                moves.Add(Move(card, Area("deck", s), hand));
+                moves.Add(Move(card, Area("deck", s), Hidden(Area("hand", s))));
             }
             if (moves.Count > 0) Emit("moveCards", new JsonObject { ["moves"] = moves });
             if (then != null) then();
@@ -955,7 +1003,7 @@ namespace GameServer
             return a;
         }
 
-        void Log(string text) { Emit("addLog", new JsonObject { ["text"] = text }); }
+        void Log(string text) { LogLines.Add(text); Emit("addLog", new JsonObject { ["text"] = text }); }
         void Emit(string type, JsonObject data) { EmitTo(null, type, data); }
         void EmitTo(Session s, string type, JsonObject data) { pOut.Add(new KeyValuePair<Session, JsonObject>(s, MessageGroups.Entry(type, data))); }
 

@@ -1,6 +1,6 @@
 // Stand-in for the game's server (the real one is not rebuilt), on this machine's loopback:
 // one HTTPS port (self-signed certificate made at start) serving the reachability page, the asset
-// bundles and the game WebSocket /Controller/.
+// bundles, each game's log (/log/<game>) and the game WebSocket /Controller/.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -134,10 +134,11 @@ namespace GameServer
 
         // ---- HTTP ----
 
-        static void ServeGet(string path, WebSocketSharp.Net.HttpListenerResponse res)
+        void ServeGet(string path, WebSocketSharp.Net.HttpListenerResponse res)
         {
             string type = "application/octet-stream";
             byte[] body = null;
+            string log = path.StartsWith("/log/") ? Game.LogOf(path.Substring(5)) : null;
             if (path == "/")
             {
                 type = "text/html; charset=utf-8";
@@ -150,6 +151,11 @@ namespace GameServer
             else if (path.StartsWith("/bundles/Android/") && Array.IndexOf(BundleNames, path.Substring("/bundles/Android/".Length)) >= 0)
             {
                 body = BundleBytes(path.Substring("/bundles/Android/".Length));
+            }
+            else if (log != null)
+            {
+                type = "text/plain; charset=utf-8";
+                body = Encoding.UTF8.GetBytes(log);
             }
             else if (path.StartsWith("/bundles/SubMaps/"))
             {
