@@ -35,6 +35,16 @@ public class GameTests
 
 	static int count(List<string> received, string name) { return received.Count(x => x == name); }
 
+	// The "= value" line that a click on a method printed.
+	static string value(Client client, string command)
+	{
+		int from = client.output.Length;
+		client.send(command);
+		string line = null;
+		waitUntil(() => (line = client.output.Substring(from).Split('\n').FirstOrDefault(l => l.StartsWith("= "))) != null, 10);
+		return line;
+	}
+
 	[Fact]
 	public void botSeekStartsAGameAndTheTableShowsHandAndSupply()
 	{
@@ -92,6 +102,8 @@ public class GameTests
 				client.send("click Card@\"Card: " + copper + "\" clickButton");
 				Assert.Contains("pCoins: 1\n", client.screenWith("txt_button1: Play Treasures"));
 				Assert.Contains(copper, table.Play);
+				// The server's move of the card already played locally moves that card: play holds one Copper.
+				Assert.Equal("= 1", value(client, "click CardZonePlay@play getCountCardFace copper"));
 				Assert.Equal(1, table.Coins);
 				// Play Treasures plays the rest; an Estate pile that the coins cover is bought.
 				int coppers = me.Hand.Count(id => id.StartsWith("copper."));
@@ -104,6 +116,7 @@ public class GameTests
 				Assert.Single(me.Discard, id => id.StartsWith("estate."));
 				Assert.Equal(coppers - 1, table.Coins);
 				Assert.Contains("player0/pCounters/vpCounter: 4\n", client.screenWith("tester</Color> - gains Estate"));
+				Assert.Equal("= 1", value(client, "click CardZone@discard.0 getCountCardFace estate"));
 			}
 		});
 	}
@@ -205,6 +218,32 @@ public class GameTests
 				string text = log(client.screenWith("second line"));
 				Assert.True(text.IndexOf("first line") < text.IndexOf("second line"));
 				Assert.Equal(1, occurrences(text, "second line"));
+			}
+		});
+	}
+
+	[Fact]
+	public void sideLogAndChatOpenAndCloseAndTheGameGoesOn()
+	{
+		run(server =>
+		{
+			using (Client client = new Client(server.Port))
+			{
+				botGame(server, client);
+				// The log button opens the side log; the game's messages go on once it is open.
+				client.send("click GamePlayLog setLog");
+				client.send("wait 2");
+				client.send("click GamePlayHudButtons clickButton button1");
+				Assert.Contains("tester</Color> - plays Copper", client.screenWith("tester</Color> - plays Copper"));
+				// The chat (open with the bot's greeting) closes and opens again.
+				client.send("click GamePlayHud showChat");
+				client.send("click GamePlayHud showChat");
+				Assert.Contains("GamePlayHud/pChat/txt: <color=#ffffffff>Good luck, have fun!", client.screen());
+				client.send("click GamePlayLog setLog");
+				client.send("wait 2");
+				client.send("click GamePlayMenuResign clickYes");
+				Assert.Contains("GameOver/pTitle: Game Over", client.screenWith("GameOver/pTitle"));
+				Assert.DoesNotContain("\n! ", client.output);
 			}
 		});
 	}
