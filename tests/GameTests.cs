@@ -58,7 +58,8 @@ public class GameTests
 				Assert.Equal(5, table.Seats[0].Hand.Count);
 				string screen = client.screen();
 				foreach (string id in table.Seats[0].Hand) Assert.Contains("hand.0/content: Card: " + id + "/", screen);
-				foreach (string pile in table.PileNames) Assert.Contains("supply." + pile + "/_Info/txt_count: ", screen);
+				// The seek's sets (Adventures by default) bring Teacher, which the table shows in the Peasant upgrades' pile.
+				foreach (string pile in table.PileNames) Assert.Contains("supply." + (pile == "teacher" ? "peasantUpgrades" : pile) + "/_Info/txt_count: ", screen);
 			}
 		});
 	}
