@@ -482,8 +482,9 @@ public class CardManager : MonoBehaviour
 
     /// <summary>
     /// Server move: the card is found in its source zone (face-down cards match any id), or in its
-    /// destination when the player already moved it there, or comes in from off the board, turns to its real id, or to its back when it lands in an opponent's
-    /// zone that opponents see face down, and flies to the destination.
+    /// destination when the player already moved it there, or comes in from off the board, turns to
+    /// its real id, or to its back when it lands in an opponent's zone that opponents see face down,
+    /// and flies to the destination.
     /// </summary>
     public void moveCard(string cardFace, string cardName, string sourcePile, string destinationPile, string sourceSupplyDeck, string destinationSupplyDeck, bool opponentsSeeBacks)
     {

@@ -59,7 +59,8 @@ namespace GameServer
         }
 
         /// <summary>Starts a game for these players and this many bots. options may hold "kingdom" (card
-        /// names), "expansionBias" (sets to draw the rest from), "baneCard", "startingDecks", "tutorialLevel", "useVPCounters", "turnLimit".</summary>
+        /// names), "expansionBias" (the sets the rest comes from), "baneCard", "startingDecks", "tutorialLevel",
+        /// "useVPCounters", "turnLimit".</summary>
         public void StartGame(List<Session> humans, int bots, JsonObject options)
         {
             if (humans.Count + bots < 2) throw new ArgumentException("a game needs at least 2 seats");
