@@ -200,6 +200,11 @@ public static class Scenes
 		hud.pCardManager.cardPrefab = prefab("card");
 		hud.pCardManager.cardSupplyPrefab = (RectTransform)prefab("cardSupply");
 		hud.pZoomCardPhone.pPrefabCard = prefab("cardZoom").GetComponent<CardBuildCardZoom>();
+		// The zoomed card is a copy of the card template that the zoom panel holds; its plus is an image.
+		Transform zoomed = Object.Instantiate(prefab("cardBuilder"));
+		zoomed.SetParent(hud.pZoomCard.pContent.transform, false);
+		hud.pZoomCard.pPrefabCard = zoomed.GetComponent<CardBuilderCard>();
+		hud.pZoomCard.pPlus.AddComponent<UnityEngine.UI.Image>();
 		// The seat panels (seat 0 is the local player, the others slide out), each with its own counters.
 		hud.pPlayerCounters = new GamePlayHudPlayerCounters[6];
 		for (int i = 0; i < hud.pPlayerCounters.Length; i++)
