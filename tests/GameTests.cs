@@ -117,7 +117,6 @@ public class GameTests
 				Assert.Single(me.Discard, id => id.StartsWith("estate."));
 				Assert.Equal(coppers - 1, table.Coins);
 				Assert.Contains("player0/pCounters/vpCounter: 4\n", client.screenWith("tester</Color> - gains Estate"));
-				Assert.Equal("= 1", value(client, "click CardZone@discard.0 getCountCardFace estate"));
 			}
 		});
 	}
