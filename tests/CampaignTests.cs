@@ -224,7 +224,7 @@ public class CampaignTests
 				Session s = server.Sessions.Find(x => x.Player != null);
 				string shown = client.screenWith("Tutorial/level1/step1");
 				Assert.Contains("Tutorial/level1/step1/text: Welcome, Guest1!", shown);
-				Assert.Contains("pZoomCard/Card: copper/", shown);
+				Assert.Contains("pZoomCard/pContent/Card: copper/", shown);
 				// The first step goes on by itself; the next ones play a Copper, then the other treasures, then buy a Silver.
 				client.send("click GamePlayHudTutorial clickContinue");
 				Assert.Contains("Tutorial/level1/step2/text: Play your treasures", client.screenWith("Tutorial/level1/step2"));
@@ -238,7 +238,7 @@ public class CampaignTests
 				client.send("click GamePlayHudTutorial clickExit");
 				client.send("click GamePlayHudTutorial clickExitYes");
 				Assert.NotNull(server.WaitForMessage("resign", 20000));
-				Assert.Contains("You Resign", client.screenWith("You Resign"));
+				Assert.Contains("GameOver/pTitle: Game Over", client.screenWith("GameOver/pTitle"));
 				client.send("click GamePlayGameOver clickChallenge");
 				DateTime end = DateTime.UtcNow.AddSeconds(20);
 				while (server.ReceivedNames.FindAll(n => n == "playCampaign").Count < 2 && DateTime.UtcNow < end) Thread.Sleep(100);
