@@ -14,7 +14,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine("[Unity] " + message); }
-		public static void LogWarning(object message) { Console.WriteLine("[Unity warning] " + message); }
 		public static void LogError(object message) { Console.WriteLine("[Unity error] " + message); }
 		public static void LogException(Exception exception) { Console.WriteLine("[Unity exception] " + exception); }
 	}

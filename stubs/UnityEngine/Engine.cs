@@ -20,9 +20,6 @@ namespace UnityEngine
 		public static void Frame() { Engine.Frame(); }
 		public static void Reset() { Engine.Reset(); }
 		public static IEnumerable<GameObject> AllObjects() { return Engine.LiveObjects(); }
-		// Delivers OnApplicationFocus / OnApplicationPause to every live component, as the player would.
-		public static void SendApplicationFocus(bool focus) { Engine.Broadcast("OnApplicationFocus", focus); }
-		public static void SendApplicationPause(bool pause) { Engine.Broadcast("OnApplicationPause", pause); }
 	}
 
 	internal static class Engine
@@ -269,12 +266,6 @@ namespace UnityEngine
 				if (routine != null) Scheduler.Start(mb, routine, null);
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-		}
-
-		internal static void Broadcast(string message, params object[] args)
-		{
-			foreach (MonoBehaviour mb in behaviours.ToArray())
-				if (!mb.destroyed && mb.m_go.activeInHierarchy) Send(mb, message, args);
 		}
 
 		static void Each(string message, bool startedOnly)

@@ -87,8 +87,6 @@ namespace UnityEngine
 			if (wasActive != m_go.activeInHierarchy) Engine.ActivationChanged(m_go, !wasActive);
 		}
 
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{
@@ -98,7 +96,6 @@ namespace UnityEngine
 			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
 		}
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
 		// Path of child names separated by '/', looked up among direct children at each step.
 		public Transform Find(string n)

@@ -183,7 +183,6 @@ namespace UnityEngine.UI
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 		public Transition transition { get; set; } = Transition.ColorTint;
 		public SpriteState spriteState { get; set; }
-		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 		// The target graphic as an Image; a control always has one (made here when the object has none).
 		public Image image
 		{
@@ -239,13 +238,6 @@ namespace UnityEngine.UI
 		{
 			foreach (Toggle t in Toggles()) if (t.isOn) return true;
 			return false;
-		}
-		public void SetAllTogglesOff()
-		{
-			bool old = allowSwitchOff;
-			allowSwitchOff = true;
-			foreach (Toggle t in Toggles()) t.isOn = false;
-			allowSwitchOff = old;
 		}
 	}
 
@@ -319,12 +311,6 @@ namespace UnityEngine.UI
 			m_Focused = true;
 			string caret = gameObject.name + " Input Caret";
 			if (transform.Find(caret) == null) new GameObject(caret, gameObject.template).transform.SetParent(transform, false);
-		}
-		public void DeactivateInputField()
-		{
-			if (!m_Focused) return;
-			m_Focused = false;
-			onEndEdit.Invoke(m_Text);
 		}
 		public override void Select() { base.Select(); ActivateInputField(); }
 		public virtual void OnPointerClick(PointerEventData eventData) { ActivateInputField(); }
@@ -433,8 +419,5 @@ namespace UnityStandardAssets.ImageEffects
 	// The camera blur of Unity's standard assets; nothing is drawn here.
 	public class BlurOptimized : UnityEngine.MonoBehaviour
 	{
-		public int downsample = 1;
-		public float blurSize = 3f;
-		public int blurIterations = 2;
 	}
 }
