@@ -97,7 +97,7 @@ public class LoginTests
 			client.login("tester", "wrong");
 			Assert.True(waitUntil(() => count(server, "login") == 1));
 			client.send("wait 1");
-			Assert.Contains("Incorrect user name or password.", client.screen());
+			Assert.Contains("Incorrect user name or password.", client.screenWith("Incorrect user name or password."));
 			Assert.Null(sessionOf(server, "tester"));
 
 			signIn(client, "tester", "password");
@@ -145,7 +145,7 @@ public class LoginTests
 		{
 			Assert.True(waitUntil(() => count(server, "login") == 2), client.output);
 			client.send("wait 1");
-			Assert.Contains("Incorrect user name or password.", client.screen());
+			Assert.Contains("Incorrect user name or password.", client.screenWith("Incorrect user name or password."));
 			Assert.True(waitUntil(() => !File.ReadAllText(prefs).Contains("user_password")), File.ReadAllText(prefs));
 			Assert.DoesNotContain("autologin", File.ReadAllText(prefs));
 		}
@@ -160,7 +160,7 @@ public class LoginTests
 			Assert.True(waitUntil(() => sessionOf(server, "Guest1") != null), client.output);
 			Assert.Contains("\"appleId\":\"", server.WaitForMessage("login", 1000));
 			Assert.True(sessionOf(server, "Guest1").Player.IsGuest);
-			Assert.Contains("pPlayerName: Guest1", client.screen());
+			Assert.Contains("pPlayerName: Guest1", client.screenWith("pPlayerName: Guest1"));
 		}
 	});
 
