@@ -363,7 +363,6 @@ namespace UnityEngine.UI
 		Scrollbar m_VerticalScrollbar;
 		float m_Vertical = 1f;
 		public RectTransform content { get; set; }
-		public RectTransform viewport { get; set; }
 		public float horizontalNormalizedPosition { get; set; }
 		public float verticalNormalizedPosition
 		{
@@ -391,14 +390,14 @@ namespace UnityEngine.UI
 
 		float hiddenHeight()
 		{
-			RectTransform view = viewport ?? GetComponent<RectTransform>();
+			RectTransform view = GetComponent<RectTransform>();
 			return content == null || view == null ? 0f : Mathf.Max(0f, content.sizeDelta.y - view.sizeDelta.y);
 		}
 
 		void LateUpdate()
 		{
 			if (m_VerticalScrollbar == null || content == null) return;
-			RectTransform view = viewport ?? GetComponent<RectTransform>();
+			RectTransform view = GetComponent<RectTransform>();
 			if (view != null && content.sizeDelta.y > 0f) m_VerticalScrollbar.size = Mathf.Clamp01(view.sizeDelta.y / content.sizeDelta.y);
 			m_VerticalScrollbar.value = verticalNormalizedPosition;
 		}
