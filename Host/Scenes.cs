@@ -217,6 +217,9 @@ public static class Scenes
 		hud.pReconnectFailed.gameObject.SetActive(false);
 		hud.pCardManager.cardPrefab = prefab("card");
 		hud.pCardManager.cardSupplyPrefab = (RectTransform)prefab("cardSupply");
+		// The card zooms (phone browser, desktop card) are closed until a card is zoomed.
+		hud.pZoomCardPhone.gameObject.SetActive(false);
+		hud.pZoomCard.gameObject.SetActive(false);
 		hud.pZoomCardPhone.pPrefabCard = prefab("cardZoom").GetComponent<CardBuildCardZoom>();
 		// The zoomed card is a copy of the hidden card template that the zoom panel holds; its plus is an image.
 		Transform zoomed = Object.Instantiate(prefab("cardBuilder"));

@@ -58,6 +58,8 @@ public class GameTests
 				Assert.Equal(5, table.Seats[0].Hand.Count);
 				string screen = client.screen();
 				foreach (string id in table.Seats[0].Hand) Assert.Contains("hand.0/content: Card: " + id + "/", screen);
+				// The phone card browser stays closed until a card is zoomed.
+				Assert.DoesNotContain("pZoomCardPhone/", screen);
 				// The seek's sets (Adventures by default) bring Teacher, which the table shows in the Peasant upgrades' pile.
 				foreach (string pile in table.PileNames) Assert.Contains("supply." + (pile == "teacher" ? "peasantUpgrades" : pile) + "/_Info/txt_count: ", screen);
 				// The debug overlay is at the table too.
@@ -362,42 +364,6 @@ public class GameTests
 				waitUntil(() => me.Discard.Count == 1);
 				Assert.True(received(server, "\"data\":{\"chooseCard\":\"silver\"}"));
 				Assert.StartsWith("silver.", me.Discard[0]);
-			}
-		});
-	}
-
-	[Fact]
-	public void militiaGivesAMoatTriggerAndDiscardsByDragOrClick()
-	{
-		run(server =>
-		{
-			using (Client client = new Client(server.Port))
-			{
-				Table table = choiceGame(server, client, new[] { "militia", "moat" }, new[] { "moat", "copper", "copper", "copper", "copper" },
-					new[] { "militia", "curse", "curse", "curse", "curse" }, 3);
-				Seat me = table.Seats[0];
-				// The bot's Militia: the Moat in hand is a trigger; Done declines it, then two cards are discarded (dragged, clicked).
-				client.send("click GamePlayHudButtons clickButton button0");
-				Assert.Contains("pTitle: Militia: reveal a reaction?", client.screenWith("reveal a reaction?"));
-				client.send("click GamePlayMenuTriggerButton@pDone click");
-				client.screenWith("pMessage: Discard 2 cards");
-				Assert.True(received(server, "\"data\":{\"id\":\"done\"}"));
-				string dragged = me.Hand[1];
-				client.send("drag Card@\"Card: " + dragged + "\" rectDrag_discard.0");
-				client.screenWith("pMessage: Discard 1 card");
-				Assert.Equal(new[] { dragged }, me.Discard);
-				client.send("click Card@\"Card: " + me.Hand[1] + "\" clickButton");
-				Assert.Contains("Turn 2 - tester", client.screenWith("Turn 2 - tester"));
-				client.screenWith("txt_button0: End Turn");
-				Assert.Equal(3, me.Hand.Count);
-				Assert.Equal(2, me.Discard.Count);
-				// The next Militia: the trigger's own button reveals the Moat, and nothing is discarded.
-				client.send("click GamePlayHudButtons clickButton button0");
-				client.screenWith("reveal a reaction?");
-				client.send("click GamePlayMenuTriggerButton@pButton0 click");
-				Assert.Contains("tester</Color> - reveals Moat", client.screenWith("Turn 3 - tester"));
-				Assert.True(received(server, "\"data\":{\"id\":\"moat\"}"));
-				Assert.Equal(5, me.Hand.Count);
 			}
 		});
 	}

@@ -92,6 +92,45 @@ public class LobbyTests
 	});
 
 	[Fact]
+	public void militiaGivesAMoatTriggerAndDiscardsByDragOrClick() => run(new[] { "ann", "bob" }, (server, c) =>
+	{
+		// ann draws her Militia each turn, bob his Moat.
+		server.Game.StartGame(new List<Session> { sessionOf(server, "ann"), sessionOf(server, "bob") }, 0, new JsonObject {
+			["kingdom"] = new JsonArray { "militia", "moat" }, ["startingDecks"] = new JsonArray {
+				new JsonArray { "militia", "copper", "copper", "copper", "copper" }, new JsonArray { "moat", "copper", "copper", "copper", "copper" } } });
+		Table table = server.Game.TableOf(sessionOf(server, "ann"));
+		Seat bob = table.Seats[1];
+		Assert.True(shows(c[0], "txt_button0: End Turn", 60), c[0].output);
+		// ann's Militia: bob's Moat in hand is a trigger; Done declines it, then two cards are discarded (dragged, clicked).
+		c[0].send("click Card@\"Card: " + table.Seats[0].Hand.Find(id => id.StartsWith("militia.")) + "\" clickButton");
+		Assert.True(shows(c[1], "pTitle: Militia: reveal a reaction?"), c[1].output);
+		c[1].send("click GamePlayMenuTriggerButton@pDone click");
+		Assert.True(shows(c[1], "pMessage: Discard 2 cards"), c[1].output);
+		string dragged = bob.Hand[1];
+		c[1].send("drag Card@\"Card: " + dragged + "\" rectDrag_discard.0");
+		Assert.True(shows(c[1], "pMessage: Discard 1 card"), c[1].output);
+		Assert.Equal(new[] { dragged }, bob.Discard);
+		c[1].send("click Card@\"Card: " + bob.Hand[1] + "\" clickButton");
+		Assert.True(waitUntil(() => bob.Discard.Count == 2), c[1].output);
+		Assert.Equal(3, bob.Hand.Count);
+		// With nothing left to answer, bob's status line is cleared while ann plays on.
+		Assert.True(waitUntil(() => !c[1].screen().Contains("pMessage: Discard")), c[1].output);
+		// ann's log (and side log) shows both discards before she ends her turn.
+		Assert.True(waitUntil(() => c[0].screen().Split("bob</Color> - discards").Length == 5), c[0].output);
+		// ann's next Militia (after bob's turn): the trigger's own button reveals the Moat, and nothing is discarded.
+		c[0].send("click GamePlayHudButtons clickButton button0");
+		Assert.True(shows(c[1], "txt_button0: End Turn"), c[1].output);
+		c[1].send("click GamePlayHudButtons clickButton button0");
+		Assert.True(shows(c[0], "Turn 2 - ann"), c[0].output);
+		c[0].send("click Card@\"Card: " + table.Seats[0].Hand.Find(id => id.StartsWith("militia.")) + "\" clickButton");
+		Assert.True(shows(c[1], "reveal a reaction?"), c[1].output);
+		c[1].send("click GamePlayMenuTriggerButton@pButton0 click");
+		Assert.True(shows(c[0], "bob</Color> - reveals Moat"), c[0].output);
+		Assert.Contains(server.Received, m => m.Contains("\"data\":{\"id\":\"moat\"}"));
+		Assert.Equal(5, bob.Hand.Count);
+	});
+
+	[Fact]
 	public void declinedChallengeTellsTheChallengerAndLobbyChatReachesTheOther() => run(new[] { "ann", "bob" }, (server, c) =>
 	{
 		challenge(c[0], "bob");

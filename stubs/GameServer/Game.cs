@@ -589,8 +589,12 @@ namespace GameServer
             {
                 if (Over || data == null || pAsk == null || SeatOf(s) != pAskSeat) return;
                 Action<JsonObject> then = pAsk;
+                int seat = pAskSeat;
                 pAsk = null;
                 then(data);
+                // A seat that its answer leaves with nothing to answer has its status line cleared.
+                if (pAsk == null || pAskSeat != seat)
+                    EmitTo(s, "showStatusMessage", new JsonObject { ["message"] = "", ["summaryMessage"] = false, ["fadeOut"] = false });
                 Flush();
             }
         }
