@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using GameServer;
@@ -110,6 +111,12 @@ public sealed class Client : IDisposable
 	{
 		return server.Sessions.Find(s => s.Player != null && s.Player.Name == name);
 	}
+
+	/// <summary>The id of a card of this face in the seat's hand.</summary>
+	public static string card(Seat seat, string face) { return seat.Hand.First(id => id.StartsWith(face + ".")); }
+
+	/// <summary>Whether the server received a message holding this text.</summary>
+	public static bool received(Server server, string part) { return server.Received.Any(m => m.Contains(part)); }
 
 	/// <summary>Runs the test against a server stand-in of its own.</summary>
 	public static void run(Action<Server> test)

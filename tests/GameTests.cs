@@ -332,10 +332,6 @@ public class GameTests
 		return server.Game.TableOf(session(server));
 	}
 
-	static string card(Seat seat, string face) { return seat.Hand.First(id => id.StartsWith(face + ".")); }
-
-	static bool received(Server server, string part) { return server.Received.Any(m => m.Contains(part)); }
-
 	[Fact]
 	public void pawnChecksTwoButtonsAndWorkshopChoosesACard()
 	{

@@ -102,10 +102,11 @@ public class LobbyTests
 		Seat bob = table.Seats[1];
 		Assert.True(shows(c[0], "txt_button0: End Turn", 60), c[0].output);
 		// ann's Militia: bob's Moat in hand is a trigger; Done declines it, then two cards are discarded (dragged, clicked).
-		c[0].send("click Card@\"Card: " + table.Seats[0].Hand.Find(id => id.StartsWith("militia.")) + "\" clickButton");
+		c[0].send("click Card@\"Card: " + card(table.Seats[0], "militia") + "\" clickButton");
 		Assert.True(shows(c[1], "pTitle: Militia: reveal a reaction?"), c[1].output);
 		c[1].send("click GamePlayMenuTriggerButton@pDone click");
 		Assert.True(shows(c[1], "pMessage: Discard 2 cards"), c[1].output);
+		Assert.True(received(server, "\"data\":{\"id\":\"done\"}"));
 		string dragged = bob.Hand[1];
 		c[1].send("drag Card@\"Card: " + dragged + "\" rectDrag_discard.0");
 		Assert.True(shows(c[1], "pMessage: Discard 1 card"), c[1].output);
@@ -122,11 +123,11 @@ public class LobbyTests
 		Assert.True(shows(c[1], "txt_button0: End Turn"), c[1].output);
 		c[1].send("click GamePlayHudButtons clickButton button0");
 		Assert.True(shows(c[0], "Turn 2 - ann"), c[0].output);
-		c[0].send("click Card@\"Card: " + table.Seats[0].Hand.Find(id => id.StartsWith("militia.")) + "\" clickButton");
+		c[0].send("click Card@\"Card: " + card(table.Seats[0], "militia") + "\" clickButton");
 		Assert.True(shows(c[1], "reveal a reaction?"), c[1].output);
 		c[1].send("click GamePlayMenuTriggerButton@pButton0 click");
 		Assert.True(shows(c[0], "bob</Color> - reveals Moat"), c[0].output);
-		Assert.Contains(server.Received, m => m.Contains("\"data\":{\"id\":\"moat\"}"));
+		Assert.True(received(server, "\"data\":{\"id\":\"moat\"}"));
 		Assert.Equal(5, bob.Hand.Count);
 	});
 
