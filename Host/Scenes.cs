@@ -227,6 +227,9 @@ public static class Scenes
 		zoomed.gameObject.SetActive(false);
 		hud.pZoomCard.pPrefabCard = zoomed.GetComponent<CardBuilderCard>();
 		hud.pZoomCard.pPlus.AddComponent<UnityEngine.UI.Image>();
+		// The show-more popup is closed until a pile or a server choice opens it.
+		GamePlayMenuShowMore showMore = hud.pShowMore;
+		foreach (GameObject part in new[] { showMore.pImage, showMore.pZone, showMore.pBackground, showMore.pBtn_Close.gameObject, showMore.pBtn_Left.gameObject, showMore.pBtn_Right.gameObject }) part.SetActive(false);
 		// The seat panels (seat 0 is the local player, the others slide out), each with its own counters.
 		hud.pPlayerCounters = new GamePlayHudPlayerCounters[6];
 		for (int i = 0; i < hud.pPlayerCounters.Length; i++)

@@ -94,7 +94,9 @@ public class CardManager : MonoBehaviour
         createZone<CardZone>("trash", parent, 430f, -60f);
         createZone<CardZonePlay>("play", parent, 0f, -60f);
         createZone<CardZoneDrag>("drag", parent, 0f, 0f);
-        createZone<CardZoneShowMore>("showMore", parent, -312f, 0f);
+        // The "show more" popup's cards lie in the popup's own zone, which shows them only while it is open; the
+        // zone is made here, awake, and then moved there.
+        DomUtils.AddParentLast(createZone<CardZoneShowMore>("showMore", parent, -312f, 0f).transform, GamePlayHud.i().pShowMore.pZone.transform);
         createZone<CardZoneStashes>("stashes", parent, 0f, 60f);
         createZone<CardZoneStashes>("stash", parent, 0f, -120f);
         createZone<CardZoneGlobalReveal>("globalReveal", parent, 0f, GamePlayBackgroudReveal.globalRevealY);

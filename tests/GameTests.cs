@@ -352,12 +352,15 @@ public class GameTests
 				Assert.Equal(0, table.Coins);
 				// Workshop (once the turn's prompt, which clears the status line, is back): a list of the cards costing
 				// up to 4; the one clicked is gained.
+				// The list is the show-more popup, whose cards show only while it is open.
 				waitUntil(() => !client.screen().Contains("pMessage: Choose two"));
+				Assert.DoesNotContain("showMore/", client.screen());
 				client.send("click Card@\"Card: " + card(me, "workshop") + "\" clickButton");
 				string screen = client.screenWith("pMessage: Gain a card");
-				Assert.Contains("showMore", screen);
+				Assert.Contains("pShowMore/pZone/showMore/content: Card: copper/Card: silver/", screen);
 				client.send("click Card@\"Card: silver\" clickButton");
 				waitUntil(() => me.Discard.Count == 1);
+				Assert.DoesNotContain("showMore/", client.screen());
 				Assert.True(received(server, "\"data\":{\"chooseCard\":\"silver\"}"));
 				Assert.StartsWith("silver.", me.Discard[0]);
 			}
