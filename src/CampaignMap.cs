@@ -260,6 +260,8 @@ public class CampaignMap : ScreenWithBackButton {
         {
             return; 
         }
+        // Off until the press is handled, so a second press during the zoom delay is ignored.
+        pEnableClickArea = false;
 
         if (DomConfig.getZoom())
         {
@@ -328,6 +330,7 @@ public class CampaignMap : ScreenWithBackButton {
 		}
 
 		string spriteName = setAndAct[0] + setAndAct[1];
+		currentLevel = getCampaignLevel(setAndAct[0], int.Parse(setAndAct[1]));
 		setLevelButtonsForSubMap (setAndAct[0], setAndAct[1]);
 
 		string domain = DomConfig.getBundlesUrl() + "/SubMaps/";
@@ -368,8 +371,6 @@ public class CampaignMap : ScreenWithBackButton {
 			userIndicator.transform.SetParent(subMap.transform);
 		}
 		userIndicator.transform.SetAsLastSibling();
-
-		currentLevel = getCampaignLevel(setAndAct[0], int.Parse(setAndAct[1]));
 
 		if(userIndicator == null) {
 			userIndicator = (GameObject)Instantiate(userIndicatorPrefab);
@@ -730,6 +731,8 @@ public class CampaignMap : ScreenWithBackButton {
 			
 			Button button = btnGO.GetComponent<Button>();
 			int lvlID = level - 1;
+			// Pooled buttons keep their listeners, so the previous sub-map's one is removed first.
+			button.onClick.RemoveAllListeners();
 			button.onClick.AddListener(() => { OnLevelButtonClick(lvlID); });
 
 			if (!btnGO.activeSelf) {
@@ -798,6 +801,7 @@ public class CampaignMap : ScreenWithBackButton {
 				spr.highlightedSprite = sprites[1];
 				spr.disabledSprite = sprites[2];
 				button.spriteState = spr;
+				button.onClick.RemoveAllListeners();
 				button.onClick.AddListener(() => { OnLevelButtonClick(lvlID); });
 
 				btnGO.name = "level" + level;
@@ -1170,11 +1174,11 @@ public class CampaignMap : ScreenWithBackButton {
 			string title = "Campaign";
 			string msg = string.Empty;
 			// With result code 19 the result string is expected as "title:message" and is split at
-			// the first colon into the two parts.
+			// the first colon into the two parts; without a colon it is all title.
 			if(node["resultCode"].AsInt == 19) {
-				string[] parseResult = result.Split(':');
+				string[] parseResult = result.Split(new char[] { ':' }, 2);
 				title = parseResult[0];
-				msg = parseResult[1];
+				msg = parseResult.Length > 1 ? parseResult[1] : string.Empty;
 			} else {
 				title = node["title"] != null ? node["title"].Value : "Locked Campaign";
 				msg = node["message"] != null ? node["message"].Value : "Level locked or expansion not owned";

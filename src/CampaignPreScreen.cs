@@ -113,11 +113,6 @@ public class CampaignPreScreen : ScreenWithBackButton {
     public void setupCampaignPrescreen(string set, int act, int level, string storyText, string[] kingdomDeck, SortedList<string, int> userDeck, SortedList<string, int> botDeck, string botNameText,
     string botAvatarID, int favors, string variantKey, int? optionalVariantInt, string variantCard) {
 
-        blur.enabled = true;
-        // The camera stays behind until the content has been built, then waitToDisplayPreScreen
-        // raises it to depth 4 at the end of the frame.
-        preScreenCamera.depth = -1;
-
         if (!gameObject.activeSelf) {
             gameObject.SetActive(true);
         } else if (kingdom.Count > 0) {
@@ -126,6 +121,11 @@ public class CampaignPreScreen : ScreenWithBackButton {
             //but also allow the user to close and reopen the prescreen
             return;
         }
+
+        blur.enabled = true;
+        // The camera stays behind until the content has been built, then waitToDisplayPreScreen
+        // raises it to depth 4 at the end of the frame.
+        preScreenCamera.depth = -1;
 
         title.text = set+": Act "+act+", Game "+level;
         story.text = storyText;
@@ -251,13 +251,10 @@ public class CampaignPreScreen : ScreenWithBackButton {
             termsOfServices.SetActive(true);
 
             maxFavors = favors;
-            // With zero favors the text is left as it was.
-            if(favors > 0) {
-                if (favors == 1) {
-                    favorText.text = string.Format("You have {0} favor to use for extra turns", favors);
-                } else {
-                    favorText.text = string.Format("You have {0} favors to use for extra turns", favors);
-                }
+            if (favors == 1) {
+                favorText.text = string.Format("You have {0} favor to use for extra turns", favors);
+            } else {
+                favorText.text = string.Format("You have {0} favors to use for extra turns", favors);
             }
             favorCount = 0;
 

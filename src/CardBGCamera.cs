@@ -151,7 +151,8 @@ public class CardBGCamera : MonoBehaviour
 
 			callBG(pCards[cardId]);
 
-			// Re create that texture.
+			// Re create that texture; the old one is released first.
+			Destroy(_renderTexture);
 			_renderTexture = new RenderTexture(renderTextureWidth, renderTextureHeight, 16);
 			_renderTexture.Create();
 			GetComponent<Camera>().targetTexture = _renderTexture;

@@ -95,6 +95,8 @@ public class CardBuilderCard : MonoBehaviour {
 
         if (this.pContent != null) {
             UnityEngine.Object.Destroy(this.pContent.gameObject);
+            // The background layer goes with the old content; getCardBG makes a new one.
+            this.pCardBG = null;
         }
         GameObject contObj = new GameObject("content", new Type[] { typeof(RectTransform), typeof(CanvasRenderer) });
 
@@ -110,8 +112,7 @@ public class CardBuilderCard : MonoBehaviour {
     }
 
     /// <summary>
-    /// The background layer is created once under the first content. A later createContent destroys
-    /// it together with the content while pCardBG still holds the destroyed reference.
+    /// The background layer is created under the current content, again after each createContent.
     /// </summary>
     private CardBGLayer getCardBG() {
         if(this.pCardBG == null) {
@@ -548,11 +549,13 @@ public class CardBuilderCard : MonoBehaviour {
                 if(bool.Parse(p["bTreasurePotion"])) cardNameY += 10;
                 this.renderText(212*float.Parse(p["scaleX"]), cardNameY*float.Parse(p["scaleY"]), CardBuilderHelper.FONT_TRAJAN_PRO, p_cardNameFontSize*p_scale, CardBuilderHelper.FONT_STYLE_BOLD, this.isEstateImage ? "Estate" : p["cardName"], CardBuilderHelper.FILL_STYLE_BLACK);
                 if(bool.Parse(p["bActionActtackWithPotion"])) {
-                    // This writes the reduced size back into pData, so each repeated render
-                    // shrinks it by 2 again.
+                    // The reduced size is written into pData for renderCardType only, then put
+                    // back, so a repeated render does not shrink it again.
+                    string cardTypeFontSize = p["cardTypeFontSize"];
                     p_cardTypeFontSize -= 2;
                     p["cardTypeFontSize"] = string.Empty+p_cardTypeFontSize;
                     this.renderCardType(p, 236, 572);
+                    p["cardTypeFontSize"] = cardTypeFontSize;
                 } else {
                     if(bool.Parse(p["bActionRuins"])) {
                         cardNameY = 568;
@@ -691,6 +694,9 @@ public class CardBuilderCard : MonoBehaviour {
         // renderCardType multiplies by scale.
         int p_cardNameFontSize = Mathf.RoundToInt(int.Parse(p["cardNameFontSize"]) * p_scale);
         int p_cardTypeFontSize2 = Mathf.RoundToInt(float.Parse(p["cardTypeFontSize"]));
+        // Sizes changed below reach renderCardType through pData; the stored size is put back at
+        // the end, so repeated renders start from it.
+        string cardTypeFontSize = p["cardTypeFontSize"];
 
         // Very small half cards of plain types get a larger name and type. The type boost is
         // divided by scale so it survives the later multiply. At scale 0.25, 2/0.25 adds 8 before
@@ -699,6 +705,7 @@ public class CardBuilderCard : MonoBehaviour {
             if(p_cardType == CardBuilderHelper.CARD_TYPE_VICTORY || p_cardType == CardBuilderHelper.CARD_TYPE_TREASURE || p_cardType == CardBuilderHelper.CARD_TYPE_CURSE || p_cardType == "treasure-potion") {
                 p_cardNameFontSize += 2;
                 p_cardTypeFontSize2 += Mathf.RoundToInt(2 / p_scale);
+                p["cardTypeFontSize"] = string.Empty+p_cardTypeFontSize2;
             }
         }
 
@@ -793,6 +800,7 @@ public class CardBuilderCard : MonoBehaviour {
             img = this.getSprite(cardImages["bane-half"]);
             if(img) { this.pBane = this.drawImage(cardImages["bane-half"], 0, 0, float.Parse(p["width"]), float.Parse(p["height"])); }
         }
+        p["cardTypeFontSize"] = cardTypeFontSize;
     }
 
     // render card costs
@@ -1419,7 +1427,13 @@ public class CardBuilderCard : MonoBehaviour {
                         kerning = val*scale;
                         idx += 4;
                         break;
-                    default: return null;
+                    default:
+                        ret = new List<List<Dictionary<string,string>>>();
+                        line = new List<Dictionary<string,string>>();
+                        finalItem["text"] = "Invalid tag";
+                        line.Add(finalItem);
+                        ret.Add(line);
+                        return ret;
                 }
                 
             } else {

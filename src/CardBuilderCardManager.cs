@@ -243,8 +243,8 @@ public class CardBuilderCardManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Destroys only pooled cards; cards in pCardsUse are dropped from tracking but not destroyed,
-	/// and pGraphicCards is left as it is.
+	/// Destroys only pooled cards; cards in pCardsUse and pGraphicCards are dropped from tracking
+	/// but not destroyed.
 	/// </summary>
 	public void cleanCards() {
 		foreach (KeyValuePair<string, List<CardBuilderCard>> tCards in  pCards) {
@@ -255,6 +255,7 @@ public class CardBuilderCardManager : MonoBehaviour {
 		}
 		pCards.Clear ();
 		pCardsUse.Clear ();
+		pGraphicCards.Clear ();
 		pCostCards.Clear ();
 		DomClient.i().nodeReceive.pEstateSetCardCostsGraphic.Clear();
 	}
@@ -288,6 +289,11 @@ public class CardBuilderCardManager : MonoBehaviour {
 			pCostCards[name].pCost = cost;
 		}
 		setGraphicCosts (name);
+		// Estate-image graphics on any card follow the estate cost, and setGraphicCosts skips them
+		// for that reason.
+		if (name == "estate") {
+			setGraphicCostsEstate ();
+		}
 		if (!pCardsUse.ContainsKey (name)) {
 			return;
 		}
@@ -303,11 +309,6 @@ public class CardBuilderCardManager : MonoBehaviour {
 		}
 		foreach (CardBuilderCard card in tToDelete) {
 			pCardsUse[name].Remove (card);
-		}
-		// Estate-image graphics on any card follow the estate cost, and setGraphicCosts skips them
-		// for that reason.
-		if (name == "estate") {
-			setGraphicCostsEstate ();
 		}
 	}
 

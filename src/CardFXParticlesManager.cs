@@ -38,8 +38,7 @@ public class CardFXParticlesManager : MonoBehaviour {
 		pHighlight.Add("pink",highlightPink);
 		pCameraColor.Add("pink",cameraPink);
 		pHighlight.Add("blue",highlightBlue);
-		// "blue" uses the green camera colour here, not cameraBlue.
-		pCameraColor.Add("blue",cameraGreen);
+		pCameraColor.Add("blue",cameraBlue);
 		pHighlight.Add("ltBlue",highlightLtBlue);
 		pCameraColor.Add("ltBlue",cameraLtBlue);
 		

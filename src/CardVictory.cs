@@ -35,9 +35,9 @@ public class CardVictory : MonoBehaviour {
 	}
 	private void setClickButtons(CardBuilderCard card)
 	{
-		// A new Button is added on every call, so repeated setCard calls stack Buttons on the same
-		// card.
-		Button btn = card.gameObject.AddComponent<Button>();
+		// A card set again keeps its Button; only one can be on the object.
+		Button btn = card.gameObject.GetComponent<Button>();
+		if (btn == null) btn = card.gameObject.AddComponent<Button>();
         btn.onClick.RemoveAllListeners();
         btn.onClick.AddListener( () =>
         {

@@ -24,13 +24,13 @@ public class CardZoneDrag : CardZone
 
 	public void beginDragCard(Card card, Dictionary<string, string> dest, PointerEventData eventData)
 	{
-	    pGlobalReveal = false;
-        pGlobalRevealBlackMarket = false;
         // Only one drag runs at a time, and cards without a zone cannot be dragged.
         if (this.cardZone != null || card.pZone == null)
 		{
 			return;
 		}
+	    pGlobalReveal = false;
+        pGlobalRevealBlackMarket = false;
 		this.cardZone = card.pZone;
 		this.cardZoneIndex = card.pZone.pCards.IndexOf(card);
 		this.destinations = dest;

@@ -165,7 +165,7 @@ public class CardZoneGlobalReveal : CardZone
 
         if (totalCards > maxCard)
         {
-            offsetX = 212f * GamePlayHud.i().getSideLogResizeScale();
+            offsetX = currentOffsetXAux;
             centerOffset = offsetX * 0.5f * (maxCard - 1);
             offsetX = centerOffset * 2f / (totalCards - 1);
         }
@@ -175,9 +175,10 @@ public class CardZoneGlobalReveal : CardZone
         {
             int poz = cardsPoz[entry.Value.getNameFace()];
 
+            // Counts the copies of this face, so each earlier copy gets its own badge.
+            int kkAux = 0;
             foreach (Card cd in pCards)
             {
-                int kkAux = 0;
                 if (cd.getNameFace() == entry.Value.getNameFace())
                 {
                     kkAux++;
@@ -188,7 +189,7 @@ public class CardZoneGlobalReveal : CardZone
                     }
                     else
                     {
-                        entry.Value.showGroup(kkAux);
+                        cd.showGroup(kkAux);
                     }
                 }
             }

@@ -124,9 +124,10 @@ public class CardZoneHand : CardZone
         {
             int poz = cardsPoz[entry.Value.getNameFace()];
 
+            // Counts the copies of this face, so each earlier copy gets its own badge.
+            int kkAux = 0;
             foreach (Card cd in pCards)
             {
-                int kkAux = 0;
                 if (cd.getNameFace() == entry.Value.getNameFace())
                 {
                     kkAux++;
@@ -141,7 +142,7 @@ public class CardZoneHand : CardZone
                     }
                     else
                     {
-                        entry.Value.showGroup(kkAux);
+                        cd.showGroup(kkAux);
                     }
 
                     AuxList.Add(cd);
@@ -205,7 +206,7 @@ public class CardZoneHand : CardZone
                     }
                     else
                     {
-                        entry.Value.showGroup(1);
+                        cd.showGroup(1);
                     }
                 }
             }
@@ -235,7 +236,9 @@ public class CardZoneHand : CardZone
     public override void remove(Card card)
     {
         removeCard(card);
-        if (card.pImgCount.IsActive())
+        // Counts are refreshed in place only while the hand stays stacked; otherwise it is laid
+        // out again.
+        if (card.pImgCount.IsActive() && (pCards.Count >= maxShowCard || DomSetting.isStackCardEnabled()))
         {
             setCountsCards();
         }

@@ -128,9 +128,10 @@ public class CardZoneMats : CardZone
         {
             int poz = cardsPoz[entry.Value.getNameFace()];
 
+            // Counts the copies of this face, so each earlier copy gets its own badge.
+            int kkAux = 0;
             foreach (Card cd in pCards)
             {
-                int kkAux = 0;
                 if (cd.getNameFace() == entry.Value.getNameFace())
                 {
                     kkAux++;
@@ -141,7 +142,7 @@ public class CardZoneMats : CardZone
                     }
                     else
                     {
-                        entry.Value.showGroup(kkAux);
+                        cd.showGroup(kkAux);
                     }
                 }
             }

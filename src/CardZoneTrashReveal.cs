@@ -105,9 +105,10 @@ public class CardZoneTrashReveal : CardZone
         {
             int poz = cardsPoz[entry.Value.getNameFace()];
 
+            // Counts the copies of this face, so each earlier copy gets its own badge.
+            int kkAux = 0;
             foreach (Card cd in pCards)
             {
-                int kkAux = 0;
                 if (cd.getNameFace() == entry.Value.getNameFace())
                 {
                     kkAux++;
@@ -118,7 +119,7 @@ public class CardZoneTrashReveal : CardZone
                     }
                     else
                     {
-                        entry.Value.showGroup(kkAux);
+                        cd.showGroup(kkAux);
                     }
                 }
             }

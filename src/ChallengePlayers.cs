@@ -248,7 +248,11 @@ public class ChallengePlayers : MonoBehaviour, ComboBoxSelector.Listener
 
     private void OnDestroy()
     {
-        savePrefs();
+        // Fields never loaded from the prefs (the tab was not shown) would overwrite them.
+        if (initialized)
+        {
+            savePrefs();
+        }
     }
 
 }

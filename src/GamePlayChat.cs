@@ -295,7 +295,10 @@ public class GamePlayChat : MonoBehaviour
             }
             var avatar = ResourceHelper.getAvatarHead(avatarId);
             // Position is taken before the name is appended so the head sits on the sender line.
-            GamePlayUtils.drawImageFromSprite(avatar, pText.preferredWidth, getNextLineHeight(), pImgPrefab, false);
+            Image head = GamePlayUtils.drawImageFromSprite(avatar, pText.preferredWidth, getNextLineHeight(), pImgPrefab, false);
+            // Kept so clearAll removes the head with the text.
+            if (head != null)
+                pListImages.Add(head);
             if (fromStr != null)
                 txt.text += fromStr;
             str += '\n';

@@ -223,7 +223,11 @@ public class GamePlayHud : MonoBehaviour
             if ( pGameOver == null)
             {
                 StartCoroutine(createGameOver());
-            }            
+            }
+            else
+            {
+                pGameOver.gameObject.SetActive(value);
+            }
         }
         else
         {
@@ -515,21 +519,21 @@ public class GamePlayHud : MonoBehaviour
                         int j = 0;
                         // For the plural form, words from index 2 up to "for" make the removed
                         // card and words after it up to "cards" make the gained one. Words are
-                        // joined with no space, so a two-word name becomes one word, e.g.
-                        // "greathall". If "for" or the closing "cards" is missing, the index runs
-                        // past the end and throws.
+                        // joined with a space, so a two-word name such as "great hall" keeps the
+                        // form the card tally uses. If "for" or the closing "cards" is missing,
+                        // the index runs past the end and throws.
                         if (cardsStr.Contains("cards for"))
                         {
                             int number = int.Parse(words[1]);
                             j = 2;
                             for (; words[j] != "for"; j++)
                             {
-                                cardRemoved += words[j];
+                                cardRemoved += words[j] + " ";
                             }
                             j++;
                             for (; words[j] != "cards"; j++)
                             {
-                                cardGained += words[j];
+                                cardGained += words[j] + " ";
                             }
                             cardRemoved = cardRemoved.Trim().ToLower();
                             cardGained = cardGained.Trim().ToLower();
@@ -548,12 +552,12 @@ public class GamePlayHud : MonoBehaviour
                             j = 1;
                             for (; words[j] != "for"; j++)
                             {
-                                cardRemoved += words[j];
+                                cardRemoved += words[j] + " ";
                             }
                             j++;
                             for (; j < words.Length; j++)
                             {
-                                cardGained += words[j];
+                                cardGained += words[j] + " ";
                             }
                             cardRemoved = cardRemoved.Trim().ToLower();
                             cardGained = cardGained.Trim().ToLower();
@@ -1038,9 +1042,8 @@ public class GamePlayHud : MonoBehaviour
 
     void chatColorUpdate(float c)
     {
-        // The Color components are expected in the 0 to 1 range, so 255 and 110 act as values
-        // above 1.
-        pMenu.chatBtn.image.color = Color.Lerp(Color.white, new Color(255,110,0), c);
+        // Color components are in the 0 to 1 range: orange is 255, 110, 0 out of 255.
+        pMenu.chatBtn.image.color = Color.Lerp(Color.white, new Color(1f, 110f / 255f, 0f), c);
     }
 
     /// <summary>

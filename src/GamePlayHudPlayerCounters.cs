@@ -60,7 +60,7 @@ public class GamePlayHudPlayerCounters : MonoBehaviour {
 		"abandoned mine", "altar", "armory", "band of misfits", "bandit camp", "beggar", "catacombs", "count", "cultist",
 		"death cart", "forager", "fortress", "graverobber", "hermit", "hovel", "hunting grounds", "ironmonger", "junk dealer",
 		"madman", "marauder", "market square", "mercenary", "mystic", "necropolis", "pillage", "poor house", "procession",
-		"rats", "rebuild", "rogue", "ruined library", "ruined market", "ruined village", "sage", "scavanger", "squire",
+		"rats", "rebuild", "rogue", "ruined library", "ruined market", "ruined village", "sage", "scavenger", "squire",
 		"storeroom", "survivors", "urchin", "vagrant", "wandering minstrel",
 		"dame anna", "dame josephine", "dame molly", "dame natalie", "dame sylvia", "sir bailey", "sir destry", "sir martin", "sir michael", "sir vander",
 		"farming village", "fortune teller", "hamlet", "harvest", "horse traders", "hunting party", "jester", "menagerie", "remake", "tournament", "young witch",
@@ -73,7 +73,7 @@ public class GamePlayHudPlayerCounters : MonoBehaviour {
 		"apprentice", "guide", "distant lands", "caravan guard", "amulet", "artificer", "bridge troll", "champion", "disciple",
 		"dungeon", "duplicate", "fugitive", "gear", "giant", "haunted woods", "hero", "hireling", "lost city", "magpie", "messenger",
 		"miser", "page", "peasant", "port", "ranger", "ratcatcher", "raze", "royal carriage", "soldier", "storyteller", "swamp hag",
-		"teacher", "transmogrify", "treasure hunter", "warrior", "wineMerchant"
+		"teacher", "transmogrify", "treasure hunter", "warrior", "wine merchant"
 		});
 	private List<string> victoryCardNames = new List<string>(new string[]{
 		"colony", "duchy", "duke", "estate", "gardens", "great hall", "harem", "island", "nobles", "province",

@@ -62,9 +62,10 @@ public class GamePlayLogContainer : MonoBehaviour {
 		return txt;
 	}
 	/// <summary>
-	/// pLastHeight is not reset here, so new blocks after a clean start below the old offset.
+	/// pLastHeight is reset too, so the first block after a clean starts at the top.
 	/// </summary>
 	public void	cleanText() {
+		pLastHeight = 0;
 		pListStr.Clear();
 		for (int i = 0; i < pListText.Count; i++) {
 			DestroyObject(pListText[i].gameObject);
@@ -90,7 +91,6 @@ public class GamePlayLogContainer : MonoBehaviour {
 		pScrollBarV.value = 0;
 	}
 	private void	internalAddLogLine(string str) {
-		string		textLine = replaceColor(str) + "\n";
 		int			cont = pListText.Count;
 		// A new block starts only when none exists or the last one is taller than 200.
 		if (cont < 1 || pListText[cont - 1].preferredHeight > 200) {
@@ -100,6 +100,8 @@ public class GamePlayLogContainer : MonoBehaviour {
 			pListText.Add(createText());
 			pListStr.Add(string.Empty);
 		}
+		// Made once the block exists, since an icon in the line is placed against it.
+		string		textLine = replaceColor(str) + "\n";
 		Text txt = pListText[pListText.Count - 1];
 		txt.text += textLine;
 		pListStr[pListStr.Count - 1] = txt.text;

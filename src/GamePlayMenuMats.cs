@@ -119,6 +119,8 @@ public class GamePlayMenuMats : MonoBehaviour
 		// Repeated calls while the panel is open are ignored, so the first name stays.
 		if (!pIsVisible) {
 			pName = name;
+			// A close still waiting to hide the panel would hide it again.
+			StopCoroutine("pauseExit");
 		
 			this.gameObject.SetActive (true);
 			pIsVisible = true;

@@ -120,7 +120,7 @@ public class KingdomGrid : MonoBehaviour
         if (this.searchResults.Count == 1)
         {
             StoreCard card = this.searchResults[0];
-            if (card.selectable && ! isCardSelected(card.pName))
+            if (card.canBeSelected && ! isCardSelected(card.pName))
             {
                 this.fullSelectCard(card);
                 this.searchField.text = string.Empty;

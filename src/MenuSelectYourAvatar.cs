@@ -136,9 +136,8 @@ public class MenuSelectYourAvatar : MonoBehaviour
 		}
 	}
 	public void clickRamdomLook(){
-        // Range with int bounds excludes the maximum, so the last entry of the list is never
-        // picked here.
-        int rancIndex = UnityEngine.Random.Range(0,getList().Count-1);
+        // Range with int bounds excludes the maximum, so Count lets every entry be picked.
+        int rancIndex = UnityEngine.Random.Range(0,getList().Count);
 		pIndex = rancIndex;
 		setImage();		
 	}

@@ -232,10 +232,7 @@ public class NotificationUI : MonoBehaviour
     public static bool isShown() { return shown || (loadingShown != LoadingWindow.None); }
 
 	public static LoadingWindow loadingWindow() { return loadingShown; }
-    /// <summary>
-    /// Also requires a dialog flag, not just the loading state.
-    /// </summary>
-    public static bool showingLoadingWindowHavingTrouble() { return shown && loadingShown == LoadingWindow.HavingTrouble; }
+    public static bool showingLoadingWindowHavingTrouble() { return loadingShown == LoadingWindow.HavingTrouble; }
     public static void ShowNotification( string title, string msg, string buttonText = null, Action closeHandler = null )
 	{
 		NotificationUI instance = NotificationUI.i();

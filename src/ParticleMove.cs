@@ -78,7 +78,7 @@ public class ParticleMove : MonoBehaviour {
 			float progress = elapsedTime / duration;
 			// With duration 1 and elapsed 0.5, progress becomes 0.125, then eases to about 0.58.
 			progress = progress*progress*progress;
-			progress = this.easeOutExpo(0, 1, progress, duration);
+			progress = this.easeOutExpo(0, 1, progress, 1f);
 
 			delta = Vector3.Lerp(this.flySource, this.flyTarget, progress);
 		}

@@ -76,7 +76,11 @@ public class ParticlesManager : MonoBehaviour {
 					if (GamePlayHud.i().pCardManager.pZones.ContainsKey(nameZoneDestination)){
 						Vector3 pos1=cardSource.getPosEffect();
 						if (nameZoneDestination=="play"){
-							createParticle(vfxPrefab,pos1,GamePlayHud.i().pCardManager.pZones[nameZoneDestination].getCardFromName(effect["destination"]["card"].Value).getPosEffect());
+							// As with the source, a destination card not in play is skipped.
+							Card cardDestination=GamePlayHud.i().pCardManager.pZones[nameZoneDestination].getCardFromName(effect["destination"]["card"].Value);
+							if (cardDestination!=null){
+								createParticle(vfxPrefab,pos1,cardDestination.getPosEffect());
+							}
 						}else if (GamePlayHud.i().pCardManager.pZones[nameZoneDestination].transform.parent.gameObject.activeSelf){
 							
 							createParticle(vfxPrefab,pos1,GamePlayHud.i().pCardManager.pZones[nameZoneDestination].getPosParticles());

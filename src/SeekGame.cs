@@ -699,7 +699,10 @@ public class SeekGame : ScreenWithBackButton, ComboBoxSelector.Listener {
 	}
 	
 	private void OnDestroy(){
-		this.prefSave ();
+		// Fields never loaded from the prefs (the tab was not shown) would overwrite them.
+		if(this.initialized){
+			this.prefSave ();
+		}
 	}
 }
 

@@ -13,10 +13,12 @@ public class StartupMessageManager {
     private static void ensureInit() {
         if (!initialized) {
             lastDate = getLastDate();
-            // The very first launch only sets the flag, so no announcement is requested on install
-            // day.
+            // The very first launch only sets the flag and the date, so no announcement is
+            // requested on install day.
             firstRun = PlayerPrefs.GetInt("firstRun", -1) < 0;
             if (firstRun) {
+                lastDate = getCurrentDateAt00();
+                saveLastDate();
                 PlayerPrefs.SetInt("firstRun", 1);
                 PlayerPrefs.Save();
             }

@@ -41,6 +41,15 @@ public class CampaignTests
 
 	static Session sessionOf(Server server, Player p) { return server.Sessions.Find(s => s.Player == p); }
 
+	/// <summary>The sprite that the open sub-map's first level button shows.</summary>
+	static string iconOfLevel1(Client client)
+	{
+		int from = client.output.Length;
+		client.send("click Image@level_icon get_sprite");
+		client.waitForOutput("= ", 10, from);
+		return client.output.Substring(from);
+	}
+
 	[Fact]
 	public void mapShowsOwnedAreasAndProgressFromTheServer()
 	{
@@ -57,6 +66,15 @@ public class CampaignTests
 				Assert.Contains("base1Banner/progress/counter: 3/20", screen);
 				Assert.Contains("seaside1Banner/progress/counter: 0/20", screen);
 				Assert.DoesNotContain("intrigue1Banner", screen);
+				// A sub-map marks the levels done in its own act, not in the act opened before it.
+				client.send("click CampaignMapArea@base1 OnMouseUpAsButton");
+				client.screenWith("Base - Act 1");
+				Assert.Contains("= levelButtonCompleteSprite", iconOfLevel1(client));
+				client.send("click CampaignMap clickCloseSubMap");
+				client.send("click CampaignMapArea@seaside1 OnMouseUpAsButton");
+				client.screenWith("Seaside - Act 1");
+				Assert.Contains("= levelButtonSprite", iconOfLevel1(client));
+				client.send("click CampaignMap clickCloseSubMap");
 				// A locked set leads a player to its store page.
 				client.send("click CampaignMap OnLockedIconClick Intrigue");
 				Assert.Contains("you must purchase the Intrigue set", client.screenWith("you must purchase"));
@@ -91,7 +109,10 @@ public class CampaignTests
 	{
 		run(server =>
 		{
-			using (Client client = new Client(server.Port))
+			// Seek and challenge settings from an earlier run, whose tabs this run does not open.
+			string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
+			File.WriteAllText(prefs, "{\"seek_numberOfPlayers\":\"[2,0,0]\",\"ChallengePlayer.player0\":\"bob\"}");
+			using (Client client = new Client(server.Port, prefs))
 			{
 				begin(client, server);
 				client.send("click MainMenu clickAdventures");
@@ -105,6 +126,10 @@ public class CampaignTests
 				Assert.Contains("GamePlayHud", client.screenWith("supply.chapel"));
 				Table t = server.Game.TableOf(sessionOf(server, server.Lobby.FindPlayer("tester")));
 				Assert.Equal(string.Join(",", Campaign.Kingdom("Base", 1, 1)), string.Join(",", t.Options["kingdom"].AsArray()));
+				// Leaving the lobby keeps them.
+				JsonNode saved = JsonNode.Parse(File.ReadAllText(prefs));
+				Assert.Equal("[2,0,0]", saved["seek_numberOfPlayers"].GetValue<string>());
+				Assert.Equal("bob", saved["ChallengePlayer.player0"].GetValue<string>());
 			}
 		});
 	}

@@ -1,5 +1,8 @@
+using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using GameServer;
 using Xunit;
 using static Client;
@@ -95,6 +98,10 @@ public class MenuTests
 				first.send("wait 2");
 				Assert.DoesNotContain("titleText:", first.screen());
 			}
+			// Two days later.
+			JsonNode saved = JsonNode.Parse(File.ReadAllText(prefs));
+			saved["startupManager.lastDate"] = DateTime.Today.AddDays(-2).ToBinary().ToString();
+			File.WriteAllText(prefs, saved.ToJsonString());
 			using (Client client = lobby(server, "payer", "pw", prefs))
 			{
 				client.send("click AATKitController mContinue");
