@@ -41,15 +41,6 @@ public class CampaignTests
 
 	static Session sessionOf(Server server, Player p) { return server.Sessions.Find(s => s.Player == p); }
 
-	/// <summary>The sprite that the open sub-map's first level button shows.</summary>
-	static string iconOfLevel1(Client client)
-	{
-		int from = client.output.Length;
-		client.send("click Image@level_icon get_sprite");
-		client.waitForOutput("= ", 10, from);
-		return client.output.Substring(from);
-	}
-
 	[Fact]
 	public void mapShowsOwnedAreasAndProgressFromTheServer()
 	{
@@ -69,11 +60,11 @@ public class CampaignTests
 				// A sub-map marks the levels done in its own act, not in the act opened before it.
 				client.send("click CampaignMapArea@base1 OnMouseUpAsButton");
 				client.screenWith("Base - Act 1");
-				Assert.Contains("= levelButtonCompleteSprite", iconOfLevel1(client));
+				Assert.Contains("= levelButtonCompleteSprite", value(client, "click Image@level_icon get_sprite"));
 				client.send("click CampaignMap clickCloseSubMap");
 				client.send("click CampaignMapArea@seaside1 OnMouseUpAsButton");
 				client.screenWith("Seaside - Act 1");
-				Assert.Contains("= levelButtonSprite", iconOfLevel1(client));
+				Assert.Contains("= levelButtonSprite", value(client, "click Image@level_icon get_sprite"));
 				client.send("click CampaignMap clickCloseSubMap");
 				// A locked set leads a player to its store page.
 				client.send("click CampaignMap OnLockedIconClick Intrigue");

@@ -115,6 +115,16 @@ public sealed class Client : IDisposable
 	/// <summary>The id of a card of this face in the seat's hand.</summary>
 	public static string card(Seat seat, string face) { return seat.Hand.First(id => id.StartsWith(face + ".")); }
 
+	/// <summary>The "= value" line that a click on a method printed.</summary>
+	public static string value(Client client, string command)
+	{
+		int from = client.output.Length;
+		client.send(command);
+		string line = null;
+		waitUntil(() => (line = client.output.Substring(from).Split('\n').FirstOrDefault(l => l.StartsWith("= "))) != null, 10);
+		return line;
+	}
+
 	/// <summary>Whether the server received a message holding this text.</summary>
 	public static bool received(Server server, string part) { return server.Received.Any(m => m.Contains(part)); }
 

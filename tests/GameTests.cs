@@ -35,16 +35,6 @@ public class GameTests
 
 	static int count(List<string> received, string name) { return received.Count(x => x == name); }
 
-	// The "= value" line that a click on a method printed.
-	static string value(Client client, string command)
-	{
-		int from = client.output.Length;
-		client.send(command);
-		string line = null;
-		waitUntil(() => (line = client.output.Substring(from).Split('\n').FirstOrDefault(l => l.StartsWith("= "))) != null, 10);
-		return line;
-	}
-
 	[Fact]
 	public void botSeekStartsAGameAndTheTableShowsHandAndSupply()
 	{
