@@ -9,9 +9,9 @@ public class DataManager : MonoBehaviour {
 	private static DataManager _instance = null;
 	public static DataManager i() {
 		if( _instance == null ) {
-			// Creating a MonoBehaviour with new skips Awake, so this instance never loads any
-			// data.
-			_instance = new DataManager();
+			// Added to an object of its own, so Awake runs, sets _instance and loads the data.
+			GameObject go = new GameObject("DataManager");
+			go.AddComponent<DataManager>();
 		}
 		return _instance;
 	}

@@ -24,7 +24,9 @@ public class DomFacebook : MonoBehaviour
 
         if (_instance == null)
         {
-            _instance = new DomFacebook();
+            // Added to an object of its own, so Awake runs and sets _instance and pFB.
+            GameObject go = new GameObject("DomFacebook");
+            go.AddComponent<DomFacebook>();
         }
         return _instance;
 
@@ -95,6 +97,7 @@ public class DomFacebook : MonoBehaviour
 
     private void onFacebookLoggingSuccess()
     {
+        pFB.isLogging = false;
         LoadFacebookData();
     }
 

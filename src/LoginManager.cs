@@ -337,7 +337,7 @@ public class LoginManager
 
     public bool loginBack()
     {
-        if (loginBackParameters != string.Empty)
+        if (!string.IsNullOrEmpty(loginBackParameters))
         {
             MessageManager.sendMessage("login", loginBackParameters, internalLoginResult);
             return true;
@@ -351,7 +351,7 @@ public class LoginManager
     // Returns true if parameters were available to attempt a relogin with
     public bool reconnect()
     {
-        if (reconnectParameters != string.Empty)
+        if (!string.IsNullOrEmpty(reconnectParameters))
         {
             MessageManager.sendMessage("login", reconnectParameters, internalLoginResult);
             return true;

@@ -33,12 +33,12 @@ public class MessageManager {
 
     public static bool handleMessage(string messageName, JSONNode json) {
         if (messageName != null) {
-            // Each callback fires at most once; it is removed after running, and unknown names
-            // return false.
+            // Each callback fires at most once; it is removed before it runs, so a request it
+            // sends again under the same name keeps its own callback. Unknown names return false.
             if (callbacks.ContainsKey(messageName)) {
                 DomClientMessage message = callbacks[messageName];
-                message.callback(json);
                 callbacks.Remove(messageName);
+                message.callback(json);
                 return true;
             }
         }

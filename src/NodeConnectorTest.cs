@@ -561,22 +561,24 @@ public class NodeConnectorTest : MonoBehaviour
             if(GUI.Button(new Rect(270, 310, 80, 20), "Get Index")){
                 int index = 0;
                 // A failed parse leaves index at 0, so text that is not a number selects the first
-                // entry. A number at or above logString.Count throws when the list is indexed on
-                // the next line.
+                // entry. An index outside the log selects nothing.
                 int.TryParse(indexToGet, out index);
-                // Each stored entry opens with a tag and a timestamp, so this slice leaves out
-                // those first five characters before parsing. For "CS(12:00:00 PM)-> [...]" that
-                // is only "CS(12"; how the rest parses is up to SimpleJSON.
-                string firstComma = logString[index].Substring(5);
-                JSONNode data = JSON.Parse(firstComma);
-                // A message logged as a JSON array of name and payload fills both edit fields.
-                // Anything else puts the whole node in the data field and clears the name.
-                if(data.AsArray != null){
-                    msgToSend = data.AsArray[0].Value;
-                    dataToSend = data.AsArray[1].ToString();
-                } else {
-                    msgToSend = string.Empty;
-                    dataToSend = data.ToString();
+                if(index >= 0 && index < logString.Count){
+                    // Each stored entry opens with a tag and a timestamp, as in "CS(12:00:00 PM)->
+                    // [...]" or "DevLog(12:00:00 PM): ...", so the text after the first space past
+                    // the closing parenthesis is parsed.
+                    string entry = logString[index];
+                    string firstComma = entry.Substring(entry.IndexOf(' ', entry.IndexOf(')')) + 1);
+                    JSONNode data = JSON.Parse(firstComma);
+                    // A message logged as a JSON array of name and payload fills both edit fields.
+                    // Anything else puts the whole node in the data field and clears the name.
+                    if(data.AsArray != null){
+                        msgToSend = data.AsArray[0].Value;
+                        dataToSend = data.AsArray[1].ToString();
+                    } else {
+                        msgToSend = string.Empty;
+                        dataToSend = data.ToString();
+                    }
                 }
             }
 

@@ -55,6 +55,30 @@ public class GameTests
 				// The debug overlay is at the table too.
 				client.send("click NodeConnectorTest showTriggers");
 				Assert.Contains("pTriggers/pTitle: text", client.screen());
+				// Its Facebook sign-in works here too, where the lobby's DomFacebook is gone.
+				client.send("click FB SetTestLogin fb-token-1");
+				client.send("click NodeConnectorTest loginiOS");
+				Assert.True(server.WaitForMessage("loginPlayer", 20000) != null, client.output);
+			}
+		});
+	}
+
+	[Fact]
+	public void seekGoesOutOnceTheDownloadsEndThoughSomeFail()
+	{
+		run(server =>
+		{
+			// The bundle manifest fails once, and one bundle on its first try and all three retries.
+			server.Failing["/bundles/Android/Android"] = 1;
+			server.Failing["/bundles/Android/avatarhead"] = 4;
+			using (Client client = new Client(server.Port))
+			{
+				// The manifest is asked for again, and the bundle until its retries end.
+				Assert.True(waitUntil(() => server.Failing["/bundles/Android/avatarhead"] == 0, 60), client.output);
+				openPlay(server, client);
+				client.send("click SeekGame clickBots");
+				client.send("click SeekGame clickSeekGame");
+				Assert.True(server.WaitForMessage("seekGame", 60000) != null, client.output);
 			}
 		});
 	}

@@ -100,14 +100,18 @@ namespace Syvolia{
 			while (!IsReady)
 				yield return null;
 
-			bundleName += _extensionsBundles;
-		string url = _serverURL + bundleName;
-			using (WWW www = WWW.LoadFromCacheOrDownload(url, _manifest.GetAssetBundleHash(bundleName)))
+			// The file name carries the extension, but the bundle is stored under its plain name, as
+			// the queue stores it.
+		string url = _serverURL + bundleName + _extensionsBundles;
+			using (WWW www = WWW.LoadFromCacheOrDownload(url, _manifest.GetAssetBundleHash(bundleName + _extensionsBundles)))
 			{
 				yield return www;
 				if (!string.IsNullOrEmpty(www.error))
 				{
 					Debug.LogError("Error while downloading " + bundleName + ": " + www.error);
+					// The caller still hears of the end, with no bundle loaded.
+					if (finishFunc != null)
+						finishFunc(new AssetData(bundleName));
 				}
 				else
 				{
@@ -157,6 +161,8 @@ namespace Syvolia{
 		{
 			if(IsLoadedAsset(assetData.path))
 			{
+				// A second queued copy of a loaded path moves on to the next one.
+				LoadNextAsset();
 				return true;	
 			}
 			StartCoroutine (LoadBundleCoroutine(assetData));
@@ -203,8 +209,10 @@ namespace Syvolia{
 					urlDependencie = urlDependencie.Replace(_extensionsBundles, string.Empty);
 				}
 				// Dependencies go onto the end of the queue, and LoadNextAsset takes from the end,
-				// so they load before the remaining earlier entries.
-				AddAssetToLoad(urlDependencie);
+				// so they load before the remaining earlier entries. Each one queued adds to the
+				// total that GetProgress divides by.
+				if(AddAssetToLoad(urlDependencie) != null)
+					_start_count_asets_to_load++;
 			}
 
 			string bundleName = assetData.path + _extensionsBundles;
@@ -241,13 +249,14 @@ namespace Syvolia{
 				yield return new WaitForSeconds(2.0f);
 				AssetData assetToRetry = AddAssetToLoad(assetData.path);
 				assetToRetry.countTimeOuts = assetData.countTimeOuts+1;
-				// After the final failure LoadNextAsset is never called, so the queue stops and
-				// the end-of-load callback does not fire.
 				LoadNextAsset();
 			}
 			else
 			{
 				Debug.LogError(www.error + " Could not Load asset:" + url);
+				// After the final failure the queue goes on without it, so the rest loads and the
+				// end-of-load callback still fires.
+				LoadNextAsset();
 			}
 
 		}
@@ -268,6 +277,11 @@ namespace Syvolia{
 				if(!string.IsNullOrEmpty(www.error)) 
 				{
 					Debug.LogError("Could not Load manifset at " + urlToLoad);
+					// Tried again two seconds later, as a failed bundle is, so the queue and
+					// DownloadAndNotify do not wait forever.
+					yield return new WaitForSeconds(2.0f);
+					_startedLoadManifest = false;
+					StartCoroutine(LoadManifest());
 				}
 				else
 				{

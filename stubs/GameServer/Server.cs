@@ -34,6 +34,9 @@ namespace GameServer
         // JSON written as is (no \u003C-style escaping of <, >, &, ' or non-ASCII).
         public static readonly System.Text.Json.JsonSerializerOptions Json = new System.Text.Json.JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
+        // Paths of downloads answered "Not found" for as many requests as counted here (a failing download).
+        public readonly Dictionary<string, int> Failing = new Dictionary<string, int>();
+
         // Raised (on a socket thread) for every received message: session, message name, raw text.
         public event Action<Session, string, string> MessageReceived;
         // Raised (on a socket thread) when a connection has closed.
@@ -162,6 +165,11 @@ namespace GameServer
                 // Campaign sub-map image: a few bytes (JPEG start/end markers); art stays blank.
                 type = "image/jpeg";
                 body = new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 };
+            }
+            lock (pLock)
+            {
+                int failures;
+                if (Failing.TryGetValue(path, out failures) && failures > 0) { Failing[path] = failures - 1; body = null; }
             }
             if (body == null)
             {
