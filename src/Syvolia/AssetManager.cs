@@ -102,8 +102,9 @@ namespace Syvolia{
 
 			// The file name carries the extension, but the bundle is stored under its plain name, as
 			// the queue stores it.
-		string url = _serverURL + bundleName + _extensionsBundles;
-			using (WWW www = WWW.LoadFromCacheOrDownload(url, _manifest.GetAssetBundleHash(bundleName + _extensionsBundles)))
+			string bundleFile = bundleName + _extensionsBundles;
+			string url = _serverURL + bundleFile;
+			using (WWW www = WWW.LoadFromCacheOrDownload(url, _manifest.GetAssetBundleHash(bundleFile)))
 			{
 				yield return www;
 				if (!string.IsNullOrEmpty(www.error))
