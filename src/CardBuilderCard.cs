@@ -576,8 +576,8 @@ public class CardBuilderCard : MonoBehaviour {
 
     // render card full (camera)
     private void renderCardFullCamera(Dictionary<string,string> cardData, Dictionary<string, string> cardImages, float width, float height) {
-        float costX = 0;
-        float costY = 0;
+        float costX;
+        float costY;
         Dictionary<string,string> p = cardData;
 
         if(this.pIsSetCostGraphic) {
@@ -612,8 +612,8 @@ public class CardBuilderCard : MonoBehaviour {
 
     // render card full
     private void renderCardFull(Dictionary<string,string> cardData, Dictionary<string, string> cardImages, float width, float height) {
-        float costX = 0;
-        float costY = 0;
+        float costX;
+        float costY;
         Dictionary<string,string> p = cardData;
 
         this.renderCardFullImage(cardData, cardImages, width, height);
@@ -660,10 +660,10 @@ public class CardBuilderCard : MonoBehaviour {
     }
 
     public Image createBane() {        
-        Image bane = null;
+        Image bane;
         Sprite imgToGet;
         if(this.pIsHalf) {
-            imgToGet = this.getSprite("/default/images/bane-half");
+            this.getSprite("/default/images/bane-half");
             bane = this.drawImage("/default/images/bane-half", 0, 0, float.Parse(this.pData["width"]), float.Parse(this.pData["height"]));
         } else {
             imgToGet = this.getSprite("/default/images/bane-full");
@@ -679,8 +679,8 @@ public class CardBuilderCard : MonoBehaviour {
 
     // render card half 
     private void internalRenderHalfCard(Dictionary<string,string> cardData, Dictionary<string, string> cardImages, bool includeText, float width, float height) {
-        float costX = 0;
-        float costY = 0;
+        float costX;
+        float costY;
         Dictionary<string,string> p = cardData;
         Sprite img;
 
@@ -898,7 +898,7 @@ public class CardBuilderCard : MonoBehaviour {
     }
 
     private void costFullCard(Dictionary<string, string> p) {
-        float cardCostY = 0;
+        float cardCostY;
         string cardType = p["cardType"];
         switch(cardType) {
             case CardBuilderHelper.CARD_TYPE_EVENT:
@@ -1017,7 +1017,7 @@ public class CardBuilderCard : MonoBehaviour {
 
     // Class methods
     private void drawImage(Transform imgPrefab, string path, float x, float y, float width, float height) {
-        Transform imgObj = (Transform)Instantiate(imgPrefab.transform, imgPrefab.transform.position, imgPrefab.transform.rotation);
+        Transform imgObj = Instantiate(imgPrefab.transform, imgPrefab.transform.position, imgPrefab.transform.rotation);
 
         DomUtils.AddParentLast(imgObj, imgPrefab.transform.parent);
 
@@ -1452,7 +1452,6 @@ public class CardBuilderCard : MonoBehaviour {
         temp.Add("height", string.Empty+lineSpacing);
         if(kerning != 0) temp.Add("kerning", string.Empty+kerning);
         line.Add(temp);
-        txt = string.Empty;
         if(line.Count > 0) ret.Add(line);
 
         return ret;
@@ -1472,7 +1471,7 @@ public class CardBuilderCard : MonoBehaviour {
             int ilen = line.Count;
             float totalHeight = 0;
             float totalWidth = 0;
-            float width = 0;
+            float width;
             for(int lp2 = 0; lp2 < ilen; lp2++) {
                 Dictionary<string,string> item = line[lp2];
                 switch(item["type"]) {
@@ -1541,7 +1540,7 @@ public class CardBuilderCard : MonoBehaviour {
 
     // Drawing functions
     private void drawRect(Color color, float x, float y, float width, float height) {        
-        Transform imgObj = (Transform)Instantiate(this.pImgPrefab.transform, this.pImgPrefab.transform.position, this.pImgPrefab.transform.rotation);
+        Transform imgObj = Instantiate(this.pImgPrefab.transform, this.pImgPrefab.transform.position, this.pImgPrefab.transform.rotation);
 
         DomUtils.AddParentLast(imgObj, this.pImgPrefab.transform.parent);
 
@@ -1564,7 +1563,7 @@ public class CardBuilderCard : MonoBehaviour {
     /// size.
     /// </summary>
     private Image drawImage(string path, float x, float y, float width, float height) {
-        Transform imgObj = (Transform)Instantiate(this.pImgPrefab.transform, this.pImgPrefab.transform.position, this.pImgPrefab.transform.rotation);
+        Transform imgObj = Instantiate(this.pImgPrefab.transform, this.pImgPrefab.transform.position, this.pImgPrefab.transform.rotation);
 
         DomUtils.AddParentLast(imgObj, this.pImgPrefab.transform.parent);
 
@@ -1608,7 +1607,7 @@ public class CardBuilderCard : MonoBehaviour {
     private Text createText(string font, float fontSize, string fontStyle, string fillStyle, string text) {
         Text txtPrefab = this.getPrefab(font);
         if(txtPrefab == null) return null;
-        Transform txtObj = (Transform)Instantiate(txtPrefab.transform, txtPrefab.transform.position, txtPrefab.transform.rotation);
+        Transform txtObj = Instantiate(txtPrefab.transform, txtPrefab.transform.position, txtPrefab.transform.rotation);
 
         DomUtils.AddParentLast(txtObj, this.pContent);
 
@@ -1655,7 +1654,7 @@ public class CardBuilderCard : MonoBehaviour {
         for(var lp = 0; lp < len; lp++) {
             string lpChar = text.Substring(lp,1);
             if(lp == 0) {
-                float charWidth = 0;
+                float charWidth;
                 txtRef = this.createText(font, fontSize, fontStyle, fillStyle, lpChar);
                 txtRef.name = "txt: "+text;
                 if(lpChar == " ") {
@@ -1684,7 +1683,7 @@ public class CardBuilderCard : MonoBehaviour {
         float curX = centerX - width/2;
         for(var lp = 0; lp < len; lp++) {
             string lpChar = text.Substring(lp,1);
-            float charWidth = 0;
+            float charWidth;
             Text txt = this.createText(font, fontSize, fontStyle, fillStyle, lpChar);
             if(lpChar == " ") {
                 charWidth = this.calculateSpaceWidth();
