@@ -482,7 +482,7 @@ public class CardBuilderCard : MonoBehaviour {
 
     // render card (full)
     private void renderCardFullImage(Dictionary<string,string> cardData, Dictionary<string, string> cardImages, float width, float height) {
-        RectTransform st = this.pContent;
+        RectTransform savedContent = this.pContent;
         this.createImageContent();
         this.pContent = pImageContent;
 
@@ -502,10 +502,10 @@ public class CardBuilderCard : MonoBehaviour {
                 // Event frames are wider than the card, so the frame is placed at a fixed negative
                 // offset and drawn at 800x493 without scaling.
                 if(eimg) { this.drawImage(cardImages["frameFullImage"], offsetAdX, offsetAdY, 800, 493); }
-                int eventname = 42;
+                int eventNameFontSize = 42;
                 // Event names longer than 11 characters drop from 42 to 36 before scaling.
-                if(p["cardName"].Length > 11) eventname -= 6;
-                renderText(212, 102.5f, CardBuilderHelper.FONT_TRAJAN_PRO, eventname*float.Parse(p["scale"]), CardBuilderHelper.FONT_STYLE_BOLD, p["cardName"], CardBuilderHelper.FILL_STYLE_BLACK);
+                if(p["cardName"].Length > 11) eventNameFontSize -= 6;
+                renderText(212, 102.5f, CardBuilderHelper.FONT_TRAJAN_PRO, eventNameFontSize*float.Parse(p["scale"]), CardBuilderHelper.FONT_STYLE_BOLD, p["cardName"], CardBuilderHelper.FILL_STYLE_BLACK);
                 this.renderCardText(cardData, 212, 488.5f /* hardcoded from photoshop position*/, cardImages, true, float.Parse(p["scale"]));
                 break;
             case CardBuilderHelper.CARD_TYPE_SPECIAL:
@@ -570,14 +570,14 @@ public class CardBuilderCard : MonoBehaviour {
                 break;
         }
 
-        this.pContent = st;
+        this.pContent = savedContent;
         this.setContentPrefab(this.pContent.transform);
     }
 
     // render card full (camera)
     private void renderCardFullCamera(Dictionary<string,string> cardData, Dictionary<string, string> cardImages, float width, float height) {
-        float costX;
-        float costY;
+        float iconX;
+        float iconY;
         Dictionary<string,string> p = cardData;
 
         if(this.pIsSetCostGraphic) {
@@ -592,10 +592,10 @@ public class CardBuilderCard : MonoBehaviour {
 
         if(cardImages.ContainsKey("setIcon")) {
             Sprite img = this.getSprite(cardImages["setIcon"]);
-            costX = 356;
-            costY = 557;
-            if(bool.Parse(p["bActionRuins"])) costY -= 3;
-            if(img) { this.drawImage(cardImages["setIcon"], costX*float.Parse(p["scaleX"]), costY*float.Parse(p["scaleY"]), 29*float.Parse(p["scaleX"]), 29*float.Parse(p["scaleY"])); }
+            iconX = 356;
+            iconY = 557;
+            if(bool.Parse(p["bActionRuins"])) iconY -= 3;
+            if(img) { this.drawImage(cardImages["setIcon"], iconX*float.Parse(p["scaleX"]), iconY*float.Parse(p["scaleY"]), 29*float.Parse(p["scaleX"]), 29*float.Parse(p["scaleY"])); }
         }
         if(p.ContainsKey("premium") && bool.Parse(p["premium"])) {
             Sprite img = this.getSprite(cardImages["premium-full"]);
@@ -612,8 +612,8 @@ public class CardBuilderCard : MonoBehaviour {
 
     // render card full
     private void renderCardFull(Dictionary<string,string> cardData, Dictionary<string, string> cardImages, float width, float height) {
-        float costX;
-        float costY;
+        float iconX;
+        float iconY;
         Dictionary<string,string> p = cardData;
 
         this.renderCardFullImage(cardData, cardImages, width, height);
@@ -622,15 +622,15 @@ public class CardBuilderCard : MonoBehaviour {
         if(cardImages.ContainsKey("setIcon")) {
             if(p["cardType"] == CardBuilderHelper.CARD_TYPE_EVENT) {
                 Sprite img = this.getSprite(cardImages["setIcon"]);
-                costX = 550;
-                costY = 510;
-                if(img) { this.drawImage(cardImages["setIcon"], costX*float.Parse(p["scaleX"]), costY*float.Parse(p["scaleY"]), 29*float.Parse(p["scaleX"]), 29*float.Parse(p["scaleY"])); }
+                iconX = 550;
+                iconY = 510;
+                if(img) { this.drawImage(cardImages["setIcon"], iconX*float.Parse(p["scaleX"]), iconY*float.Parse(p["scaleY"]), 29*float.Parse(p["scaleX"]), 29*float.Parse(p["scaleY"])); }
             } else {
                 Sprite img = this.getSprite(cardImages["setIcon"]);
-                costX = 356;
-                costY = 557;
-                if(bool.Parse(p["bActionRuins"])) costY -= 3;
-                if(img) { this.drawImage(cardImages["setIcon"], costX*float.Parse(p["scaleX"]), costY*float.Parse(p["scaleY"]), 29*float.Parse(p["scaleX"]), 29*float.Parse(p["scaleY"])); }
+                iconX = 356;
+                iconY = 557;
+                if(bool.Parse(p["bActionRuins"])) iconY -= 3;
+                if(img) { this.drawImage(cardImages["setIcon"], iconX*float.Parse(p["scaleX"]), iconY*float.Parse(p["scaleY"]), 29*float.Parse(p["scaleX"]), 29*float.Parse(p["scaleY"])); }
             }
         }
         if(p.ContainsKey("premium") && bool.Parse(p["premium"])) {
@@ -679,8 +679,8 @@ public class CardBuilderCard : MonoBehaviour {
 
     // render card half 
     private void internalRenderHalfCard(Dictionary<string,string> cardData, Dictionary<string, string> cardImages, bool includeText, float width, float height) {
-        float costX;
-        float costY;
+        float posX;
+        float posY;
         Dictionary<string,string> p = cardData;
         Sprite img;
 
@@ -693,7 +693,7 @@ public class CardBuilderCard : MonoBehaviour {
         // On half cards the name size is pre-scaled, while the type size stays unscaled because
         // renderCardType multiplies by scale.
         int p_cardNameFontSize = Mathf.RoundToInt(int.Parse(p["cardNameFontSize"]) * p_scale);
-        int p_cardTypeFontSize2 = Mathf.RoundToInt(float.Parse(p["cardTypeFontSize"]));
+        int p_cardTypeFontSize = Mathf.RoundToInt(float.Parse(p["cardTypeFontSize"]));
         // Sizes changed below reach renderCardType through pData; the stored size is put back at
         // the end, so repeated renders start from it.
         string cardTypeFontSize = p["cardTypeFontSize"];
@@ -704,8 +704,8 @@ public class CardBuilderCard : MonoBehaviour {
         if(p_scale < 0.3) {
             if(p_cardType == CardBuilderHelper.CARD_TYPE_VICTORY || p_cardType == CardBuilderHelper.CARD_TYPE_TREASURE || p_cardType == CardBuilderHelper.CARD_TYPE_CURSE || p_cardType == "treasure-potion") {
                 p_cardNameFontSize += 2;
-                p_cardTypeFontSize2 += Mathf.RoundToInt(2 / p_scale);
-                p["cardTypeFontSize"] = string.Empty+p_cardTypeFontSize2;
+                p_cardTypeFontSize += Mathf.RoundToInt(2 / p_scale);
+                p["cardTypeFontSize"] = string.Empty+p_cardTypeFontSize;
             }
         }
 
@@ -738,8 +738,8 @@ public class CardBuilderCard : MonoBehaviour {
                 img = this.getSprite(cardImages["frameHalfImage"]);
                 if(img) { this.drawImage(cardImages["frameHalfImage"], 0, 0, float.Parse(p["width"] ), float.Parse(p["height"])); }
                 this.renderText(212*float.Parse(p["scaleX"]), 72*float.Parse(p["scaleY"]), CardBuilderHelper.FONT_TRAJAN_PRO, p_cardNameFontSize, CardBuilderHelper.FONT_STYLE_BOLD, p["cardName"], CardBuilderHelper.FILL_STYLE_BLACK);
-                costX = 212;
-                this.renderCardType(p, costX, 294);
+                posX = 212;
+                this.renderCardType(p, posX, 294);
                 break;
             case CardBuilderHelper.CARD_TYPE_VICTORY:
                 img = this.getSprite(cardImages["frameHalfImage"]);
@@ -757,25 +757,25 @@ public class CardBuilderCard : MonoBehaviour {
                 if(bool.Parse(p["bTreasurePotion"])) cardNameY += 9;
                 this.renderText(212*float.Parse(p["scaleX"]), cardNameY*float.Parse(p["scaleY"]), CardBuilderHelper.FONT_TRAJAN_PRO, p_cardNameFontSize, CardBuilderHelper.FONT_STYLE_BOLD, p["cardName"], CardBuilderHelper.FILL_STYLE_BLACK);
                 if(bool.Parse(p["bActionActtackWithPotion"])) {
-                    p_cardTypeFontSize2 -= 2;
-                    p["cardTypeFontSize"] = string.Empty+p_cardTypeFontSize2;
+                    p_cardTypeFontSize -= 2;
+                    p["cardTypeFontSize"] = string.Empty+p_cardTypeFontSize;
                     this.renderCardType(p, 250, 322);
                 } else {
-                    costX = 236;
-                    costY = 322;
+                    posX = 236;
+                    posY = 322;
                     if(bool.Parse(p["bTreasurePotion"])) {
                         // Potion treasures raise the type line by 30. Ruins and several dual types
                         // raise it by 4. Illustrated treasures also shift it 15 left.
-                        costY -= 30;
+                        posY -= 30;
                     } else if(bool.Parse(p["bActionRuins"])) {
-                        costY -= 4;
+                        posY -= 4;
                     } else if(bool.Parse(p["bReactionShelter"]) || bool.Parse(p["bTreasureVictory"]) || bool.Parse(p["bTreasureReaction"]) || bool.Parse(p["bVictoryReaction"])) {
-                        costY -= 4;
+                        posY -= 4;
                     } else if(bool.Parse(p["bTreasureIllustrated"])) {
-                        costX -= 15;
-                        costY -= 4;
+                        posX -= 15;
+                        posY -= 4;
                     }
-                    this.renderCardType(p, costX, costY);
+                    this.renderCardType(p, posX, posY);
                 }
                 if(includeText) this.renderCardText(cardData, 212*float.Parse(p["scaleX"]), 182*float.Parse(p["scaleY"]), cardImages, false, float.Parse(p["scale"]));
                 break;
@@ -785,11 +785,11 @@ public class CardBuilderCard : MonoBehaviour {
             this.setCosts(p["cardCost"], p["cardCoin"]);
             if(cardImages.ContainsKey("setIcon")) {
                 img = this.getSprite(cardImages["setIcon"]);
-                costX = 356;
-                costY = 305;
+                posX = 356;
+                posY = 305;
                 // Curse and victory half frames put the set icon 20 units higher.
-                if(isCurse || bool.Parse(p["bVictory"])) costY -= 20;
-                if(img) { this.drawImage(cardImages["setIcon"], costX*float.Parse(p["scaleX"]), costY*float.Parse(p["scaleY"]), 29*float.Parse(p["scaleX"]), 29*float.Parse(p["scaleY"])); }
+                if(isCurse || bool.Parse(p["bVictory"])) posY -= 20;
+                if(img) { this.drawImage(cardImages["setIcon"], posX*float.Parse(p["scaleX"]), posY*float.Parse(p["scaleY"]), 29*float.Parse(p["scaleX"]), 29*float.Parse(p["scaleY"])); }
             }
 
         if(p.ContainsKey("premium") && bool.Parse(p["premium"])) {
@@ -842,7 +842,7 @@ public class CardBuilderCard : MonoBehaviour {
         this.createCostContent();
         // Drawing goes to whatever pContent points at, so it is redirected to the cost layer for
         // the switch and restored afterwards.
-        RectTransform st = this.pContent;
+        RectTransform savedContent = this.pContent;
         this.pContent = this.pCostContent;
         switch(this.pDisplayMode) {
             case "FRONT_IMAGE":
@@ -855,7 +855,7 @@ public class CardBuilderCard : MonoBehaviour {
             case "HALFTEXT"     : this.costHalfCard(this.pData); break;
             default: break;
         }
-        this.pContent = st;
+        this.pContent = savedContent;
         this.pCurrentCost = this.pData["cardCost"];
         this.pData["cardCost"] = cardCost;
         this.pData["costColor"] = costColor;
@@ -878,7 +878,7 @@ public class CardBuilderCard : MonoBehaviour {
             this.pData["coinColor"] = this.getValueColor(cardCoin, coin);
         }
         this.createCoinContent();
-        RectTransform st = this.pContent;
+        RectTransform savedContent = this.pContent;
         this.pContent = this.pCoinContent;
         switch(this.pDisplayMode) {
             case "FRONT_IMAGE":
@@ -891,7 +891,7 @@ public class CardBuilderCard : MonoBehaviour {
             case "HALFTEXT"     : this.coinHalfCard(this.pData); break;
             default: break;
         }
-        this.pContent = st;
+        this.pContent = savedContent;
         this.pCurrentCoin = this.pData["cardCoin"];
         this.pData["cardCoin"] = cardCoin;
         this.pData["coinColor"] = coinColor;
@@ -1164,23 +1164,23 @@ public class CardBuilderCard : MonoBehaviour {
         float curX;
         float curY = 0;
 
-        List<List<Dictionary<string,string>>> p = this.parseCardText(cardData["text"], cardName, scale);
-        List<CardBuilderTextLineData> p2 = this.calculateWidth(p, cardName, scale);
+        List<List<Dictionary<string,string>>> parsedLines = this.parseCardText(cardData["text"], cardName, scale);
+        List<CardBuilderTextLineData> measuredLines = this.calculateWidth(parsedLines, cardName, scale);
 
-        foreach(CardBuilderTextLineData lpData in p2) {
+        foreach(CardBuilderTextLineData lpData in measuredLines) {
             curY += lpData.pHeight;
         }
         // The block starts half its total height above startPointY, so it is vertically centred
         // there. Three 30-high lines centred at 440 start at 395.
         curY = startPointY - curY/2;
 
-        int len = p2.Count;       
+        int len = measuredLines.Count;       
         for(int lp = 0; lp < len; lp++) {
 
-            List<Dictionary<string,string>> intLine = p2[lp].pLine;
+            List<Dictionary<string,string>> intLine = measuredLines[lp].pLine;
             // Each line is centred horizontally on its own measured width.
-            curX = startPointX - (p2[lp].pWidth/2);
-            float halfHeight = p2[lp].pHeight/2;
+            curX = startPointX - (measuredLines[lp].pWidth/2);
+            float halfHeight = measuredLines[lp].pHeight/2;
 
             int lineLen = intLine.Count;
             for(int lp2 = 0; lp2 < lineLen; lp2++) {
@@ -1230,7 +1230,7 @@ public class CardBuilderCard : MonoBehaviour {
 
                 curX += width;
             }
-            curY += p2[lp].pHeight;
+            curY += measuredLines[lp].pHeight;
         }
     }
 
@@ -1775,9 +1775,9 @@ public class CardBuilderCard : MonoBehaviour {
         if(!img) return;
 
         float PIC_SIZE = 354;        
-        float illustrationWidthRation = PIC_SIZE/img.rect.width;
-        float imageWidth = img.rect.width*illustrationWidthRation;
-        float imageHeight = img.rect.height*illustrationWidthRation;
+        float illustrationWidthRatio = PIC_SIZE/img.rect.width;
+        float imageWidth = img.rect.width*illustrationWidthRatio;
+        float imageHeight = img.rect.height*illustrationWidthRatio;
 
         float imgX = centerX-imageWidth/2;
         float imgY = centerY-imageHeight/2;
@@ -1794,9 +1794,9 @@ public class CardBuilderCard : MonoBehaviour {
 
         // Event illustrations use a width of 760.
         float PIC_SIZE = 760;        
-        float illustrationWidthRation = PIC_SIZE/img.rect.width;
-        float imageWidth = img.rect.width*illustrationWidthRation;
-        float imageHeight = img.rect.height*illustrationWidthRation;
+        float illustrationWidthRatio = PIC_SIZE/img.rect.width;
+        float imageWidth = img.rect.width*illustrationWidthRatio;
+        float imageHeight = img.rect.height*illustrationWidthRatio;
 
         float imgX = centerX-imageWidth/2;
         float imgY = centerY-imageHeight/2;
