@@ -319,8 +319,8 @@ public class CardBuilderCard : MonoBehaviour {
     private Dictionary<string,string> unifyCardData(Dictionary<string,string> cardData, Dictionary<string,string> newValues, float width, float height, bool bHalfSize) {
         Dictionary<string,string> graphData = new Dictionary<string,string>();
 
-        float W = bHalfSize ? 424 : 424;
-        float H = bHalfSize ? 368 : 640;
+        float W = bHalfSize ? CardBuilderGlobal.HalfSizeW : CardBuilderGlobal.FullSizeW;
+        float H = bHalfSize ? CardBuilderGlobal.HalfSizeH : CardBuilderGlobal.FullSizeH;
 
         if(width == 0) width = W;
         if(height == 0) height = H;
@@ -606,7 +606,7 @@ public class CardBuilderCard : MonoBehaviour {
             Sprite img = this.getSprite(cardImages["bane-full"]);
             // The bane is centred horizontally and placed a quarter of the free vertical space
             // down, in 424x640 units. A 200x100 sprite at scale 1 goes to x=112, y=135.
-            this.pBane = this.drawImage(cardImages["bane-full"], (424-img.rect.width)*float.Parse(p["scaleX"])/2, (640-img.rect.height)*float.Parse(p["scaleY"])/4, img.rect.width*float.Parse(p["scaleX"]), img.rect.height*float.Parse(p["scaleY"]));
+            this.pBane = this.drawImage(cardImages["bane-full"], (CardBuilderGlobal.FullSizeW-img.rect.width)*float.Parse(p["scaleX"])/2, (CardBuilderGlobal.FullSizeH-img.rect.height)*float.Parse(p["scaleY"])/4, img.rect.width*float.Parse(p["scaleX"]), img.rect.height*float.Parse(p["scaleY"]));
         }
     }
 
@@ -639,7 +639,7 @@ public class CardBuilderCard : MonoBehaviour {
         }
         if(p.ContainsKey("bane") && bool.Parse(p["bane"])) {
             Sprite img = this.getSprite(cardImages["bane-full"]);
-            this.pBane = this.drawImage(cardImages["bane-full"], (424-img.rect.width)*float.Parse(p["scaleX"])/2, (640-img.rect.height)*float.Parse(p["scaleY"])/4, img.rect.width*float.Parse(p["scaleX"]), img.rect.height*float.Parse(p["scaleY"]));
+            this.pBane = this.drawImage(cardImages["bane-full"], (CardBuilderGlobal.FullSizeW-img.rect.width)*float.Parse(p["scaleX"])/2, (CardBuilderGlobal.FullSizeH-img.rect.height)*float.Parse(p["scaleY"])/4, img.rect.width*float.Parse(p["scaleX"]), img.rect.height*float.Parse(p["scaleY"]));
         }
     }
 
@@ -667,7 +667,7 @@ public class CardBuilderCard : MonoBehaviour {
             bane = this.drawImage("/default/images/bane-half", 0, 0, float.Parse(this.pData["width"]), float.Parse(this.pData["height"]));
         } else {
             imgToGet = this.getSprite("/default/images/bane-full");
-            bane = this.drawImage("/default/images/bane-full", (424-imgToGet.rect.width)*float.Parse(this.pData["scaleX"])/2, (640-imgToGet.rect.height)*float.Parse(this.pData["scaleY"])/4, imgToGet.rect.width*float.Parse(this.pData["scaleX"]), imgToGet.rect.height*float.Parse(this.pData["scaleY"]));
+            bane = this.drawImage("/default/images/bane-full", (CardBuilderGlobal.FullSizeW-imgToGet.rect.width)*float.Parse(this.pData["scaleX"])/2, (CardBuilderGlobal.FullSizeH-imgToGet.rect.height)*float.Parse(this.pData["scaleY"])/4, imgToGet.rect.width*float.Parse(this.pData["scaleX"]), imgToGet.rect.height*float.Parse(this.pData["scaleY"]));
         }
         
         // The bane overlay is given RaycastIgnore so it does not take pointer hits meant for the
