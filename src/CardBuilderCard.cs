@@ -202,18 +202,14 @@ public class CardBuilderCard : MonoBehaviour {
             id = "stash";
         }
 
-        // Fixes w, h and halfs from the public fields at this point. Changing pWidth, pHeight or
-        // pIsHalf later needs another setCard.
+        // The size and half flag are read from pWidth, pHeight and pIsHalf at this point. Changing
+        // them later needs another setCard.
         JSONNode cardData =  DataManager.i().getDataCard(id).pDataCard;
         Dictionary<string,string> dic = this.getDictionaryData(cardData);
         this.pCardImages = this.getCardImages(dic);
 
         Dictionary<string,string> newValues = new Dictionary<string,string>();
-        float w = this.pWidth;
-        float h = this.pHeight;
-        bool halfs = this.pIsHalf;
-        dic = this.unifyCardData(dic, newValues, w, h, halfs);
-        this.pData = dic;
+        this.pData = this.unifyCardData(dic, newValues, this.pWidth, this.pHeight, this.pIsHalf);
     }
 
     /// <summary>
