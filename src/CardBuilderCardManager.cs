@@ -38,7 +38,7 @@ public class CardBuilderCardManager : MonoBehaviour {
 		_instance = null;
 	}
 
-	private void setTranform(CardBuilderCard card, Transform zoneTransform) {
+	private void setTransform(CardBuilderCard card, Transform zoneTransform) {
 		DomUtils.AddParentLast (card.transform, zoneTransform);			
 		card.transform.localPosition = new Vector3(0, 0, 0);			
 		card.transform.localRotation = Quaternion.Euler (0, 0, 0);			
@@ -80,11 +80,11 @@ public class CardBuilderCardManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Builds one inactive card under this manager; setTranform activates it when it is placed in a
+	/// Builds one inactive card under this manager; setTransform activates it when it is placed in a
 	/// zone.
 	/// </summary>
 	private CardBuilderCard createFromId(string cardId) {
-		Transform toCard = (Transform)Instantiate(cardPrefab, transform.position, Quaternion.Euler(0, 0, 0));
+		Transform toCard = Instantiate(cardPrefab, transform.position, Quaternion.Euler(0, 0, 0));
 		CardBuilderCard card = toCard.GetComponentInChildren<CardBuilderCard>();
 		
 		DomUtils.AddParentLast (card.transform, this.transform);
@@ -106,10 +106,10 @@ public class CardBuilderCardManager : MonoBehaviour {
 		}
 		//CARD SPECIAL TO GRAPHIC COST
 		else if (cardId.Contains("setCardCostGraphic_")) {
-			string tCost = cardId.Split ('_')[1];			
+			string tIllustration = cardId.Split ('_')[1];			
 			string tCardId = cardId.Split ('_')[2];			
 			card.setCard (tCardId);			
-			card.setIllustration (tCost);			
+			card.setIllustration (tIllustration);			
 			card.setDisplayMode("FRONT_IMAGE");			
 			// Grouped by the real card id so that setGraphicCosts can update every graphic copy of
 			// that card.
@@ -176,7 +176,7 @@ public class CardBuilderCardManager : MonoBehaviour {
 			if (pCards[cardId].Count > 0) {
 				card = pCards[cardId][0];
 				pCards[cardId].RemoveAt(0);
-				setTranform(card, zoneTransform);
+				setTransform(card, zoneTransform);
 				// Costs are copied again on reuse, since they may have changed while the card sat
 				// in the pool.
 				setCostCardBuilder(card);
@@ -189,7 +189,7 @@ public class CardBuilderCardManager : MonoBehaviour {
 				// A fresh card already took its cost in createFromId, so setCostCardBuilder is not
 				// repeated here.
 				card = createFromId(cardId);
-				setTranform(card, zoneTransform);
+				setTransform(card, zoneTransform);
 				if (pCardsUse.ContainsKey (cardId)) {
 					pCardsUse[cardId].Add (card);
 				}
