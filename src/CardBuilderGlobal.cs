@@ -21,8 +21,8 @@ public class CardBuilderGlobal
 	public const string DisplayMode_HALF_IMAGE = "HALFIMAGE";
 	public const string DisplayMode_HALF_TEXT = "HALFTEXT";
 	
-	public const string Fonts_0 = "TrajanPro";
-	public const string Fonts_1 = "MinionPro-BoldCn";
+	public const string Fonts_TRAJAN_PRO = "TrajanPro";
+	public const string Fonts_MINION_PRO_BOLD_CN = "MinionPro-BoldCn";
 	
 	public const string ObjectTemplateTags_TAG_SET = "Dominion Expansion";
 	public const string ObjectTemplateTags_TAG_CARD = "Dominion Card";
@@ -62,7 +62,7 @@ public class CardBuilderHelper
 	public const string FONT_STYLE_ITALIC = "italic";
 
 	/// Font names, keys of CardBuilderCard's text prefabs
-	public const string FONT_TRAJAN_PRO = CardBuilderGlobal.Fonts_0;
+	public const string FONT_TRAJAN_PRO = CardBuilderGlobal.Fonts_TRAJAN_PRO;
 	public const string FONT_TIMES_NEW_ROMAN = "Times New Roman";
 
 	/// <summary>
@@ -288,7 +288,7 @@ public class CardBuilderType
 	public const string ACTION = "action";
 	public const string ACTION_ATTACK = "action-attack";
 	public const string ACTION_REACTION = "action-reaction";
-	public const string ACTION_DURACTION = "action-duration";
+	public const string ACTION_DURATION = "action-duration";
 	public const string ACTION_VICTORY = "action-victory";
 	public const string ACTION_RUINS = "action-ruins";
 	public const string ACTION_SHELTER = "action-shelter";
@@ -322,7 +322,7 @@ public class CardBuilderType
 	public const string TREASURE_RESERVE = "treasure-reserve";
 	public const string ACTION_RESERVE_VICTORY = "action-reserve-victory";
 	public const string ACTION_DURATION_REACTION = "action-duration-reaction";
-	public const string ACTION_ATTACK_DURACTION = "action-attack-duration";
+	public const string ACTION_ATTACK_DURATION = "action-attack-duration";
 	//Adventures
 	public const string ACTION_TRAVELLER = "action-traveller";
 	public const string TREASURE_ATTACK = "treasure-attack";
