@@ -45,8 +45,8 @@ public class CardBuildCardZoom : MonoBehaviour {
 		}else if (id.Contains("setCardCostGraphic_")){
 			// Expects "setCardCostGraphic_<illustration>_<card>", with underscores as separators;
 			// the card id must contain no underscore.
-			string illustration=id.Split("_"[0])[1];
-			string idCard=id.Split("_"[0])[2];
+			string illustration=id.Split('_')[1];
+			string idCard=id.Split('_')[2];
 			pPrefabCard.setCard(idCard);
 			pPrefabCard.setIllustration(illustration);
 		}else{
