@@ -367,13 +367,13 @@ public class CampaignMap : ScreenWithBackButton {
 		subMapTitleBannerBg.color = getColorForSubMapBanner(setAndAct[0]);
 
 		if(userIndicator == null) {
-			userIndicator = (GameObject)Instantiate(userIndicatorPrefab);
+			userIndicator = Instantiate(userIndicatorPrefab);
 			userIndicator.transform.SetParent(subMap.transform);
 		}
 		userIndicator.transform.SetAsLastSibling();
 
 		if(userIndicator == null) {
-			userIndicator = (GameObject)Instantiate(userIndicatorPrefab);
+			userIndicator = Instantiate(userIndicatorPrefab);
 			userIndicator.transform.SetParent(subMap.transform);
 		}
 		userIndicator.transform.SetAsLastSibling();
@@ -686,7 +686,7 @@ public class CampaignMap : ScreenWithBackButton {
 			GameObject btnGO = levelButtonPool[level-1];
 
 			if (btnGO == null) {
-				btnGO = (GameObject) Instantiate(levelButtonPrefab);
+				btnGO = Instantiate(levelButtonPrefab);
 				levelButtonPool[level-1] = btnGO;
 			}
 			btnGO.name = "level" + level;
@@ -783,7 +783,7 @@ public class CampaignMap : ScreenWithBackButton {
 				GameObject btnGO = levelButtonPool[level-1];
 
 				if (btnGO == null) {
-					btnGO = (GameObject) Instantiate(levelButtonPrefab);
+					btnGO = Instantiate(levelButtonPrefab);
 					levelButtonPool[level-1] = btnGO;
 				}
 				
@@ -1124,7 +1124,7 @@ public class CampaignMap : ScreenWithBackButton {
 
 		if(campaignPreScreen == null) {
 			GameObject cpsGameObj = (GameObject)Resources.Load("Prefab/CampaignMap/CampaignPreScreen", typeof(GameObject));
-			GameObject instGameObj = GameObject.Instantiate(cpsGameObj) as GameObject;
+			GameObject instGameObj = GameObject.Instantiate(cpsGameObj);
 			RectTransform instRect = instGameObj.GetComponent<RectTransform>();
 			// The pre-screen is moved to the end, then one step back, so it sits just below the
 			// last sibling.

@@ -153,7 +153,7 @@ public class CampaignPreScreen : ScreenWithBackButton {
 
             string card = dataCards[i].pId;
 
-            GameObject newCard = Instantiate(storeCardPrefab.gameObject) as GameObject;
+            GameObject newCard = Instantiate(storeCardPrefab.gameObject);
             StoreCard storeCard = newCard.GetComponent<StoreCard>();
             storeCard.setCard(card);
             newCard.SetActive(true);
@@ -168,7 +168,7 @@ public class CampaignPreScreen : ScreenWithBackButton {
 
         int counter = 0;
         foreach (string card in userDeck.Keys) {
-            GameObject newCard = Instantiate(storeCardPrefab.gameObject) as GameObject;
+            GameObject newCard = Instantiate(storeCardPrefab.gameObject);
             StoreCard storeCard = newCard.GetComponent<StoreCard>();
             storeCard.pIsFullCard = true;
             storeCard.setCard(card);
@@ -201,7 +201,7 @@ public class CampaignPreScreen : ScreenWithBackButton {
 
         counter = 0;
         foreach (string card in botDeck.Keys) {
-            GameObject newCard = Instantiate(storeCardPrefab.gameObject) as GameObject;
+            GameObject newCard = Instantiate(storeCardPrefab.gameObject);
             StoreCard storeCard = newCard.GetComponent<StoreCard>();
             storeCard.pIsFullCard = true;
             storeCard.setCard(card);

@@ -51,7 +51,7 @@ public class KingdomCardHolder : MonoBehaviour
 
         // The name is copied into a local so the click listener keeps this card's name.
         string send = cardName;
-        ((UnityEvent)btn.onClick).AddListener(delegate { clickCard(send); });
+        btn.onClick.AddListener(delegate { clickCard(send); });
 
         setBackgroundActive(false);
         closeButton.gameObject.SetActive(showCloseButton);

@@ -147,7 +147,7 @@ public class MainMenuOptions : MonoBehaviour
         int endIndex = resolutions.Count - 1;
         for (int i = endIndex; i >= 0; --i)
         {
-            Resolution res = (Resolution)resolutions[i];
+            Resolution res = resolutions[i];
             if (res.height < resolution.height)
             {
                 return res;

@@ -105,7 +105,7 @@ public class StoreCard : MonoBehaviour
     /// </summary>
     private void createCard(string id)
     {
-        Transform t = (Transform)Instantiate(pPrefabCard.transform, pPrefabCard.transform.position, pPrefabCard.transform.rotation);
+        Transform t = Instantiate(pPrefabCard.transform, pPrefabCard.transform.position, pPrefabCard.transform.rotation);
         DomUtils.AddParentLast(t, pPrefabCard.transform.parent);
         t.localScale = pPrefabCard.transform.localScale;
         pOldCard = t.GetComponent<CardBuilderCard>();

@@ -91,7 +91,7 @@ public class StoreTopSetInfoCards : ScreenWithBackButton {
     {
         if(indexCard >= pCards.Count)
         {
-            StoreCard newCard = (StoreCard)Instantiate( pPrefab, getTransformPosition( indexCard ), pPrefab.transform.rotation );
+            StoreCard newCard = Instantiate( pPrefab, getTransformPosition( indexCard ), pPrefab.transform.rotation );
             DomUtils.AddParentLast( newCard.transform, pPrefab.transform.parent );
             newCard.transform.localScale = new Vector3(1, 1, 1);
             pCards.Add( newCard );
@@ -146,7 +146,7 @@ public class StoreTopSetInfoCards : ScreenWithBackButton {
     void setScrollContentSize(int countCard) {
         float width = pScrollContent.sizeDelta.x;
         // Each row is 141 units tall; e.g. 10 cards in 4 columns gives 3 rows, 423 units.
-        float height = 141 * Mathf.CeilToInt( (float)countCard / (float)countCol() );
+        float height = 141 * Mathf.CeilToInt( (float)countCard / countCol() );
         pScrollContent.sizeDelta = new Vector2( width, height );
 
         // The scrollbar is shown only when the rows exceed 600 units.

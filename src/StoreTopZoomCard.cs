@@ -41,7 +41,7 @@ public class StoreTopZoomCard : ScreenWithBackButton {
             DestroyImmediate( pOldCard.gameObject );
         }
 
-        Transform tran = (Transform)Instantiate( pPrefabCard.transform, pPrefabCard.transform.position, pPrefabCard.transform.rotation );
+        Transform tran = Instantiate( pPrefabCard.transform, pPrefabCard.transform.position, pPrefabCard.transform.rotation );
         DomUtils.AddParentLast( tran, pPrefabCard.transform.parent );
         tran.localScale = pPrefabCard.transform.localScale;
         pOldCard = tran.GetComponent< CardBuilderCard >();
