@@ -551,7 +551,7 @@ public class CampaignMap : ScreenWithBackButton {
 			string set = progressList[i]["set"].Value;
 			string level = progressList[i]["level"].Value;
 			
-			int levelNum = 0;
+			int levelNum;
 			int.TryParse(level, out levelNum);
 			// The server's "level" is the next level to play, so one less is the number completed.
 			// For example, "5" gives 4 and shows "4/20". A missing or unparsable value gives -1,
@@ -819,7 +819,7 @@ public class CampaignMap : ScreenWithBackButton {
 	//
 	private string[] getSetAndActFromAreaName(string areaName) {
 
-		int i = 0;
+		int i;
 		for(i = 0; i < tutorialAreas.Length; ++i) {
 			if (tutorialAreas[i].name == areaName) {
 				// Each result holds the set name, the 1-based act from the area's index in its
@@ -1171,8 +1171,8 @@ public class CampaignMap : ScreenWithBackButton {
 		if(result != "OK") {
 			// Polling started in playCampaign is stopped when the server refuses the match.
 			DomClient.stopPollingGameMessages();
-			string title = "Campaign";
-			string msg = string.Empty;
+			string title;
+			string msg;
 			// With result code 19 the result string is expected as "title:message" and is split at
 			// the first colon into the two parts; without a colon it is all title.
 			if(node["resultCode"].AsInt == 19) {

@@ -254,7 +254,7 @@ public class KingdomGrid : MonoBehaviour
         {
             if (cardSorter.card.selectable)
             {
-                bool shouldBeSelectable = false;
+                bool shouldBeSelectable;
                 if (selectingBaneCard)
                 {
                     shouldBeSelectable = (cardSorter.data.pPotionCost == 0 && (cardSorter.data.pCost == 2 || cardSorter.data.pCost == 3));
