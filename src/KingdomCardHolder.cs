@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Events;
 
 /// <summary>
 /// One slot in the selected-cards panel; it shows a card or, when empty, its background.
@@ -49,9 +48,7 @@ public class KingdomCardHolder : MonoBehaviour
 
         Button btn = cardGO.GetComponent<Button>();
 
-        // The name is copied into a local so the click listener keeps this card's name.
-        string send = cardName;
-        btn.onClick.AddListener(delegate { clickCard(send); });
+        btn.onClick.AddListener(delegate { clickCard(cardName); });
 
         setBackgroundActive(false);
         closeButton.gameObject.SetActive(showCloseButton);

@@ -159,8 +159,7 @@ public class MainMenuOptions : MonoBehaviour
 
     public static Resolution getResolution()
     {
-        Resolution resolution = Screen.currentResolution;
-        return resolution;
+        return Screen.currentResolution;
     }
 
     public static void setResolution(int width, int height, bool fs)
