@@ -10,7 +10,7 @@ public class CampaignMapZoom : MonoBehaviour {
     public ScrollRectOV pScroll;
 
     float zoomSpeed = -4;
-    float currenZoom = 1;
+    float currentZoom = 1;
 
     float maxZoom = 2;
 
@@ -28,7 +28,7 @@ public class CampaignMapZoom : MonoBehaviour {
         // After the first disable, zoom and position are restored from the values saved in
         // OnDisable.
         if (isSaveZoom) {
-            currenZoom = saveZoom;
+            currentZoom = saveZoom;
             setZoom();
             transform.localPosition = savePos;
         } else if (!MainMenu.i().pPhoneFirstUser) {
@@ -41,7 +41,7 @@ public class CampaignMapZoom : MonoBehaviour {
         MainMenu.i().pPhoneFirstUser = true;
         pPos = transform.localPosition * 1f;
         if (value) {
-            currenZoom = maxZoom;
+            currentZoom = maxZoom;
             setZoom();
 
             // At full zoom the map is recentred on its parent.
@@ -51,7 +51,7 @@ public class CampaignMapZoom : MonoBehaviour {
 
     void OnDisable() {
         savePos = transform.localPosition*1f;
-        saveZoom = currenZoom;
+        saveZoom = currentZoom;
         isSaveZoom = true;
 
         // The saved zoom is kept; only the live transform goes back to scale 1.
@@ -59,16 +59,16 @@ public class CampaignMapZoom : MonoBehaviour {
     }
 
     void resetZoom() {
-        currenZoom = minZoom;
+        currentZoom = minZoom;
         setZoom();
     }
 
     void setZoom() {
-        transform.localScale = currenZoom * Vector3.one;
+        transform.localScale = currentZoom * Vector3.one;
 
         // Scrolling only makes sense when zoomed in; at minimum zoom the map snaps back to its
         // rest position.
-        pScroll.enabled = currenZoom > minZoom;
+        pScroll.enabled = currentZoom > minZoom;
         if (!pScroll.enabled) {
             transform.localPosition = pPos;
         }
@@ -101,13 +101,13 @@ public class CampaignMapZoom : MonoBehaviour {
             // the fingers by half the screen height adds 4, which the clamp below limits to 2.
             deltaMagnitudeDiff = deltaMagnitudeDiff/(Screen.height*0.5f);
 
-            currenZoom += deltaMagnitudeDiff * zoomSpeed;
-            if (currenZoom > maxZoom) {
-                currenZoom = maxZoom;
-            } else if (currenZoom < minZoom) {
-                currenZoom = minZoom;
+            currentZoom += deltaMagnitudeDiff * zoomSpeed;
+            if (currentZoom > maxZoom) {
+                currentZoom = maxZoom;
+            } else if (currentZoom < minZoom) {
+                currentZoom = minZoom;
             }
-            transform.localScale = currenZoom * Vector3.one;
+            transform.localScale = currentZoom * Vector3.one;
 
             // Scrolling is held off during the pinch and only re-evaluated once every finger has
             // lifted.
