@@ -1038,7 +1038,7 @@ public class CampaignMap : ScreenWithBackButton {
 		string enemyAvatar = string.Empty;
 		bool enemyFound = false;
 		bool humanFound = false;
-		SortedList<string,int> dPileDeck = new SortedList<string, int>();
+		SortedList<string,int> humanDeck = new SortedList<string, int>();
 		SortedList<string,int> enemyDeck = new SortedList<string, int>();
 		for( int i = 0; i < node["players"].Count; ++i) {
 			if (node["players"][i]["who"].Value != "Human") {
@@ -1056,7 +1056,7 @@ public class CampaignMap : ScreenWithBackButton {
 				if(!humanFound) {
 					var jObj = node["players"][i]["startingDeck"].AsObject;
 					foreach(string key in jObj.m_Dict.Keys) {
-						dPileDeck.Add(key, node["players"][i]["startingDeck"][key].AsInt);
+						humanDeck.Add(key, node["players"][i]["startingDeck"][key].AsInt);
 					}
 					humanFound = true;
 				}
@@ -1069,22 +1069,22 @@ public class CampaignMap : ScreenWithBackButton {
 		string[] kingPile = new string[node["kingdomDeck"].Count + node["eventCards"].Count + (node["baneCard"].Value != string.Empty ? 1:0)];
 		
 		var arrayDeck = node["kingdomDeck"].AsArray;
-		int uKing = 0;
+		int pileIndex = 0;
 		foreach(SimpleJSON.JSONNode kingCard in arrayDeck.Childs) {
-			kingPile[uKing]= kingCard.Value;
-			uKing++;
+			kingPile[pileIndex]= kingCard.Value;
+			pileIndex++;
 		}
 
 
 		if(node["baneCard"].Value != string.Empty) {
-			kingPile[uKing]= node["baneCard"].Value;
-			uKing++;
+			kingPile[pileIndex]= node["baneCard"].Value;
+			pileIndex++;
 		}
 
 		var arrayEvents = node["eventCards"].AsArray;
 		foreach(SimpleJSON.JSONNode eventCard in arrayEvents.Childs) {
-			kingPile[uKing]= eventCard.Value;
-			uKing++;
+			kingPile[pileIndex]= eventCard.Value;
+			pileIndex++;
 		}
 		
 		string specialSituation = string.Empty;
@@ -1140,7 +1140,7 @@ public class CampaignMap : ScreenWithBackButton {
         }
 		// Closing the pre-screen unlocks the level buttons again.
 		campaignPreScreen.closeDelegate = closedCampaignPreScreen;
-		campaignPreScreen.setupCampaignPrescreen(du.currentSet, du.currentAct, du.currentLevel, node["story"].Value, kingPile, dPileDeck, enemyDeck, enemyPlayer, enemyAvatar, node["favors"].AsInt, specialSituation, optionalNumber, eventName);
+		campaignPreScreen.setupCampaignPrescreen(du.currentSet, du.currentAct, du.currentLevel, node["story"].Value, kingPile, humanDeck, enemyDeck, enemyPlayer, enemyAvatar, node["favors"].AsInt, specialSituation, optionalNumber, eventName);
 		addToStack(campaignPreScreen);
     }
  
