@@ -339,9 +339,9 @@ public class CampaignPreScreen : ScreenWithBackButton {
     }
 
     public void colorAlphaUpdate(float val) {
-        Color oldAlpha = variantText.color;
-        oldAlpha.a = val;
-        variantText.color = oldAlpha;
+        Color color = variantText.color;
+        color.a = val;
+        variantText.color = color;
     }
 
     private int pingPongCount = 0;
