@@ -277,8 +277,8 @@ public class ChallengeDialogue : MonoBehaviour
 		currentUserPanel = null;
 		for(int i = 0; i < 6; i++)
 		{
-			ChallengePlayerPanel cu = getPanel(i);
-			cu.challengeUser = null;
+			ChallengePlayerPanel panel = getPanel(i);
+			panel.challengeUser = null;
 		}
 
 		gameObject.SetActive(false);
