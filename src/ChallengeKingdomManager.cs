@@ -169,27 +169,27 @@ public class ChallengeKingdomManager : MonoBehaviour, ComboBoxSelector.Listener,
 		//Response
 		//expansions[]: list of expansion names
 		//cards[]: list of card names
-		JSONNode ex = data["expansions"];
+		JSONNode expansionsNode = data["expansions"];
 		// "expansions" and "cards" are read without a null check; only "subexpansions" may be
 		// absent.
-		for (int i = 0; i < ex.Count; i++)
+		for (int i = 0; i < expansionsNode.Count; i++)
 		{
-			ownedExpansions.Add(ex[i].Value);
+			ownedExpansions.Add(expansionsNode[i].Value);
 		}
 
-		JSONNode ex2 = data["subexpansions"];
-		if (ex2 != null)
+		JSONNode subExpansionsNode = data["subexpansions"];
+		if (subExpansionsNode != null)
 		{
-			for (int i = 0; i < ex2.Count; i++)
+			for (int i = 0; i < subExpansionsNode.Count; i++)
 			{
-				ownedSubExpansions.Add(ex2[i].Value);
+				ownedSubExpansions.Add(subExpansionsNode[i].Value);
 			}
 		}
 		
-		JSONNode c = data["cards"];
-		for (int i = 0; i < c.Count; i++)
+		JSONNode cardsNode = data["cards"];
+		for (int i = 0; i < cardsNode.Count; i++)
 		{
-			ownedCards.Add(c[i].Value);
+			ownedCards.Add(cardsNode[i].Value);
 		}
 		
 		MainMenu.i().pKingdomBuilder.ownedSets = new KingdomOwnedSets(ownedExpansions, ownedSubExpansions, ownedCards);
@@ -316,8 +316,8 @@ public class ChallengeKingdomManager : MonoBehaviour, ComboBoxSelector.Listener,
 			// Backslashes are escaped before quotes so the quote escapes are not doubled. Example:
 			// a"b becomes a\"b.
 			string escapedName = (kingdom.name ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"");
-			string kingdomUpToDate = "\"deckName\":\"" + escapedName + "\"";
-			MessageManager.sendMessage("deleteDeck", kingdomUpToDate, deleteDeckResult, false);
+			string deckNameField = "\"deckName\":\"" + escapedName + "\"";
+			MessageManager.sendMessage("deleteDeck", deckNameField, deleteDeckResult, false);
 		}
 	}
 }
