@@ -209,8 +209,8 @@ public class ChallengePlayers : MonoBehaviour, ComboBoxSelector.Listener
             // -1 means the value was never saved, so the Seek Game preference is used instead.
             int vpToggleValue = DomUtils.getPrefInt("ChallengePlayer.useVPs", -1);
             vpToggle.isOn = vpToggleValue == -1 ? SeekGame.vpCountersPreferenceForChallengePlayers() : vpToggleValue == 1;
-            int ratedGametoggleValue = DomUtils.getPrefInt("ChallengePlayer.ratedGame", 1);
-            ratedToggle.isOn = ratedGametoggleValue == 1;
+            int ratedGameToggleValue = DomUtils.getPrefInt("ChallengePlayer.ratedGame", 1);
+            ratedToggle.isOn = ratedGameToggleValue == 1;
             suggestions = ChallengeManager.getSuggestions();
         }
     }
@@ -234,8 +234,8 @@ public class ChallengePlayers : MonoBehaviour, ComboBoxSelector.Listener
             // nothing has been sent yet.
             for (int index = 0; index < lastNamesSent.Count; index++)
             {
-                string namesents = lastNamesSent[index];
-                if (namesents == name)
+                string nameSent = lastNamesSent[index];
+                if (nameSent == name)
                 {
                     ChallengeUserField field = userFields[index];
                     field.showError(error);
