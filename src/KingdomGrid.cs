@@ -101,7 +101,7 @@ public class KingdomGrid : MonoBehaviour
         {
             if (this.searchFieldWasFocused)
             {
-                this.enterChat();
+                this.pickSingleSearchResult();
             }
             else if (!this.searchField.isFocused)
             {
@@ -115,7 +115,7 @@ public class KingdomGrid : MonoBehaviour
     /// Quick pick: runs only when the search leaves exactly one card that can be selected and is
     /// not yet selected, then clears the search so the current expansion shows again.
     /// </summary>
-    void enterChat()
+    void pickSingleSearchResult()
     {
         if (this.searchResults.Count == 1)
         {
