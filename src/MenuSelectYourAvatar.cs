@@ -92,10 +92,10 @@ public class MenuSelectYourAvatar : MonoBehaviour
 	
 	public void clickOK()
 	{
-		MainMenu _menu = MainMenu.i();
+		MainMenu menu = MainMenu.i();
 		string myAvatar = getList()[pIndex];
-		_menu.setProfileAvatar(myAvatar);
-		_menu.savingProfile = true;
+		menu.setProfileAvatar(myAvatar);
+		menu.savingProfile = true;
 		DomUser.i().updateProfileAvatar(myAvatar);
 		gameObject.SetActive(false);
 	}
@@ -137,8 +137,8 @@ public class MenuSelectYourAvatar : MonoBehaviour
 	}
 	public void clickRamdomLook(){
         // Range with int bounds excludes the maximum, so Count lets every entry be picked.
-        int rancIndex = UnityEngine.Random.Range(0,getList().Count);
-		pIndex = rancIndex;
+        int randomIndex = UnityEngine.Random.Range(0,getList().Count);
+		pIndex = randomIndex;
 		setImage();		
 	}
 	public void clickAvatar1()
