@@ -29,7 +29,7 @@ public class StorePackHighlight : MonoBehaviour
     private void Update()
     {
         // Alpha pulses between 0.5 and 1. |sin(3t)| has a period of about 1.05 seconds.
-        float Alpha = Mathf.Abs(Mathf.Sin(Time.time * 3)) * .5f + .5f;
-        pImg.color = new Color(pImg.color.r, pImg.color.g, pImg.color.b, Alpha);
+        float alpha = Mathf.Abs(Mathf.Sin(Time.time * 3)) * .5f + .5f;
+        pImg.color = new Color(pImg.color.r, pImg.color.g, pImg.color.b, alpha);
     }
 }
