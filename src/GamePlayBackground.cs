@@ -123,7 +123,7 @@ public class GamePlayBackground : MonoBehaviour {
 	}
      public void setImage(Image img,int index,float alpha){
 	     if (alpha>0){
-		     img.sprite = BackgroundLoader.getSpriteBackground((string)("ui_dominion_background_"+(index+1)));
+		     img.sprite = BackgroundLoader.getSpriteBackground("ui_dominion_background_"+(index+1));
 		    img.color=new Color(1.0f,1.0f,1.0f,alpha);
 		    img.gameObject.SetActive(true);
 	     }else{

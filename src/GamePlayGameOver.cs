@@ -263,7 +263,7 @@ public class GamePlayGameOver : MonoBehaviour
     /// </summary>
     private GamePlayGameOverPlayer createPlayer(int index)
     {
-        Transform transform = Instantiate(pPrefabPlayer.transform, pPrefabPlayer.transform.position, Quaternion.Euler(0, 0, 0)) as Transform;
+        Transform transform = Instantiate(pPrefabPlayer.transform, pPrefabPlayer.transform.position, Quaternion.Euler(0, 0, 0));
         GamePlayGameOverPlayer player = transform.GetComponentInChildren<GamePlayGameOverPlayer>();
 		if (player == null || pPrefabPlayer == null || pPrefabPlayer.transform == null)
 		{
@@ -391,7 +391,7 @@ public class GamePlayGameOver : MonoBehaviour
         float spaceX = 70;
         for (int i = 0; i < len; i++)
         {
-            Transform transform = Instantiate(CardBuilderCardManager.i().cardPrefab, this.transform.position, Quaternion.Euler(0, 0, 0)) as Transform;
+            Transform transform = Instantiate(CardBuilderCardManager.i().cardPrefab, this.transform.position, Quaternion.Euler(0, 0, 0));
             CardBuilderCard card = transform.GetComponentInChildren<CardBuilderCard>();
 
             DomUtils.AddParentLast(card.transform, pEmptyPiles.transform.parent);

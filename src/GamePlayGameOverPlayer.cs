@@ -40,7 +40,7 @@ public class GamePlayGameOverPlayer : MonoBehaviour
 
 	private CardVictory createCard(DataGameOverCardVictory data, float offsetX)
 	{
-		Transform transform = Instantiate(pPrefabCard.transform, pPrefabCard.transform.position, Quaternion.Euler(0, 0, 0)) as Transform;
+		Transform transform = Instantiate(pPrefabCard.transform, pPrefabCard.transform.position, Quaternion.Euler(0, 0, 0));
 		CardVictory card = transform.GetComponentInChildren<CardVictory>();
 		DomUtils.AddParentLast(card.transform, pPrefabCard.transform.parent);
         card.transform.localPosition = pPrefabCard.transform.localPosition + new Vector3(offsetX, 0, 0);

@@ -45,7 +45,7 @@ public class GamePlayLogContainer : MonoBehaviour {
 	private Text	createText() {
 		Transform		trans;
 
-		trans = (Transform)Instantiate(pText.transform, pText.transform.position, pText.transform.rotation);
+		trans = Instantiate(pText.transform, pText.transform.position, pText.transform.rotation);
 		DomUtils.AddParentLast(trans, pText.transform.parent);
 		trans.localScale = pText.transform.localScale;
 		// Each new block sits below the previous ones by the accumulated height pLastHeight.

@@ -26,7 +26,7 @@ public class GamePlayMenuCallCard : MonoBehaviour
 	private void addButton()
 	{
 		if (pButtons.Count > 0) {
-			GameObject instanceGame = GameObject.Instantiate (pBtn1.gameObject) as GameObject;
+			GameObject instanceGame = GameObject.Instantiate (pBtn1.gameObject);
 			DomUtils.AddParentLast (instanceGame.transform, this.transform);
 			instanceGame.transform.localRotation = Quaternion.Euler (0, 0, 0);
 			instanceGame.transform.localScale = new Vector3 (1, 1, 1);

@@ -137,7 +137,7 @@ public class GamePlayMenuPreviewCards : MonoBehaviour
 			n = i;
 			
 			if (n < pEventsNames.Count) {
-				Transform instanceTrans = Transform.Instantiate (CardBuilderCardManager.i ().cardPrefab) as Transform;
+				Transform instanceTrans = Transform.Instantiate (CardBuilderCardManager.i ().cardPrefab);
 				DomUtils.AddParentLast (instanceTrans, this.pContent);
 				instanceTrans.localScale = new Vector3 (0.5f, 0.5f, 0.5f);
 				

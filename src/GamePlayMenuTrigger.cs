@@ -104,7 +104,7 @@ public class GamePlayMenuTrigger : MonoBehaviour
 		// The placeholder stays only as a clickable area, so its image is made transparent.
 		destContent.gameObject.GetComponent<Image>().color = new Color(1,1,1,0);	//invisible
 
-		GameObject cardClone = (GameObject) Instantiate(pPrefabCard.gameObject, destContent.position, Quaternion.Euler(0.0f, 0.0f,0.0f));
+		GameObject cardClone = Instantiate(pPrefabCard.gameObject, destContent.position, Quaternion.Euler(0.0f, 0.0f,0.0f));
 		CardBuilderCard cardBuilder = cardClone.GetComponentInChildren<CardBuilderCard>();
 
 		DomUtils.AddParentLast(cardBuilder.transform, parent);

@@ -135,7 +135,7 @@ public class GamePlayMenuTriggers : MonoBehaviour
     }
     private GamePlayMenuTrigger createTrigger(int index,SimpleJSON.JSONNode data)
     {
-        Transform trigger = (Transform)Instantiate(pPrefabTrigger.transform);
+        Transform trigger = Instantiate(pPrefabTrigger.transform);
         GamePlayMenuTrigger gui = trigger.GetComponentInChildren<GamePlayMenuTrigger>();
         // Only logs; a null gui still fails on the next line.
         if (gui == null || pPrefabTrigger == null || pPrefabTrigger.transform == null)

@@ -155,7 +155,7 @@ public class GamePlayMenuZoomPhone : MonoBehaviour
         float PosX = getWidth() / 2;
         foreach (string pCard in pListAll)
         {
-            Transform good = (Transform)Instantiate(pPrefabCard.transform,
+            Transform good = Instantiate(pPrefabCard.transform,
                             pPrefabCard.transform.position, pPrefabCard.transform.rotation);
             DomUtils.AddParentLast(good, pContent);
             good.localScale = pPrefabCard.transform.localScale;

@@ -15,7 +15,7 @@ public class GamePlayUtils {
     {        
         if (sprite != null)
         {
-            Transform trans = (Transform)Object.Instantiate(pImgPrefab.transform,
+            Transform trans = Object.Instantiate(pImgPrefab.transform,
                                                                pImgPrefab.transform.position, pImgPrefab.transform.rotation);
             DomUtils.AddParentLast(trans, pImgPrefab.transform.parent);
             trans.localScale = pImgPrefab.transform.localScale;

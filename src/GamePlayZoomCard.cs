@@ -175,7 +175,7 @@ public class GamePlayZoomCard : MonoBehaviour {
 			GameObject.DestroyImmediate (pOldCard.gameObject);
 		}
 
-		Transform t = Instantiate (pPrefabCard.transform, pPrefabCard.transform.position, pPrefabCard.transform.rotation) as Transform;
+		Transform t = Instantiate (pPrefabCard.transform, pPrefabCard.transform.position, pPrefabCard.transform.rotation);
 		DomUtils.AddParentLast (t, pPrefabCard.transform.parent);
 		t.localScale = pPrefabCard.transform.localScale;
 
