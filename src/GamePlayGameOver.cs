@@ -233,7 +233,7 @@ public class GamePlayGameOver : MonoBehaviour
     public void clickUnownedCardStoreButton()
     {
         unownedCardDialog.SetActive(false);
-        GameObject store = null;
+        GameObject store;
         if (DomConfig.isPhone())
             store = Instantiate(Resources.Load("Prefab/StoreTopMenuPhone", typeof(GameObject))) as GameObject;
         else

@@ -115,7 +115,7 @@ public class GamePlayHud : MonoBehaviour
     /// </summary>
     public void createTutorial(int tutorialLevel)
     {
-        GameObject obj = null;
+        GameObject obj;
         if(DomConfig.getZoom() == true)
         {
             obj = (GameObject)Instantiate(Resources.Load("Prefab/TutorialZoom", typeof(GameObject)));
