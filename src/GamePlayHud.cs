@@ -938,9 +938,9 @@ public class GamePlayHud : MonoBehaviour
 
     private float getSideResizeUI()
     {
-        // A cast value of 0 is treated as its own case and always returns 1024, whatever the side
-        // log width is.
-        if ((int)aspect_ratio == 0)
+        // 4:3 is treated as its own case and always returns 1024, whatever the side log width
+        // is.
+        if (aspect_ratio == ASPECT_RATIO._4_3)
             return 1024;
         // When 12 supplies are showing, the target width is fixed at 1150.
         if(pCardManager.isShowing12Supplies())
