@@ -46,7 +46,7 @@ public class GamePlayHudZoneDrag : MonoBehaviour {
 			int pos = GamePlayHud.i().pGlobalReveal.getPos();
 			pReveal0.gameObject.transform.localPosition = new Vector3(
 			    pReveal0.gameObject.transform.localPosition.x,
-			    pos == 0 ? 242 : -242,
+			    pos == 0 ? GamePlayBackgroudReveal.globalRevealY : GamePlayBackgroudReveal.globalRevealTwoY,
 			    pReveal0.gameObject.transform.localPosition.z
 			);
 		}
