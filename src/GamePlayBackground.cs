@@ -86,8 +86,7 @@ public class GamePlayBackground : MonoBehaviour {
 	// x de 0 a 1
 	private void createBackground(float x){
 		
-		int a=pImages.Count;
-		int maxIndex=a-1;
+		int maxIndex=pImages.Count-1;
 		
 		// Maps x in 0..1 onto the image list; with 5 images x=0.6 gives 2.4, so images 2 and 3 are
 		// shown and everything else is hidden.
