@@ -99,23 +99,23 @@ public class GamePlayMenuPreviewCards : MonoBehaviour
 	{
 		cleanPage ();
 		
-		int l1 = 0;
-		int l2 = 0;
-		int n = 0;
+		int x;
+		int y;
+		int index;
 		
 		for (int i = 0; i < 10; i++) {
 			// Two rows of five, 200 apart from x -506, with the top row at y 320 and the bottom
 			// row at 0.
-			l1 = i<5?-506+i*200:-506+(i-5)*200;
+			x = i<5?-506+i*200:-506+(i-5)*200;
 			
-			l2 = i<5?320:0;
+			y = i<5?320:0;
 			
-			n = pPos + i;
+			index = pPos + i;
 			
-			if (n < pCardsNames.Count) {
-				CardBuilderCard card = CardBuilderCardManager.i ().getCard (pCardsNames [n], pContent);
+			if (index < pCardsNames.Count) {
+				CardBuilderCard card = CardBuilderCardManager.i ().getCard (pCardsNames [index], pContent);
 				card.gameObject.GetComponent<CanvasGroup> ().blocksRaycasts = true;
-				card.transform.localPosition = new Vector3 (l1,l2,0);
+				card.transform.localPosition = new Vector3 (x,y,0);
 				pCards.Add(card);
 				setClickButtons(card);
 			}
@@ -126,26 +126,26 @@ public class GamePlayMenuPreviewCards : MonoBehaviour
 	{
 		cleanPage ();
 		
-		int l1 = 0;
-		int l2 = 0;
-		int n = 0;
+		int x;
+		int y;
+		int index;
 		
 		// Only the first two events are ever shown.
 		for (int i = 0; i < 2; i++) {
-			l1 = -350+i*500;
-			l2 = 150;
-			n = i;
+			x = -350+i*500;
+			y = 150;
+			index = i;
 			
-			if (n < pEventsNames.Count) {
+			if (index < pEventsNames.Count) {
 				Transform instanceTrans = Transform.Instantiate (CardBuilderCardManager.i ().cardPrefab);
 				DomUtils.AddParentLast (instanceTrans, this.pContent);
 				instanceTrans.localScale = new Vector3 (0.5f, 0.5f, 0.5f);
 				
 				CardBuilderCard card = instanceTrans.GetComponent<CardBuilderCard> ();
-				card.setCard (pEventsNames [n]);
+				card.setCard (pEventsNames [index]);
 				card.setDisplayMode ("FRONT");
 				
-				card.transform.localPosition = new Vector3 (l1,l2,0);
+				card.transform.localPosition = new Vector3 (x,y,0);
 				pEvents.Add(card);
 				setClickButtons(card);
 			}
