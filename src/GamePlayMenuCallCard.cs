@@ -32,10 +32,10 @@ public class GamePlayMenuCallCard : MonoBehaviour
 			instanceGame.transform.localScale = new Vector3 (1, 1, 1);
 
 			int num = pButtons.Count;
-			int linea = num / 2;
-			int ancho = num % 2;
+			int row = num / 2;
+			int column = num % 2;
 			
-			instanceGame.transform.localPosition = new Vector3 (pBtn1.transform.localPosition.x + ancho * 80, pBtn1.transform.localPosition.y + linea * 70, 0);
+			instanceGame.transform.localPosition = new Vector3 (pBtn1.transform.localPosition.x + column * 80, pBtn1.transform.localPosition.y + row * 70, 0);
 			
 			pButtons.Add (instanceGame.GetComponent<GamePlayMenuCallButton>());
 		} else {
