@@ -58,30 +58,30 @@ public class GamePlayMenuMats : MonoBehaviour
 		foreach (Image bg in pBgInheritanceMat)
 			vectPosOrigin [4].Add (bg.transform.localPosition+new Vector3 ());
 
-		int cont = 0;
+		int slot = 0;
 		foreach (string mat in mats) {
 			if (mat == "durationMat") {
 				for (int i = 0; i < pBgDurationMat.Count; i++)
-					pBgDurationMat [i].transform.localPosition = vectPosOrigin[cont][i];
+					pBgDurationMat [i].transform.localPosition = vectPosOrigin[slot][i];
 			} 
 			else if (mat == "islandMat") {
 				for (int i = 0; i < pBgIslandMat.Count; i++)
-					pBgIslandMat [i].transform.localPosition = vectPosOrigin[cont][i];
+					pBgIslandMat [i].transform.localPosition = vectPosOrigin[slot][i];
 			}
 			else if (mat == "nativeVillageMat") {
 				for (int i = 0; i < pBgNativeVillageMat.Count; i++)
-					pBgNativeVillageMat [i].transform.localPosition = vectPosOrigin[cont][i];
+					pBgNativeVillageMat [i].transform.localPosition = vectPosOrigin[slot][i];
 			}
 			else if (mat == "tavernMat") {
 				for (int i = 0; i < pBgTavernMat.Count; i++)
-					pBgTavernMat [i].transform.localPosition = vectPosOrigin[cont][i];
+					pBgTavernMat [i].transform.localPosition = vectPosOrigin[slot][i];
 			} 
 			else if (mat == "inheritanceMat") {
 				for (int i = 0; i < pBgInheritanceMat.Count; i++)
-					pBgInheritanceMat [i].transform.localPosition = vectPosOrigin[cont][i];
+					pBgInheritanceMat [i].transform.localPosition = vectPosOrigin[slot][i];
 			}		
 			// Unknown mat names still use up a slot.
-			cont++;						
+			slot++;						
 		}
 	}
 
