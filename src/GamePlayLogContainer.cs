@@ -91,10 +91,10 @@ public class GamePlayLogContainer : MonoBehaviour {
 		pScrollBarV.value = 0;
 	}
 	private void	internalAddLogLine(string str) {
-		int			cont = pListText.Count;
+		int			count = pListText.Count;
 		// A new block starts only when none exists or the last one is taller than 200.
-		if (cont < 1 || pListText[cont - 1].preferredHeight > 200) {
-			if (cont > 0) {
+		if (count < 1 || pListText[count - 1].preferredHeight > 200) {
+			if (count > 0) {
 				pLastHeight = getNextLineHeight();
 			}
 			pListText.Add(createText());
@@ -135,9 +135,9 @@ public class GamePlayLogContainer : MonoBehaviour {
 			// Only a line that starts with a player's name and a space has that name coloured, and
 			// only where followed by " -".
 			int posPlayer = getPlayerIndex(_str, " ");
-			string color2 = GamePlayUtils.getColor(posPlayer, true);
+			string color = GamePlayUtils.getColor(posPlayer, true);
 			if (posPlayer >= 0) {
-				_str = _str.Replace(GamePlayHud.i().pPlayers[posPlayer].pName + " -", "<Color=" + color2 + ">" + GamePlayHud.i().pPlayers[posPlayer].pName + "</Color> -");
+				_str = _str.Replace(GamePlayHud.i().pPlayers[posPlayer].pName + " -", "<Color=" + color + ">" + GamePlayHud.i().pPlayers[posPlayer].pName + "</Color> -");
 			}
 		}
 		return _str;
