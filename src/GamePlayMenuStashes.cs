@@ -35,18 +35,18 @@ public class GamePlayMenuStashes : MonoBehaviour
 
 		// Deck size minus the stashes still to place, because the deck zone apparently already
 		// includes them.
-		int cardsq = GamePlayHud.i().pCardManager.pZones["deck.0"].pCards.Count - pPlaceStashes;
+		int deckCount = GamePlayHud.i().pCardManager.pZones["deck.0"].pCards.Count - pPlaceStashes;
 		
 		CardZoneStashes zoneStashes = GamePlayHud.i().pCardManager.pZones["stashes"] as CardZoneStashes;
 		CardZoneStashes zoneStash = GamePlayHud.i().pCardManager.pZones["stash"] as CardZoneStashes;
 
-		for (int f = 0; f < placeStashes; f++)
+		for (int i = 0; i < placeStashes; i++)
 		{
 			zoneStash.createCard("back.stash");
 		}
 
 		zoneStashes.removeAll();
-		for (int i = 0; i < cardsq; i++)
+		for (int i = 0; i < deckCount; i++)
 		{
 			zoneStashes.createCard("back");
 		}
@@ -88,10 +88,10 @@ public class GamePlayMenuStashes : MonoBehaviour
 		}
 		pBlockMove = true;
 
-		int o = GamePlayHud.i().pCardManager.pZones["stashes"].pCards.IndexOf(card);
-		// Clicking card o puts the stash after it. Left is position 0 (top) and right is after the
-		// last card.
-		sendPos(o+1);
+		int index = GamePlayHud.i().pCardManager.pZones["stashes"].pCards.IndexOf(card);
+		// Clicking the card at index puts the stash after it. Left is position 0 (top) and right is
+		// after the last card.
+		sendPos(index+1);
 		StartCoroutine(pauseClickMove());
 	}
 
