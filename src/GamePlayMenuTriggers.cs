@@ -63,26 +63,26 @@ public class GamePlayMenuTriggers : MonoBehaviour
         pContentTrigger.transform.localScale = new Vector3(1, 1, 1);
         pTitle.text = text;
 
-        int cnt = 0;
+        int count = 0;
         foreach (SimpleJSON.JSONNode data in triggers.Childs)
         {
-            pTriggers.Add(createTrigger(cnt, data));
-            cnt++;
+            pTriggers.Add(createTrigger(count, data));
+            count++;
         }
 
-        RectTransform r = pContent.GetComponent<RectTransform>();
+        RectTransform rect = pContent.GetComponent<RectTransform>();
         // Each row is 160 units tall; beyond three rows the content grows to fit and the scrollbar
         // appears, e.g. 5 triggers give height 800.
-        if (cnt > 3)
+        if (count > 3)
         {
             pScroll.gameObject.SetActive(true);
-            r.sizeDelta = new Vector2(r.sizeDelta.x, cnt * 160);
+            rect.sizeDelta = new Vector2(rect.sizeDelta.x, count * 160);
         }
         else
         {
             pScroll.gameObject.SetActive(false);
             // Three or fewer rows fit the fixed 470 height, so scrolling is hidden.
-            r.sizeDelta = new Vector2(r.sizeDelta.x, 470);
+            rect.sizeDelta = new Vector2(rect.sizeDelta.x, 470);
         }
 
         // Resets scroll position so a reused dialog opens at the first trigger.
@@ -104,12 +104,12 @@ public class GamePlayMenuTriggers : MonoBehaviour
         List<DataButton> list = new List<DataButton>();
         foreach (SimpleJSON.JSONNode data in buttons.Childs)
         {
-            DataButton r = new DataButton();
-            r.pId    = data["id"].Value;
-            r.pName  = data["name"].Value;
-            r.pImage = data["image"].Value;
-            r.pText  = data["image"].Value;
-            list.Add(r);
+            DataButton button = new DataButton();
+            button.pId    = data["id"].Value;
+            button.pName  = data["name"].Value;
+            button.pImage = data["image"].Value;
+            button.pText  = data["image"].Value;
+            list.Add(button);
         }
         return list;
     }
