@@ -27,14 +27,14 @@ public class GamePlayMenuZoomPhone : MonoBehaviour
     {
         pCardsNames = new List<string>();
         pEventsNames = new List<string>();
-        foreach (string pCard in cards)
+        foreach (string cardName in cards)
         {
              // Events and regular cards are kept apart so supply filtering applies only to regular
              // cards.
-             if(DataManager.i().getDataCard(pCard).isEvent()) {
-                 pEventsNames.Add(pCard);
+             if(DataManager.i().getDataCard(cardName).isEvent()) {
+                 pEventsNames.Add(cardName);
              } else {
-                 pCardsNames.Add(pCard);
+                 pCardsNames.Add(cardName);
              }
         }
 
@@ -115,20 +115,20 @@ public class GamePlayMenuZoomPhone : MonoBehaviour
         pSupplys = GamePlayHud.i().pCardManager.getZonesSupplys();
 
         List <string> supplys = new List<string>();
-        foreach (string pCard in pCardsNames) //We use pCardsNames here because it doesn't include events.
+        foreach (string cardName in pCardsNames) //We use pCardsNames here because it doesn't include events.
         {
-            if (pSupplys.ContainsKey(pCard))
+            if (pSupplys.ContainsKey(cardName))
             {
-                supplys.Add(pCard);
+                supplys.Add(cardName);
             }
         }
         
         // Events are included either way: sorted with supplies here, or placed ahead of them
         // below.
         if(!DomSetting.isEventsBefore()) {
-            foreach (string pCard in pEventsNames) //We use pEventsNames here because it doesn't include cards.
+            foreach (string cardName in pEventsNames) //We use pEventsNames here because it doesn't include cards.
             {
-                supplys.Add(pCard);
+                supplys.Add(cardName);
             }
         }
         supplys.Sort(delegate (string dc1, string dc2)
@@ -138,46 +138,46 @@ public class GamePlayMenuZoomPhone : MonoBehaviour
         pListAll = supplys;
         if (DomSetting.isEventsBefore()){
             pListAll = new List<string>();
-            foreach (string pCard in pEventsNames)
+            foreach (string cardName in pEventsNames)
             {
-                pListAll.Add(pCard);
+                pListAll.Add(cardName);
             }
 
-            foreach (string pCard in supplys)
+            foreach (string cardName in supplys)
             {
-                pListAll.Add(pCard);
+                pListAll.Add(cardName);
             }
         }
 
         CardBuildCardZoom card;
         // Layout starts half a screen in so the first card can center; regular cards take 500
         // units, events 200 padding plus 700, e.g. card then event puts the event at w/2+700.
-        float PosX = getWidth() / 2;
-        foreach (string pCard in pListAll)
+        float posX = getWidth() / 2;
+        foreach (string cardName in pListAll)
         {
-            Transform good = Instantiate(pPrefabCard.transform,
+            Transform cardTransform = Instantiate(pPrefabCard.transform,
                             pPrefabCard.transform.position, pPrefabCard.transform.rotation);
-            DomUtils.AddParentLast(good, pContent);
-            good.localScale = pPrefabCard.transform.localScale;
+            DomUtils.AddParentLast(cardTransform, pContent);
+            cardTransform.localScale = pPrefabCard.transform.localScale;
 
-            card = good.GetComponent<CardBuildCardZoom>();
-            card.createCard(pCard);
-            pCards.Add(pCard, card);
+            card = cardTransform.GetComponent<CardBuildCardZoom>();
+            card.createCard(cardName);
+            pCards.Add(cardName, card);
             
             if (card.pPrefabCard.isCardEvent())
             {
-                PosX += 200;
+                posX += 200;
             }
-            good.localPosition = new Vector3(PosX, good.localPosition.y, good.localPosition.z);
+            cardTransform.localPosition = new Vector3(posX, cardTransform.localPosition.y, cardTransform.localPosition.z);
 
             if (card.pPrefabCard.isCardEvent())
-				PosX += 700;
+				posX += 700;
 			else
-				PosX += 500;
+				posX += 500;
             card.gameObject.SetActive(true);
         }
         // Content width ends at the last card's right edge so scrolling stops there.
-        pContent.sizeDelta = new Vector2(PosX, pContent.sizeDelta.y);
+        pContent.sizeDelta = new Vector2(posX, pContent.sizeDelta.y);
     }
 
     /// <summary>
@@ -185,23 +185,23 @@ public class GamePlayMenuZoomPhone : MonoBehaviour
     /// </summary>
     private void viewAll()
     {        
-        float PosX = getWidth() / 2;
-        foreach (string pCard in pListAll)
+        float posX = getWidth() / 2;
+        foreach (string cardName in pListAll)
         {
-            CardBuildCardZoom card = pCards[pCard];
+            CardBuildCardZoom card = pCards[cardName];
             if (card.pPrefabCard.isCardEvent())
             {
-                PosX += 200;
+                posX += 200;
             }
             RectTransform rT = card.gameObject.GetComponent<RectTransform>();
-            rT.localPosition = new Vector3(PosX, rT.localPosition.y, rT.localPosition.z);
+            rT.localPosition = new Vector3(posX, rT.localPosition.y, rT.localPosition.z);
             if (card.pPrefabCard.isCardEvent())
-                PosX += 700;
+                posX += 700;
             else
-                PosX += 500;
+                posX += 500;
             card.gameObject.SetActive(true);
         }
-        pContent.sizeDelta = new Vector2(PosX, pContent.sizeDelta.y);
+        pContent.sizeDelta = new Vector2(posX, pContent.sizeDelta.y);
     }
     /// <summary>
     /// Packs only marked cards using the same spacing; unmarked ones are hidden rather than left as
@@ -209,22 +209,22 @@ public class GamePlayMenuZoomPhone : MonoBehaviour
     /// </summary>
     private void viewPlus()
     {
-        float PosX = getWidth() / 2;
-        foreach (string pCard in pListAll)
+        float posX = getWidth() / 2;
+        foreach (string cardName in pListAll)
         {
-            CardBuildCardZoom card = pCards[pCard];
-            if (pListPlus.IndexOf(pCard) >= 0)
+            CardBuildCardZoom card = pCards[cardName];
+            if (pListPlus.IndexOf(cardName) >= 0)
             {
                 if (card.pPrefabCard.isCardEvent())
                 {
-                    PosX += 200;
+                    posX += 200;
                 }
                 RectTransform rT = card.gameObject.GetComponent<RectTransform>();
-                rT.localPosition = new Vector3(PosX, rT.localPosition.y, rT.localPosition.z);
+                rT.localPosition = new Vector3(posX, rT.localPosition.y, rT.localPosition.z);
                 if (card.pPrefabCard.isCardEvent())
-                    PosX += 700;
+                    posX += 700;
                 else
-                    PosX += 500;
+                    posX += 500;
                 card.gameObject.SetActive(true);
             }
             else
@@ -232,7 +232,7 @@ public class GamePlayMenuZoomPhone : MonoBehaviour
                 card.gameObject.SetActive(false);
             }
         }
-        pContent.sizeDelta = new Vector2(PosX, pContent.sizeDelta.y);
+        pContent.sizeDelta = new Vector2(posX, pContent.sizeDelta.y);
     }
 
     /// <summary>
@@ -287,13 +287,13 @@ public class GamePlayMenuZoomPhone : MonoBehaviour
         List<string> list = pListAll;
         if (plus)
             list = pListPlus;
-        foreach (string pCard in list)
+        foreach (string cardName in list)
         {
-            CardBuildCardZoom card = pCards[pCard];
+            CardBuildCardZoom card = pCards[cardName];
             RectTransform rT = card.gameObject.GetComponent<RectTransform>();
             if (Mathf.Abs(pContent.localPosition.x + rT.localPosition.x) < 500)
             {
-                return pCard;
+                return cardName;
             }
         }
         return string.Empty;
@@ -326,14 +326,14 @@ public class GamePlayMenuZoomPhone : MonoBehaviour
                 // Moving into the filtered view, walks forward through the full order to the next
                 // marked card; past the end it falls back to the last marked card, or empty if
                 // none.
-                int id = pListAll.IndexOf(center);
+                int index = pListAll.IndexOf(center);
                 bool pass = false;
                 while (!pListPlus.Contains(center) && !pass)
                 {
-                    id++;
-                    if (pListAll.Count > id)
+                    index++;
+                    if (pListAll.Count > index)
                     {
-                        center = pListAll[id];
+                        center = pListAll[index];
                     }
                     else
                     {
