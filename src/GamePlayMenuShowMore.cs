@@ -198,27 +198,27 @@ public class GamePlayMenuShowMore : MonoBehaviour
 			string zId = GamePlayHud.i().pCardManager.getCardZone("supply", id);
 
 			Card card = GamePlayHud.i().pCardManager.pZones[zId].getLastCardFace(id);
-			Card card2 = GamePlayHud.i().pCardManager.pZones["showMore"].getLastCardFace(id);
+			Card shownCard = GamePlayHud.i().pCardManager.pZones["showMore"].getLastCardFace(id);
 
 
-			card2.setGrayScale((card == null));
+			shownCard.setGrayScale((card == null));
 			// Shows how many are left in the supply pile, or 0 when it is empty.
-			card2.showCountPrizes((card == null) ? 0 : GamePlayHud.i().pCardManager.pZones[zId].getCountCardFace(id));
+			shownCard.showCountPrizes((card == null) ? 0 : GamePlayHud.i().pCardManager.pZones[zId].getCountCardFace(id));
 
 			if (card != null)
 			{
 				string plus = DomClient.i().nodeReceive.getCardDestination(card.getName());
 				if (plus != "")
 				{
-					card2.setClickPlus(clickCardPageUpgradesPlus);
+					shownCard.setClickPlus(clickCardPageUpgradesPlus);
 				}
 			}
 			
 			// Set after the buy callback, so a server clickable replaces it.
-			string clickable3 = DomClient.i().nodeReceive.getClickables(card2.getNameFace());
-			if (clickable3 != "")
+			string clickable = DomClient.i().nodeReceive.getClickables(shownCard.getNameFace());
+			if (clickable != "")
 			{
-				card2.setClickPlus(isClickablesCard);
+				shownCard.setClickPlus(isClickablesCard);
 			}
 		}
 	}
@@ -234,25 +234,25 @@ public class GamePlayMenuShowMore : MonoBehaviour
 			string zId = GamePlayHud.i().pCardManager.getCardZone("supply", id);
 			
 			Card card = GamePlayHud.i().pCardManager.pZones[zId].getLastCardFace(id);
-			Card card2 = GamePlayHud.i().pCardManager.pZones["showMore"].getLastCardFace(id);
+			Card shownCard = GamePlayHud.i().pCardManager.pZones["showMore"].getLastCardFace(id);
 			
 			
-			card2.setGrayScale((card == null));
-			card2.showCountPrizes((card == null) ? 0 : GamePlayHud.i().pCardManager.pZones[zId].getCountCardFace(id));
+			shownCard.setGrayScale((card == null));
+			shownCard.showCountPrizes((card == null) ? 0 : GamePlayHud.i().pCardManager.pZones[zId].getCountCardFace(id));
 			
 			if (card != null)
 			{
 				string plus = DomClient.i().nodeReceive.getCardDestination(card.getName());
 				if (plus != "")
 				{
-					card2.setClickPlus(clickCardPeasantUpgradesPlus);
+					shownCard.setClickPlus(clickCardPeasantUpgradesPlus);
 				}
 			}
 			
-			string clickable3 = DomClient.i().nodeReceive.getClickables(card2.getNameFace());
-			if (clickable3 != "")
+			string clickable = DomClient.i().nodeReceive.getClickables(shownCard.getNameFace());
+			if (clickable != "")
 			{
-				card2.setClickPlus(isClickablesCard);
+				shownCard.setClickPlus(isClickablesCard);
 			}
 		}
 	}
@@ -273,27 +273,27 @@ public class GamePlayMenuShowMore : MonoBehaviour
 			string zId = GamePlayHud.i().pCardManager.getCardZone("supply", id);
 
 			Card card = GamePlayHud.i().pCardManager.pZones[zId].getLastCardFace(id);
-			Card card2 = GamePlayHud.i().pCardManager.pZones["showMore"].getLastCardFace(id);
+			Card shownCard = GamePlayHud.i().pCardManager.pZones["showMore"].getLastCardFace(id);
 
 
-			card2.setGrayScale((card == null));
+			shownCard.setGrayScale((card == null));
 			// Each prize is single, so the count is 0 or 1.
-			card2.showCountPrizes((card == null) ? 0 : 1);
+			shownCard.showCountPrizes((card == null) ? 0 : 1);
 
 			if (card != null)
 			{
 				string plus = DomClient.i().nodeReceive.getCardDestination(card.getName());
 				if (plus != "")
 				{
-					card2.setClickPlus(clickCardPrizesPlus);
+					shownCard.setClickPlus(clickCardPrizesPlus);
 					move = true;
 				}
 			}
 
-			string clickable3 = DomClient.i().nodeReceive.getClickables(card2.getNameFace());
-			if (clickable3 != "")
+			string clickable = DomClient.i().nodeReceive.getClickables(shownCard.getNameFace());
+			if (clickable != "")
 			{
-				card2.setClickPlus(isClickablesCard);
+				shownCard.setClickPlus(isClickablesCard);
 			}
 		}
 
@@ -323,14 +323,14 @@ public class GamePlayMenuShowMore : MonoBehaviour
 			return;
 		}
 		
-		Card card2 = GamePlayHud.i().pCardManager.pZones["showMore"].getLastCardFace(card.getNameFace());
+		Card shownCard = GamePlayHud.i().pCardManager.pZones["showMore"].getLastCardFace(card.getNameFace());
 
-		if (card2 != null)
+		if (shownCard != null)
 		{
 			string plus = DomClient.i().nodeReceive.getCardDestination(card.getName());
 			if (plus != "")
 			{
-				card2.setClickPlus(clickCardRuinsPlus);
+				shownCard.setClickPlus(clickCardRuinsPlus);
 			}
 		}
 	}
@@ -355,14 +355,14 @@ public class GamePlayMenuShowMore : MonoBehaviour
 			return;
 		}
 		
-		Card card2 = GamePlayHud.i().pCardManager.pZones["showMore"].getLastCardFace(card.getNameFace());
+		Card shownCard = GamePlayHud.i().pCardManager.pZones["showMore"].getLastCardFace(card.getNameFace());
 		
-		if (card2 != null)
+		if (shownCard != null)
 		{
 			string plus = DomClient.i().nodeReceive.getCardDestination(card.getName());
 			if (plus != "")
 			{
-				card2.setClickPlus(clickCardKnightsPlus);
+				shownCard.setClickPlus(clickCardKnightsPlus);
 			}
 		}
 		else
@@ -381,8 +381,8 @@ public class GamePlayMenuShowMore : MonoBehaviour
 	/// </summary>
 	public void clickCardPageUpgrades(Card card)
 	{
-		string zpiller = GamePlayHud.i().pCardManager.getCardZone("supply", card.getNameFace());
-		Card cardTop = GamePlayHud.i().pCardManager.pZones[zpiller].getLastCardFace(card.getNameFace());
+		string zoneId = GamePlayHud.i().pCardManager.getCardZone("supply", card.getNameFace());
+		Card cardTop = GamePlayHud.i().pCardManager.pZones[zoneId].getLastCardFace(card.getNameFace());
 		if (cardTop == null)
 		{
 			GamePlayHud.i().pZoomCard.setCard(card);
@@ -410,8 +410,8 @@ public class GamePlayMenuShowMore : MonoBehaviour
 
 	public void clickCardPeasantUpgrades(Card card)
 	{
-		string zpiller = GamePlayHud.i().pCardManager.getCardZone("supply", card.getNameFace());
-		Card cardTop = GamePlayHud.i().pCardManager.pZones[zpiller].getLastCardFace(card.getNameFace());
+		string zoneId = GamePlayHud.i().pCardManager.getCardZone("supply", card.getNameFace());
+		Card cardTop = GamePlayHud.i().pCardManager.pZones[zoneId].getLastCardFace(card.getNameFace());
 		if (cardTop == null)
 		{
 			GamePlayHud.i().pZoomCard.setCard(card);
@@ -439,8 +439,8 @@ public class GamePlayMenuShowMore : MonoBehaviour
 
 	public void clickCardPrizes(Card card)
 	{
-		string zpiller = GamePlayHud.i().pCardManager.getCardZone("supply", card.getNameFace());
-		Card cardTop = GamePlayHud.i().pCardManager.pZones[zpiller].getLastCardFace(card.getNameFace());
+		string zoneId = GamePlayHud.i().pCardManager.getCardZone("supply", card.getNameFace());
+		Card cardTop = GamePlayHud.i().pCardManager.pZones[zoneId].getLastCardFace(card.getNameFace());
 		if (cardTop == null)
 		{
 			GamePlayHud.i().pZoomCard.setCard(card);
@@ -480,15 +480,15 @@ public class GamePlayMenuShowMore : MonoBehaviour
 
 	public void clickCardPageUpgradesPlus(string card)
 	{
-		string nodeCl = DomClient.i().nodeReceive.getClickables(card);
-		if (nodeCl != "")
+		string clickable = DomClient.i().nodeReceive.getClickables(card);
+		if (clickable != "")
 		{
 			isClickablesCard(card);
 		}
 		else
 		{
-			string zpiller = GamePlayHud.i().pCardManager.getCardZone("supply", card);
-			Card cardTop = GamePlayHud.i().pCardManager.pZones[zpiller].getLastCardFace(card);
+			string zoneId = GamePlayHud.i().pCardManager.getCardZone("supply", card);
+			Card cardTop = GamePlayHud.i().pCardManager.pZones[zoneId].getLastCardFace(card);
 			if (cardTop == null)
 			{
 				return;
@@ -508,15 +508,15 @@ public class GamePlayMenuShowMore : MonoBehaviour
 
 	public void clickCardPeasantUpgradesPlus(string card)
 	{
-		string nodeCl = DomClient.i().nodeReceive.getClickables(card);
-		if (nodeCl != "")
+		string clickable = DomClient.i().nodeReceive.getClickables(card);
+		if (clickable != "")
 		{
 			isClickablesCard(card);
 		}
 		else
 		{
-			string zpiller = GamePlayHud.i().pCardManager.getCardZone("supply", card);
-			Card cardTop = GamePlayHud.i().pCardManager.pZones[zpiller].getLastCardFace(card);
+			string zoneId = GamePlayHud.i().pCardManager.getCardZone("supply", card);
+			Card cardTop = GamePlayHud.i().pCardManager.pZones[zoneId].getLastCardFace(card);
 			if (cardTop == null)
 			{
 				return;
@@ -534,15 +534,15 @@ public class GamePlayMenuShowMore : MonoBehaviour
 
 	public void clickCardPrizesPlus(string card)
 	{
-		string nodeCl = DomClient.i().nodeReceive.getClickables(card);
-		if (nodeCl != "")
+		string clickable = DomClient.i().nodeReceive.getClickables(card);
+		if (clickable != "")
 		{
 			isClickablesCard(card);
 		}
 		else
 		{
-			string zpiller = GamePlayHud.i().pCardManager.getCardZone("supply", card);
-			Card cardTop = GamePlayHud.i().pCardManager.pZones[zpiller].getLastCardFace(card);
+			string zoneId = GamePlayHud.i().pCardManager.getCardZone("supply", card);
+			Card cardTop = GamePlayHud.i().pCardManager.pZones[zoneId].getLastCardFace(card);
 			if (cardTop == null)
 			{
 				return;
@@ -560,8 +560,8 @@ public class GamePlayMenuShowMore : MonoBehaviour
 
 	public void clickCardKnights(Card card)
 	{
-		string zpiller = GamePlayHud.i().pCardManager.getCardZone("supply", "knights");
-		Card cardTop = GamePlayHud.i().pCardManager.pZones[zpiller].getLast();
+		string zoneId = GamePlayHud.i().pCardManager.getCardZone("supply", "knights");
+		Card cardTop = GamePlayHud.i().pCardManager.pZones[zoneId].getLast();
 		// Only the top card of the pile can be bought; any other card in it is just zoomed.
 		if (cardTop == null || card.getNameFace() != cardTop.getNameFace())
 		{
@@ -593,24 +593,24 @@ public class GamePlayMenuShowMore : MonoBehaviour
 
 	public void clickCardKnightsPlus(string card)
 	{
-		string nodeCl = DomClient.i().nodeReceive.getClickables(card);
-		if (nodeCl != "")
+		string clickable = DomClient.i().nodeReceive.getClickables(card);
+		if (clickable != "")
 		{
 			isClickablesCard(card);
 		}
 		else
 		{	//+
-			string zpiller = GamePlayHud.i().pCardManager.getCardZone("supply", "knights");
+			string zoneId = GamePlayHud.i().pCardManager.getCardZone("supply", "knights");
 			// Buys through the pile's own plus button rather than moving a card here.
-			GamePlayHud.i().pCardManager.pZones[zpiller].clickButtonPlus();
+			GamePlayHud.i().pCardManager.pZones[zoneId].clickButtonPlus();
 			exitSelect();
 		}
 	}
 	
 	public void clickCardRuins(Card card)
 	{
-		string zpiller = GamePlayHud.i().pCardManager.getCardZone("supply", "ruins");
-		Card cardTop = GamePlayHud.i().pCardManager.pZones[zpiller].getLast();
+		string zoneId = GamePlayHud.i().pCardManager.getCardZone("supply", "ruins");
+		Card cardTop = GamePlayHud.i().pCardManager.pZones[zoneId].getLast();
 		if (cardTop == null || card.getNameFace() != cardTop.getNameFace())
 		{
 			GamePlayHud.i().pZoomCard.setCard(card);
@@ -639,15 +639,15 @@ public class GamePlayMenuShowMore : MonoBehaviour
 	
 	public void clickCardRuinsPlus(string card)
 	{
-		string nodeCl = DomClient.i().nodeReceive.getClickables(card);
-		if (nodeCl != "")
+		string clickable = DomClient.i().nodeReceive.getClickables(card);
+		if (clickable != "")
 		{
 			isClickablesCard(card);
 		}
 		else
 		{	//+
-			string zpiller = GamePlayHud.i().pCardManager.getCardZone("supply", "ruins");
-			GamePlayHud.i().pCardManager.pZones[zpiller].clickButtonPlus();
+			string zoneId = GamePlayHud.i().pCardManager.getCardZone("supply", "ruins");
+			GamePlayHud.i().pCardManager.pZones[zoneId].clickButtonPlus();
 			exitSelect();
 		}
 	}
