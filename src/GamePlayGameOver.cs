@@ -175,8 +175,8 @@ public class GamePlayGameOver : MonoBehaviour
         {
             JSONArray unownedCardsJsonArray = data["unownedCards"].AsArray;
 			// One unowned set is chosen at random, then one card from it to feature in the dialog.
-			int sets = UnityEngine.Random.Range(0, unownedCardsJsonArray.Count);
-			JSONNode set = unownedCardsJsonArray[sets];
+			int setIndex = UnityEngine.Random.Range(0, unownedCardsJsonArray.Count);
+			JSONNode set = unownedCardsJsonArray[setIndex];
 			unownedSet = set["name"].Value;
 
 			if (this.unownedSet == "adventures") //special case: if we don't have all of adventures, random card will often be adventures event. We don't want this to be the case, so we special case it to ensure a non-event card show up in dialog.
@@ -293,7 +293,7 @@ public class GamePlayGameOver : MonoBehaviour
         bool thisPlayerQuit = false;
         bool otherQuit = false;
         int notWinners = 0;
-        int winnerSwap = 1;
+        int localRank = 1;
 
         foreach (DataGameOverPlayer player in players)
         {
@@ -307,7 +307,7 @@ public class GamePlayGameOver : MonoBehaviour
             {
                 thisPlayerResign = player.pResign;
                 thisPlayerQuit = player.pQuit;
-                winnerSwap = player.pRank;
+                localRank = player.pRank;
             }
             else
             {
@@ -358,7 +358,7 @@ public class GamePlayGameOver : MonoBehaviour
 
         if (notWinners == 0)
             title = "Tie Game";
-        else if (winnerSwap > 1)
+        else if (localRank > 1)
             title = "Game Over";
 
 
