@@ -119,16 +119,16 @@ public class GamePlaySaveKingdomDialog : MonoBehaviour
         // Now we can go ahead and save a kingdom
         var kingdom = new Kingdom();
         int eventCounter = 0;
-        foreach (string cn in GameManager.kingdomCards)
+        foreach (string cardName in GameManager.kingdomCards)
         {
-            if (StoreCard.isEvent(cn))
+            if (StoreCard.isEvent(cardName))
             {
-                kingdom.eventCards.Add(cn);
+                kingdom.eventCards.Add(cardName);
                 eventCounter++;
             }
             else
             {
-                kingdom.cards.Add(cn);
+                kingdom.cards.Add(cardName);
             }
         }
         kingdom.name = DomUtils.trimTrailingWhitespacesAndNewlines(kingdomDialogKingdomName.text);
@@ -157,8 +157,8 @@ public class GamePlaySaveKingdomDialog : MonoBehaviour
     {
         GameObject card = Instantiate<GameObject>(cardPrefab);
         card.SetActive(true);
-        StoreCard sc = card.GetComponent<StoreCard>();
-        sc.setCard(cName);
+        StoreCard storeCard = card.GetComponent<StoreCard>();
+        storeCard.setCard(cName);
         card.transform.SetParent(kingdomGrid);
         UIUtils.resetScales(card.transform);
         Button button = card.GetComponent<Button>();
