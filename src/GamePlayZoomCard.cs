@@ -198,9 +198,9 @@ public class GamePlayZoomCard : MonoBehaviour {
 		// Any id starting with "back" is drawn face down, not only the exact "back".
 		pOldCard.setDisplayMode (id.StartsWith ("back") ? "BACK" : "FRONT");
 
-		CardBuilderCardManager r = CardBuilderCardManager.i ();
-		if (r != null) {
-			r.setCostCardBuilder (pOldCard);
+		CardBuilderCardManager manager = CardBuilderCardManager.i ();
+		if (manager != null) {
+			manager.setCostCardBuilder (pOldCard);
 		}
 
 		pOldCard.gameObject.SetActive (true);
