@@ -432,7 +432,7 @@ public class CardManager : MonoBehaviour
             if (zone.Key.StartsWith("supply.") && zone.Value.pCardSupply != null)
             {
                 bool plus = plusZones.Contains(zone.Key);
-                zone.Value.setPus(plus, !nodeReceive.pTargetsOrange);
+                zone.Value.setPlus(plus, !nodeReceive.pTargetsOrange);
                 if (plus)
                 {
                     zones.Add(zone.Value);

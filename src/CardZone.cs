@@ -312,7 +312,7 @@ public class CardZone : MonoBehaviour
     /// <summary>
     /// Near the far corner, inset 20 and 30 units, for the plus highlight particle.
     /// </summary>
-    public Vector3 getPosParticlesPus()
+    public Vector3 getPosParticlesPlus()
     {
         RectTransform rectParent = this.pTransForm.parent.gameObject.GetComponent<RectTransform>();
         return new Vector3(
@@ -325,14 +325,14 @@ public class CardZone : MonoBehaviour
     /// Creates the highlight particle once and reuses it; its colour is fixed at creation, so a
     /// later call with another blue value keeps the old colour.
     /// </summary>
-    public void setPus(bool value, bool blue = true)
+    public void setPlus(bool value, bool blue = true)
     {
         pCardSupply.setViewPlus(value, blue);
 
         if (value)
         {
             if (pCardSupply.pParticleHighlight == null)
-                pCardSupply.pParticleHighlight = ParticlesManager.i().getParticles(blue ? ParticlesManager.i().pCat3buy : ParticlesManager.i().pCat3buy_orange, getPosParticlesPus());
+                pCardSupply.pParticleHighlight = ParticlesManager.i().getParticles(blue ? ParticlesManager.i().pCat3buy : ParticlesManager.i().pCat3buy_orange, getPosParticlesPlus());
 
             // Particles only show while the zone's parent is active.
             pCardSupply.pParticleHighlight.SetActive(transform.parent.gameObject.activeSelf);
@@ -633,7 +633,7 @@ public class CardZone : MonoBehaviour
             }
             if (pCardSupply.pParticleHighlight != null)
             {
-                pCardSupply.pParticleHighlight.transform.localPosition = getPosParticlesPus() * ParticleCamera.SCALE;
+                pCardSupply.pParticleHighlight.transform.localPosition = getPosParticlesPlus() * ParticleCamera.SCALE;
             }
         }
     }
@@ -757,7 +757,7 @@ public class CardZone : MonoBehaviour
             string cardDestination = DomClient.i().nodeReceive.getCardDestination(this.getLast().getName());
             if (cardDestination != string.Empty)
             {
-                setPus(true, !DomClient.i().nodeReceive.pTargetsOrange);
+                setPlus(true, !DomClient.i().nodeReceive.pTargetsOrange);
             }
         }
         else
