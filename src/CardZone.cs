@@ -152,8 +152,8 @@ public class CardZone : MonoBehaviour
     {
         // Scale follows zone width over the base card width; a 100 wide zone with a 200 wide card
         // gives 0.5.
-        float num = this.pTransForm.sizeDelta.x / CardBuilderCardManager.CARD_WIDTH;
-        return new Vector3(num, num, 1f);
+        float scale = this.pTransForm.sizeDelta.x / CardBuilderCardManager.CARD_WIDTH;
+        return new Vector3(scale, scale, 1f);
     }
 
     /// <summary>
@@ -181,8 +181,8 @@ public class CardZone : MonoBehaviour
     {
         for (int i = this.pCards.Count - 1; i >= 0; i--)
         {
-            string name2 = this.pCards[i].getName();
-            if (Card.isBackName(name2) || name2 == name || this.pCards[i].isBack())
+            string cardName = this.pCards[i].getName();
+            if (Card.isBackName(cardName) || cardName == name || this.pCards[i].isBack())
             {
                 return this.pCards[i];
             }
@@ -194,8 +194,8 @@ public class CardZone : MonoBehaviour
     {
         for (int i = this.pCards.Count - 1; i >= 0; i--)
         {
-            string name2 = this.pCards[i].getNameFace();
-            if (name2 == nameFace)
+            string face = this.pCards[i].getNameFace();
+            if (face == nameFace)
             {
                 return this.pCards[i];
             }
@@ -205,17 +205,17 @@ public class CardZone : MonoBehaviour
 
     public int getCountCardFace(string nameFace)
     {
-        int c = 0;
+        int count = 0;
         for (int i = this.pCards.Count - 1; i >= 0; i--)
         {
-            string name2 = this.pCards[i].getNameFace();
-            if (name2 == nameFace)
+            string face = this.pCards[i].getNameFace();
+            if (face == nameFace)
             {
-                c++;
+                count++;
             }
         }
 
-        return c;
+        return count;
     }
 
     public Card getNotBack()
@@ -236,19 +236,19 @@ public class CardZone : MonoBehaviour
     /// </summary>
     private void createInfo()
     {
-        RectTransform o = (RectTransform)Instantiate(GamePlayHud.i().pCardManager.cardSupplyPrefab, pTransForm.position, pTransForm.rotation);
-        this.pCardSupply = o.GetComponentInChildren<CardSupply>();
-        o.name = "_Info";
-        DomUtils.AddParentLast(o.transform, this.gameObject.transform);
-        RectTransform component = o.GetComponent<RectTransform>();
-        component.transform.localScale = new Vector3(1f, 1f, 1f);
-        component.transform.localRotation = Quaternion.Euler(0, 0, 0);
+        RectTransform info = Instantiate(GamePlayHud.i().pCardManager.cardSupplyPrefab, pTransForm.position, pTransForm.rotation);
+        this.pCardSupply = info.GetComponentInChildren<CardSupply>();
+        info.name = "_Info";
+        DomUtils.AddParentLast(info.transform, this.gameObject.transform);
+        RectTransform infoRect = info.GetComponent<RectTransform>();
+        infoRect.transform.localScale = new Vector3(1f, 1f, 1f);
+        infoRect.transform.localRotation = Quaternion.Euler(0, 0, 0);
         // The outer overlay gets zero size; the card button is sized to the zone below instead.
-        component.sizeDelta = new Vector2(0, 0);
-        component.transform.localPosition = pTransForm.localPosition;
+        infoRect.sizeDelta = new Vector2(0, 0);
+        infoRect.transform.localPosition = pTransForm.localPosition;
 
-        RectTransform component2 = this.pCardSupply.btn_card.GetComponent<RectTransform>();
-        component2.sizeDelta = pTransForm.sizeDelta;
+        RectTransform btnCardRect = this.pCardSupply.btn_card.GetComponent<RectTransform>();
+        btnCardRect.sizeDelta = pTransForm.sizeDelta;
         this.pCardSupply.setSupply(this.pZoneNameCard);
         this.pCardSupply.setCount(0, this.pTransForm.position);
         this.setClickButtons();
@@ -359,8 +359,7 @@ public class CardZone : MonoBehaviour
             {
                 this.pCardSupply.setDisable(false);
             }
-            float z = -0.005f * (float)(this.pCards.Count + 1);
-            z = 0f;
+            float z = 0f;
             if (this.pNameZone.Contains("supply"))
             {
                 z = 0f;
@@ -678,17 +677,17 @@ public class CardZone : MonoBehaviour
         }
         else if (last != null && !last.isBack())
         {
-            bool value = false;
+            bool plus = false;
             if (pCardSupply != null && pCardSupply.plus.gameObject.activeSelf)
             {
 
-                value = true;
+                plus = true;
             }
 
             if (DomConfig.getZoomCard())
-                GamePlayHud.i().pZoomCardPhone.setCardAndPlus(last, this, value);
+                GamePlayHud.i().pZoomCardPhone.setCardAndPlus(last, this, plus);
             else
-                GamePlayHud.i().pZoomCard.setCardAndPlus(last, this, value);
+                GamePlayHud.i().pZoomCard.setCardAndPlus(last, this, plus);
         }
         else if (pCardSupply != null)
         {
