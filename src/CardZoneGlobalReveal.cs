@@ -176,12 +176,12 @@ public class CardZoneGlobalReveal : CardZone
             int poz = cardsPoz[entry.Value.getNameFace()];
 
             // Counts the copies of this face, so each earlier copy gets its own badge.
-            int kkAux = 0;
+            int copies = 0;
             foreach (Card cd in pCards)
             {
                 if (cd.getNameFace() == entry.Value.getNameFace())
                 {
-                    kkAux++;
+                    copies++;
                     cd.StartFlightToVisible(pTransForm.position + new Vector3(offsetX * poz - centerOffset, 0, pOffsetZ * poz), getScale(), pTransForm.eulerAngles, this, true);
                     if (cd == cards[entry.Value.getNameFace()])
                     {
@@ -189,7 +189,7 @@ public class CardZoneGlobalReveal : CardZone
                     }
                     else
                     {
-                        cd.showGroup(kkAux);
+                        cd.showGroup(copies);
                     }
                 }
             }

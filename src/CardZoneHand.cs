@@ -119,18 +119,18 @@ public class CardZoneHand : CardZone
 
         // Rebuilds pCards grouped by face in slot order, so later index lookups follow the stacked
         // order.
-        var AuxList = new List<Card>();
+        var grouped = new List<Card>();
         foreach (KeyValuePair<string, Card> entry in cards)
         {
             int poz = cardsPoz[entry.Value.getNameFace()];
 
             // Counts the copies of this face, so each earlier copy gets its own badge.
-            int kkAux = 0;
+            int copies = 0;
             foreach (Card cd in pCards)
             {
                 if (cd.getNameFace() == entry.Value.getNameFace())
                 {
-                    kkAux++;
+                    copies++;
 
                     // Copies share one fan slot with z offset 0; moveFan looks the card up by its
                     // current index in pCards.
@@ -142,16 +142,16 @@ public class CardZoneHand : CardZone
                     }
                     else
                     {
-                        cd.showGroup(kkAux);
+                        cd.showGroup(copies);
                     }
 
-                    AuxList.Add(cd);
+                    grouped.Add(cd);
                 }
             }
         }
         // Replaces the list only after the loop, because the loop is still iterating over the old
         // pCards.
-        pCards = AuxList;
+        pCards = grouped;
     }
 
     /// <summary>

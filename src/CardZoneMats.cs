@@ -129,12 +129,12 @@ public class CardZoneMats : CardZone
             int poz = cardsPoz[entry.Value.getNameFace()];
 
             // Counts the copies of this face, so each earlier copy gets its own badge.
-            int kkAux = 0;
+            int copies = 0;
             foreach (Card cd in pCards)
             {
                 if (cd.getNameFace() == entry.Value.getNameFace())
                 {
-                    kkAux++;
+                    copies++;
                     cd.StartFlightToVisible(pTransForm.position + new Vector3(offsetX * poz - centerOffset, 0, pOffsetZ * poz), getScale(), pTransForm.eulerAngles, this, true);
                     if (cd == cards[entry.Value.getNameFace()])
                     {
@@ -142,7 +142,7 @@ public class CardZoneMats : CardZone
                     }
                     else
                     {
-                        cd.showGroup(kkAux);
+                        cd.showGroup(copies);
                     }
                 }
             }

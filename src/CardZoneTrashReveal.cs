@@ -106,12 +106,12 @@ public class CardZoneTrashReveal : CardZone
             int poz = cardsPoz[entry.Value.getNameFace()];
 
             // Counts the copies of this face, so each earlier copy gets its own badge.
-            int kkAux = 0;
+            int copies = 0;
             foreach (Card cd in pCards)
             {
                 if (cd.getNameFace() == entry.Value.getNameFace())
                 {
-                    kkAux++;
+                    copies++;
                     cd.StartFlightToVisible(pTransForm.position + new Vector3(offsetX * poz - centerOffset, 0, pOffsetZ * poz), getScale(), pTransForm.eulerAngles, this, true);
                     if (cd == cards[entry.Value.getNameFace()])
                     {
@@ -119,7 +119,7 @@ public class CardZoneTrashReveal : CardZone
                     }
                     else
                     {
-                        cd.showGroup(kkAux);
+                        cd.showGroup(copies);
                     }
                 }
             }
