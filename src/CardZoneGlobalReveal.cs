@@ -66,8 +66,8 @@ public class CardZoneGlobalReveal : CardZone
             {
                 // For "reveal.2" this parses 2 and indexes pPlayers[2]; a name without a number
                 // after the dot throws here.
-                int pos = int.Parse(pNameZone.Split('.')[1]);
-                GamePlayHud.i().pPlayers[pos].viewReveal(true);
+                int player = int.Parse(pNameZone.Split('.')[1]);
+                GamePlayHud.i().pPlayers[player].viewReveal(true);
             }
             else if (pNameZone == "globalRevealBlackMarket")
             {
@@ -209,8 +209,8 @@ public class CardZoneGlobalReveal : CardZone
             }
             else if (pNameZone.Contains("reveal."))
             {
-                int pos = int.Parse(pNameZone.Split('.')[1]);
-                GamePlayHud.i().pPlayers[pos].viewReveal(false);
+                int player = int.Parse(pNameZone.Split('.')[1]);
+                GamePlayHud.i().pPlayers[player].viewReveal(false);
             }
             else if (pNameZone == "globalRevealBlackMarket")
             {
@@ -320,8 +320,8 @@ public class CardZoneGlobalReveal : CardZone
             }
             else if (pNameZone.Contains("reveal."))
             {
-                int p = int.Parse(pNameZone.Split('.')[1]);
-                GamePlayHud.i().pPlayers[p].viewReveal(true);
+                int player = int.Parse(pNameZone.Split('.')[1]);
+                GamePlayHud.i().pPlayers[player].viewReveal(true);
             }
             else if (pNameZone == "globalRevealBlackMarket")
             {

@@ -30,13 +30,13 @@ public class CardZoneMats : CardZone
 
         // A name without a ".N" part throws here. An index above 0 permanently narrows the spacing
         // to 23 for this zone.
-        int poz = int.Parse(nameSplit[1]);
-        if (poz > 0)
+        int player = int.Parse(nameSplit[1]);
+        if (player > 0)
         {
             pCurrentOffsetX = 23f;
         }
 
-        GamePlayHud.i().pMats.bgView(nameSplit[0], poz, value);
+        GamePlayHud.i().pMats.bgView(nameSplit[0], player, value);
     }
 
     public override void moveCard(Card card)
