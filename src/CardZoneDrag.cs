@@ -38,12 +38,12 @@ public class CardZoneDrag : CardZone
 
 	    // Each destination key maps to a drop rect named "rectDrag_<key>", and turns on its reveal
 	    // view and drag highlight.
-	    foreach (KeyValuePair<string, string> current in this.destinations)
+	    foreach (KeyValuePair<string, string> destination in this.destinations)
 	    {
-	        this.pAreaDestinations.Add("rectDrag_" + current.Key);
+	        this.pAreaDestinations.Add("rectDrag_" + destination.Key);
 	        if (!GamePlayHud.i().isViewGlobalReveal())
 	        {
-	            if ((current.Key == "globalReveal") || (current.Key.Contains("reveal.")))
+	            if ((destination.Key == "globalReveal") || (destination.Key.Contains("reveal.")))
 	            {
 	                // Flags record whether this drag turned the reveal views on, so endDragCard
 	                // turns off only those.
@@ -53,21 +53,21 @@ public class CardZoneDrag : CardZone
 	        }
 	        if (!GamePlayHud.i().isViewGlobalRevealBlackMarket())
 	        {
-	            if (current.Key == "globalRevealBlackMarket")
+	            if (destination.Key == "globalRevealBlackMarket")
 	            {
 	                pGlobalRevealBlackMarket = true;
 	                GamePlayHud.i().setViewGlobalRevealBlackMarket(true);
 	            }
 	        }
 
-	        // Set revels positions
-	        if ((current.Key == "globalReveal") || (current.Key.Contains("reveal.")))
+	        // Set reveals positions
+	        if ((destination.Key == "globalReveal") || (destination.Key.Contains("reveal.")))
 	        {
-	            zoneChecker.setRevelPos();
+	            zoneChecker.setRevealPos();
 	        }
 
 
-            GamePlayHud.i().pDragHighlight.enableZone(current.Key);
+            GamePlayHud.i().pDragHighlight.enableZone(destination.Key);
 	    }
 		this.moveCard(card);
 	}
@@ -106,19 +106,19 @@ public class CardZoneDrag : CardZone
         card.setHighlight(string.Empty);
         card.setFlySource();
 		// Only the screen y is used to pick the drop rect.
-		Vector3 vector = Camera.main.ScreenToWorldPoint(new Vector3(eventData.position.x, eventData.position.y, 0f));
-		float pScreenY = vector.y;
-        string text = this.zoneChecker.intersectsZone(card, this.pAreaDestinations, pScreenY);
-		if (text != null)
+		Vector3 pointer = Camera.main.ScreenToWorldPoint(new Vector3(eventData.position.x, eventData.position.y, 0f));
+		float pointerY = pointer.y;
+        string dropZone = this.zoneChecker.intersectsZone(card, this.pAreaDestinations, pointerY);
+		if (dropZone != null)
 		{
-			text = text.Replace("rectDrag_", string.Empty);
+			dropZone = dropZone.Replace("rectDrag_", string.Empty);
 			// Sends the chosen destination value to the server before moving the card locally.
-			string destination = this.destinations[text];
+			string destination = this.destinations[dropZone];
 			DomClient.i().uiSend.uiMultiSelectResponse(destination);
-			text = GamePlayHud.i().pCardManager.getCardZone(text, card.getNameFace());
-			if (text != string.Empty)
+			dropZone = GamePlayHud.i().pCardManager.getCardZone(dropZone, card.getNameFace());
+			if (dropZone != string.Empty)
 			{
-				GamePlayHud.i().pCardManager.pZones[text].moveCard(card);
+				GamePlayHud.i().pCardManager.pZones[dropZone].moveCard(card);
 			}		    
 		}
 		else
@@ -143,18 +143,18 @@ public class CardZoneDrag : CardZone
 		{
 			return;
 		}
-		Vector3 vector = Camera.main.ScreenToWorldPoint(new Vector3(eventData.position.x, eventData.position.y, 0f));
-		float pScreenY = vector.y;
-		vector.z = card.transform.position.z;
-		card.transform.position = vector;
+		Vector3 pointer = Camera.main.ScreenToWorldPoint(new Vector3(eventData.position.x, eventData.position.y, 0f));
+		float pointerY = pointer.y;
+		pointer.z = card.transform.position.z;
+		card.transform.position = pointer;
 		// Offsets the card from the pointer so it stays visible under the finger.
 		card.transform.localPosition -= new Vector3(106f, -100f, 0f);
 		card.activeDragZone(this.intersectsZone(card, eventData));
-		string text = this.zoneChecker.intersectsZone(card, this.pAreaDestinations, pScreenY);
-		if (text != null)
+		string dropZone = this.zoneChecker.intersectsZone(card, this.pAreaDestinations, pointerY);
+		if (dropZone != null)
 		{
 			card.setHighlightDestination();
-			GamePlayHud.i().pDragHighlight.setArrow(text.Replace("rectDrag_", string.Empty));
+			GamePlayHud.i().pDragHighlight.setArrow(dropZone.Replace("rectDrag_", string.Empty));
 
 		}
 		else
@@ -167,13 +167,13 @@ public class CardZoneDrag : CardZone
 
 	private string checkPlayArea(PointerEventData eventData)
 	{
-		List<RaycastResult> list = new List<RaycastResult>();
-		EventSystem.current.RaycastAll(eventData, list);
-		foreach (RaycastResult current in list)
+		List<RaycastResult> results = new List<RaycastResult>();
+		EventSystem.current.RaycastAll(eventData, results);
+		foreach (RaycastResult result in results)
 		{
-			if (this.pAreaDestinations.IndexOf(current.gameObject.name) > -1)
+			if (this.pAreaDestinations.IndexOf(result.gameObject.name) > -1)
 			{
-				return current.gameObject.name;
+				return result.gameObject.name;
 			}
 		}
 		return null;

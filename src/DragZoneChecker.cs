@@ -17,7 +17,7 @@ public class DragZoneChecker : MonoBehaviour
 	/// Moves both reveal colliders to one of two fixed heights, depending on where the global
 	/// reveal sits.
 	/// </summary>
-	public void setRevelPos ()
+	public void setRevealPos ()
 	{
 		var pos = GamePlayHud.i ().pGlobalReveal.getPos ();
 		zoneColliderReveal0.localPosition = new Vector3 (zoneColliderReveal0.localPosition.x, 
@@ -33,23 +33,23 @@ public class DragZoneChecker : MonoBehaviour
 	/// </summary>
 	public string intersectsZone (Card card, List<string> zones, float mouseY)
 	{
-		BoxCollider2D auxCollider = null;
+		BoxCollider2D closest = null;
 		for (int i = 0; i < zoneColliders.Length; i++) {
 			// Zone names are matched against the collider GameObject names, so renaming a collider
 			// in the scene breaks matching.
 			if (zoneColliders [i].bounds.Intersects (card.coll.bounds) && zones.IndexOf (zoneColliders [i].transform.name) != -1) {
-				if (auxCollider == null) {
-					auxCollider = zoneColliders [i];
+				if (closest == null) {
+					closest = zoneColliders [i];
 				} else {
-					if (Mathf.Abs (auxCollider.bounds.center.y - mouseY) > 
+					if (Mathf.Abs (closest.bounds.center.y - mouseY) > 
 						Mathf.Abs (zoneColliders [i].bounds.center.y - mouseY)) {
-						auxCollider = zoneColliders [i];
+						closest = zoneColliders [i];
 					}
 				}
 			}
 		}
-		if (auxCollider != null) {
-			return auxCollider.transform.name;
+		if (closest != null) {
+			return closest.transform.name;
 		}
 		return null;
 	}
