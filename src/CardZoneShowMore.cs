@@ -75,8 +75,8 @@ public class CardZoneShowMore : CardZone
     /// </summary>
     public void setCardsView(List<string> cards)
     {
-        int num = pCards.Count;
-        for (int i = 0; i < num; i++)
+        int count = pCards.Count;
+        for (int i = 0; i < count; i++)
         {
             if (i < cards.Count)
             {
@@ -95,8 +95,8 @@ public class CardZoneShowMore : CardZone
     /// </summary>
     public void cleanCardsPlus()
     {
-        int num = pCards.Count;
-        for (int i = 0; i < num; i++)
+        int count = pCards.Count;
+        for (int i = 0; i < count; i++)
         {
             pCards[i].setName("copper");
             pCards[i].setClickPlus(null);
@@ -104,16 +104,16 @@ public class CardZoneShowMore : CardZone
     }
     public void setClickablesCard(Card.clickCardPlusCallback callback)
     {
-        int num = pCards.Count;
-        for (int i = 0; i < num; i++)
+        int count = pCards.Count;
+        for (int i = 0; i < count; i++)
         {
             var item = pCards[i];
             if (item.gameObject.activeSelf)
             {
                 // Only visible cards whose face has a non-empty clickables string get the
                 // callback.
-                string text = DomClient.i().nodeReceive.getClickables(item.getNameFace());
-                if (text != string.Empty)
+                string clickables = DomClient.i().nodeReceive.getClickables(item.getNameFace());
+                if (clickables != string.Empty)
                 {
                     item.setClickPlus(callback);
                 }
@@ -128,28 +128,28 @@ public class CardZoneShowMore : CardZone
     public void setCards(List<string> cards)
     {
         int i = 0;
-        int num = cards.Count;
+        int count = cards.Count;
 
-        if (num == 5)
+        if (count == 5)
         {
-            for (; i < num; i++)
+            for (; i < count; i++)
             {
                 pCards[i].setName(cards[i]);
                 pCards[i].gameObject.SetActive(true);
             }
         }
-        else if (num == 4)
+        else if (count == 4)
         {
-            for (; i < num; i++)
+            for (; i < count; i++)
             {
                 pCards[i].setName(cards[i]);
                 pCards[i].gameObject.SetActive(true);
             }
             pCards[4].gameObject.SetActive(false);
         }
-        else if (num == 3)
+        else if (count == 3)
         {
-            for (; i < num; i++)
+            for (; i < count; i++)
             {
                 pCards[i + 1].setName(cards[i]);
                 pCards[i + 1].gameObject.SetActive(true);
@@ -157,9 +157,9 @@ public class CardZoneShowMore : CardZone
             pCards[0].gameObject.SetActive(false);
             pCards[4].gameObject.SetActive(false);
         }
-        else if (num == 2)
+        else if (count == 2)
         {
-            for (; i < num; i++)
+            for (; i < count; i++)
             {
                 pCards[i + 1].setName(cards[i]);
                 pCards[i + 1].gameObject.SetActive(true);
@@ -168,7 +168,7 @@ public class CardZoneShowMore : CardZone
             pCards[3].gameObject.SetActive(false);
             pCards[4].gameObject.SetActive(false);
         }
-        else if (num == 1)
+        else if (count == 1)
         {
             pCards[0].gameObject.SetActive(false);
             pCards[1].gameObject.SetActive(false);
