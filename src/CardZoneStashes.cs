@@ -27,15 +27,15 @@ public class CardZoneStashes : CardZone
     /// </summary>
     public List<int> getStashesPos()
     {
-        List<int> aux = new List<int>();
+        List<int> indexes = new List<int>();
         for (int i = 0; i < pCards.Count; i++)
         {
             if (pCards[i].getName() == "back.stash")
             {
-                aux.Add(i);
+                indexes.Add(i);
             }
         }
-        return aux;
+        return indexes;
     }
     public override void moveCard(Card card)
     {
