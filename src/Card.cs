@@ -91,8 +91,7 @@ public class Card : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
     }
     public Vector3 getPosEffect()
     {
-        Vector3 posEffect = transform.localPosition;
-        return posEffect;
+        return transform.localPosition;
     }
     public void OnDrop(PointerEventData eventData)
     {
@@ -141,14 +140,14 @@ public class Card : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
     {
         // Picks the stack shadow sprite by count: 2-3 use 2, 4-5 use 4, 6-7 use 6, 8 or more use
         // 8.
-        int num = 2;
+        int stackSize = 2;
         if (count >= 8)
-            num = 8;
+            stackSize = 8;
         else if (count >= 6)
-            num = 6;
+            stackSize = 6;
         else if (count >= 4)
-            num = 4;
-        var sprite = GamePlayHud.i().pGamePlayAssets.getSprite("ui_gameplay/ui_large_card_stack_" + num);
+            stackSize = 4;
+        var sprite = GamePlayHud.i().pGamePlayAssets.getSprite("ui_gameplay/ui_large_card_stack_" + stackSize);
         pShadow.sprite = sprite;
     }
 
@@ -610,9 +609,9 @@ public static bool NeedsToBeZoomed(bool isMyTurn, string cardName, string source
         Vector3 newScale = transform.localScale;
 
         // Zoom pose is read every frame, so a moving zoom anchor is still followed.
-        RectTransform pZoomedCard = GamePlayHud.i().pCardManager.zoomPurchases;
-        pZoomScale = pZoomedCard.localScale;
-        pZoomPos = pZoomedCard.position;
+        RectTransform lZoomedCard = GamePlayHud.i().pCardManager.zoomPurchases;
+        pZoomScale = lZoomedCard.localScale;
+        pZoomPos = lZoomedCard.position;
 
         // Zoomed flight has two legs: the source eases to the zoom pose, then holds for the gain
         // pause.
