@@ -63,7 +63,7 @@ public class CardFXParticlesManager : MonoBehaviour {
 		return false;
 	}
 	public GameObject CreateCardFX(Transform parent,Vector3 position,Vector3 rotation){
-		GameObject go=(GameObject) Instantiate(cardFXPrefab,parent.position,Quaternion.Euler(rotation));
+		GameObject go=Instantiate(cardFXPrefab,parent.position,Quaternion.Euler(rotation));
 		// Reparents after instantiation, so the local position and rotation below are relative to
 		// parent, not world space.
 		DomUtils.AddParentLast(go.transform,parent);

@@ -154,7 +154,7 @@ public class CardManager : MonoBehaviour
     /// </summary>
     public Card createCard(string cardName, CardZone zone)
     {
-        Transform obj = (Transform)Instantiate(cardPrefab, zone.getPos(), zone.getTransForm().rotation);
+        Transform obj = Instantiate(cardPrefab, zone.getPos(), zone.getTransForm().rotation);
         Card card = obj.GetComponentInChildren<Card>();
         DomUtils.AddParentLast(card.transform, zone.transform);
         card.transform.position = zone.getPos();

@@ -134,7 +134,7 @@ public class ParticlesManager : MonoBehaviour {
 		// Only the source is scaled into particle space; the destination is stored unscaled and
 		// ParticleMove handles it.
 		posSource*=ParticleCamera.SCALE;
-		GameObject go=(GameObject) Instantiate(vfxPrefab,posSource,Quaternion.Euler(0,0,0));
+		GameObject go=Instantiate(vfxPrefab,posSource,Quaternion.Euler(0,0,0));
 		// The prefab must have a ParticleMove on itself or a child; only that child is reparented
 		// under content.
 		ParticleMove particle=go.GetComponentInChildren<ParticleMove>();
@@ -148,7 +148,7 @@ public class ParticlesManager : MonoBehaviour {
 	}
 	public GameObject getParticles(GameObject vfxPrefab,Vector3 pos){
 		pos*=ParticleCamera.SCALE;
-		GameObject go=(GameObject) Instantiate(vfxPrefab,pos,Quaternion.Euler(0,0,0));
+		GameObject go=Instantiate(vfxPrefab,pos,Quaternion.Euler(0,0,0));
 		DomUtils.AddParentLast(go.transform,content);
 		go.transform.localPosition=pos;
 		go.transform.localRotation=Quaternion.Euler(0,0,0);
