@@ -74,16 +74,16 @@ public class ParticlesManager : MonoBehaviour {
 					nameZoneDestination=GamePlayHud.i().pCardManager.getCardZone(nameZoneDestination,supplyId);
  
 					if (GamePlayHud.i().pCardManager.pZones.ContainsKey(nameZoneDestination)){
-						Vector3 pos1=cardSource.getPosEffect();
+						Vector3 posSource=cardSource.getPosEffect();
 						if (nameZoneDestination=="play"){
 							// As with the source, a destination card not in play is skipped.
 							Card cardDestination=GamePlayHud.i().pCardManager.pZones[nameZoneDestination].getCardFromName(effect["destination"]["card"].Value);
 							if (cardDestination!=null){
-								createParticle(vfxPrefab,pos1,cardDestination.getPosEffect());
+								createParticle(vfxPrefab,posSource,cardDestination.getPosEffect());
 							}
 						}else if (GamePlayHud.i().pCardManager.pZones[nameZoneDestination].transform.parent.gameObject.activeSelf){
 							
-							createParticle(vfxPrefab,pos1,GamePlayHud.i().pCardManager.pZones[nameZoneDestination].getPosParticles());
+							createParticle(vfxPrefab,posSource,GamePlayHud.i().pCardManager.pZones[nameZoneDestination].getPosParticles());
 						}
 					}
 				}
@@ -106,7 +106,7 @@ public class ParticlesManager : MonoBehaviour {
 				Card cardSource=GamePlayHud.i().pCardManager.pZones["play"].getCardFromName(nameCardSource);
 				if (cardSource!=null){
 					// origen
-					Vector3 pos1=cardSource.getPosEffect();
+					Vector3 posSource=cardSource.getPosEffect();
 					if (nameDestination=="victoryPointTokenCount"){
 						// A victory-token destination always uses the victory ball, whatever the
 						// effect type.
@@ -115,17 +115,17 @@ public class ParticlesManager : MonoBehaviour {
 					// destino 
 					if (effect["destination"]["area"]["playerIndex"].Value!=String.Empty){
 						int playerIndex=DomClient.i().nodeReceive.getSwapPlayer(DomClient.i().nodeReceive.getPossesionPlayer(effect["destination"]["area"]["playerIndex"].AsInt));
-						Vector3 pos2=GamePlayHud.i().pPlayers[playerIndex].pCounters.getPosEffect(nameDestination);
-						createParticle(vfxPrefab,pos1,pos2);
+						Vector3 posDestination=GamePlayHud.i().pPlayers[playerIndex].pCounters.getPosEffect(nameDestination);
+						createParticle(vfxPrefab,posSource,posDestination);
 					}else{
-						createParticle(vfxPrefab,pos1,GamePlayHud.i().pCounters.getPosCounter(nameDestination));
+						createParticle(vfxPrefab,posSource,GamePlayHud.i().pCounters.getPosCounter(nameDestination));
 					}
 				}
 			}else if (nameSource=="coinTokenCount"){
 				string nameDestination=effect["destination"]["area"]["name"].Value;
 				int playerIndex=DomClient.i().nodeReceive.getSwapPlayer(DomClient.i().nodeReceive.getPossesionPlayer(effect["source"]["area"]["playerIndex"].AsInt));
-				Vector3 pos1=GamePlayHud.i().pPlayers[playerIndex].pCounters.getPosEffect(nameSource);
-				createParticle(vfxPrefab,pos1,GamePlayHud.i().pCounters.getPosCounter(nameDestination));
+				Vector3 posSource=GamePlayHud.i().pPlayers[playerIndex].pCounters.getPosEffect(nameSource);
+				createParticle(vfxPrefab,posSource,GamePlayHud.i().pCounters.getPosCounter(nameDestination));
 			}
 			
 		}
