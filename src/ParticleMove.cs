@@ -53,8 +53,8 @@ public class ParticleMove : MonoBehaviour {
 		}
 	}
 	public void stopLoop(){
-		foreach(ParticleSystem i in pParticles){
-			i.loop=false;
+		foreach(ParticleSystem particle in pParticles){
+			particle.loop=false;
 		}
 	}
 	public void Fly() 
@@ -62,7 +62,7 @@ public class ParticleMove : MonoBehaviour {
 		float now = Time.time;
 		float elapsedTime = now - this.flyTime;
 
-		Vector3 delta = transform.position;
+		Vector3 position;
 
 		//escuta se a particula loopar
 		float duration = DomSetting.getParticleDuration();
@@ -80,17 +80,17 @@ public class ParticleMove : MonoBehaviour {
 			progress = progress*progress*progress;
 			progress = this.easeOutExpo(0, 1, progress, 1f);
 
-			delta = Vector3.Lerp(this.flySource, this.flyTarget, progress);
+			position = Vector3.Lerp(this.flySource, this.flyTarget, progress);
 		}
 		else
 		{
-			delta = flyTarget;
+			position = flyTarget;
 			// flying stays true, so every later frame keeps snapping to the target.
 			this.flySource = this.flyTarget;
 
 		}
 		
-		this.transform.localPosition = delta;
+		this.transform.localPosition = position;
 
 	}
 }
