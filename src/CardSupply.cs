@@ -82,9 +82,9 @@ public class CardSupply : MonoBehaviour {
 	public void setLock(bool value) {
 		RectTransform recttransform = btn_card.GetComponent<RectTransform>();
 		if(pLock == null) {
-			GameObject static_card = Instantiate (Resources.Load ("Prefab/card_supply/lock", typeof(GameObject)), transform.position, transform.rotation) as GameObject;
-			pLock = static_card.GetComponent<Image>();
-			static_card.name = "lock";
+			GameObject objLock = Instantiate (Resources.Load ("Prefab/card_supply/lock", typeof(GameObject)), transform.position, transform.rotation) as GameObject;
+			pLock = objLock.GetComponent<Image>();
+			objLock.name = "lock";
 		}
 		RectTransform spriteTransform = pLock.GetComponent<RectTransform> ();
 		DomUtils.AddParentLast (pLock.transform, transform);
