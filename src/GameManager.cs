@@ -156,9 +156,6 @@ public class GameManager : MonoBehaviour
             return;
         }
         kingdomBaneCard = card;
-        // This is the same list object, so the removal changes kingdomCards in place.
-        List<string> list = kingdomCards;
-        list.Remove(card);
-        kingdomCards = list;
+        kingdomCards.Remove(card);
     }
 }
