@@ -46,7 +46,7 @@ public class CloseButtonZoom : MonoBehaviour {
 		while (tran.parent != null) {
 			tran = tran.parent;
 		}
-		return tran.GetComponent<Canvas>();;
+		return tran.GetComponent<Canvas>();
 	}
 
 	void Update () {
