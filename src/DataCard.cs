@@ -16,10 +16,10 @@ public class DataCard : System.IComparable<DataCard>{
 		pId = dataCard["nameId"].Value;
 		pName = dataCard["name"][0].Value;
 	
-		int num = 0;
+		int cost;
 		// A cost like "3*" parses as 3; any unparsable cost becomes 0.
-		if( int.TryParse( dataCard["cost"].Value.Replace("*", string.Empty ), out num ) ) {
-			pCost = num;
+		if( int.TryParse( dataCard["cost"].Value.Replace("*", string.Empty ), out cost ) ) {
+			pCost = cost;
 		} else {
 			pCost = 0;
 		}
