@@ -156,14 +156,14 @@ public class DomConfig {
     }
 
     public static float getInch() {
-        float iphone;
+        float diagonal;
         float dpi;
 
-        iphone = Mathf.Sqrt((float)(UnityEngine.Screen.width * UnityEngine.Screen.width + UnityEngine.Screen.height * UnityEngine.Screen.height));
+        diagonal = Mathf.Sqrt(UnityEngine.Screen.width * UnityEngine.Screen.width + UnityEngine.Screen.height * UnityEngine.Screen.height);
         dpi = UnityEngine.Screen.dpi;
         // Screen.dpi can be 0 when unknown, which makes this infinite and isPhone false.
-        iphone /= dpi;
+        diagonal /= dpi;
 
-        return iphone;
+        return diagonal;
     }
 }
