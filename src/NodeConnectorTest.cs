@@ -104,7 +104,7 @@ public class NodeConnectorTest : MonoBehaviour
         addTest("showTokenTournament5", showTokenTournament5);
         addTest("Send Logs", sendLogs);
         
-        DomLog.pLogCallback = addDoomLog;        
+        DomLog.pLogCallback = addDomLog;        
     }
 
     public void level1() {
@@ -314,7 +314,7 @@ public class NodeConnectorTest : MonoBehaviour
         GamePlayHud.i().parseLogLineForVPs(test);
     }
 
-    public void addDoomLog(string str) {
+    public void addDomLog(string str) {
         
         // When pDomLog is null, string concatenation treats it as empty, so the first call still
         // works.
@@ -559,7 +559,7 @@ public class NodeConnectorTest : MonoBehaviour
             }
 
             if(GUI.Button(new Rect(270, 310, 80, 20), "Get Index")){
-                int index = 0;
+                int index;
                 // A failed parse leaves index at 0, so text that is not a number selects the first
                 // entry. An index outside the log selects nothing.
                 int.TryParse(indexToGet, out index);
@@ -568,8 +568,8 @@ public class NodeConnectorTest : MonoBehaviour
                     // [...]" or "DevLog(12:00:00 PM): ...", so the text after the first space past
                     // the closing parenthesis is parsed.
                     string entry = logString[index];
-                    string firstComma = entry.Substring(entry.IndexOf(' ', entry.IndexOf(')')) + 1);
-                    JSONNode data = JSON.Parse(firstComma);
+                    string payload = entry.Substring(entry.IndexOf(' ', entry.IndexOf(')')) + 1);
+                    JSONNode data = JSON.Parse(payload);
                     // A message logged as a JSON array of name and payload fills both edit fields.
                     // Anything else puts the whole node in the data field and clears the name.
                     if(data.AsArray != null){
