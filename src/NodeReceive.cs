@@ -448,7 +448,7 @@ public class NodeReceive : MonoBehaviour
             if (data["result"].Value == "OK")
                 menu.updateProfileDone(null);
             else
-                menu.updateProfileDone((string)data["result"].Value);
+                menu.updateProfileDone(data["result"].Value);
         }
     }
 
@@ -458,7 +458,7 @@ public class NodeReceive : MonoBehaviour
             if (data["result"].Value == "OK")
                 menu.forgotPasswordDone(null);
             else
-                menu.forgotPasswordDone((string)data["result"].Value);
+                menu.forgotPasswordDone(data["result"].Value);
         }
     }
 
@@ -650,7 +650,7 @@ public class NodeReceive : MonoBehaviour
 
         var cardsList = new List<string>();
         while (cards.MoveNext()) {
-            var card = (JSONNode)cards.Current;
+            var card = cards.Current;
             cardsList.Add(card.Value);
         }
 
@@ -672,7 +672,7 @@ public class NodeReceive : MonoBehaviour
         var highLightSupplies = false;
         var highLightSuppliesBlackMarket = false;
         while (dragables.MoveNext()) {
-            var jsonDragable = (JSONNode)dragables.Current;
+            var jsonDragable = dragables.Current;
             // Reparses the node from text to get a separate copy. Each destination entry edits its
             // own copy without touching the node the message came from.
             var rawDragableData = jsonDragable.ToString();
@@ -700,7 +700,7 @@ public class NodeReceive : MonoBehaviour
             var firstDestination = string.Empty;
 
             while (jsonDestination.MoveNext()) {
-                var destination = (JSONNode)jsonDestination.Current;
+                var destination = jsonDestination.Current;
                 // A fresh copy is made for each destination, so every stored move holds just that
                 // one destination and no "destinations" list.
                 var destinationData = JSON.Parse(rawDragableData);
@@ -778,7 +778,7 @@ public class NodeReceive : MonoBehaviour
         while (dragables.MoveNext()) {
             // we only have three types "none", "buy" and "select"
 
-            var jsonDragable = (JSONNode)dragables.Current;
+            var jsonDragable = dragables.Current;
             var rawDragableData = jsonDragable.ToString();
             var dragable = JSON.Parse(rawDragableData);
             var type = dragable["type"].Value;
@@ -803,7 +803,7 @@ public class NodeReceive : MonoBehaviour
         var cb = buttons.Childs.GetEnumerator();
         var i = 0;
         while (cb.MoveNext()) {
-            var button = (JSONNode)cb.Current;
+            var button = cb.Current;
             if (button["id"].Value.IndexOf("call_") == 0)
             {
             calls.Add(button["id"].Value.Replace("call_", string.Empty));
@@ -901,7 +901,7 @@ public class NodeReceive : MonoBehaviour
         var playerInfos = vJSONMsg["playerInfos"].AsArray.Childs.GetEnumerator();
         x = 0;
         while (playerInfos.MoveNext()) {
-            var playerInfo = (JSONNode)playerInfos.Current;
+            var playerInfo = playerInfos.Current;
 
             GamePlayHud.i().pPlayers[getSwapPlayer(x)].pName = playerInfo["name"].Value;
             // A default avatar is used when the server sends an empty avatarId.
@@ -935,7 +935,7 @@ public class NodeReceive : MonoBehaviour
         var cn = counters.Childs.GetEnumerator();
         var li = new List<string>();
         while (cn.MoveNext()) {
-            var s = ((JSONNode)cn.Current).Value;
+            var s = cn.Current.Value;
             if (s != "journeyToken")
                 li.Add(s);
             else
@@ -1058,7 +1058,7 @@ public class NodeReceive : MonoBehaviour
 
         // calculate total fly duration per moves
         while (it.MoveNext()) {
-            var move = (JSONNode)it.Current;
+            var move = it.Current;
             var card = move["sourceCard"].Value;
             var cardName = card.Split('.')[0];
             var source = move["source"]["area"]["name"].Value;
@@ -1110,7 +1110,7 @@ public class NodeReceive : MonoBehaviour
         // move cards into destination zones
         it = moves.Childs.GetEnumerator();
         while (it.MoveNext()) {
-            var move = (JSONNode)it.Current;
+            var move = it.Current;
             var card = move["sourceCard"].Value;
             var cardName = card.Split('.')[0];
             var source = move["source"]["area"]["name"].Value;
@@ -1177,7 +1177,7 @@ public class NodeReceive : MonoBehaviour
 
         var supply = string.Empty;
         if (destination == "supply")
-            supply = (string)vJSONMsg["target"]["supplyDeck"];
+            supply = vJSONMsg["target"]["supplyDeck"];
 
         var destinationPlayerIndex = -1;
         // Tests the printed node instead of Value, so a missing playerIndex leaves the index at
@@ -1188,7 +1188,7 @@ public class NodeReceive : MonoBehaviour
         var cardsList = new List<string>();
         var it = cards.Childs.GetEnumerator();
         while (it.MoveNext()) {
-            var move = (JSONNode)it.Current;
+            var move = it.Current;
             var card = move.Value;
             cardsList.Add(card);
         }
@@ -1202,7 +1202,7 @@ public class NodeReceive : MonoBehaviour
 
         var supply = string.Empty;
         if (source == "supply")
-            supply = (string)vJSONMsg["target"]["supplyDeck"];
+            supply = vJSONMsg["target"]["supplyDeck"];
 
         var sourcePlayerIndex = -1;
         if (vJSONMsg["target"]["playerIndex"].ToString() != string.Empty)
@@ -1211,7 +1211,7 @@ public class NodeReceive : MonoBehaviour
 
         var it = cards.Childs.GetEnumerator();
         while (it.MoveNext()) {
-            var move = (JSONNode)it.Current;
+            var move = it.Current;
             var card = move.Value;
             var cardName = card.Split('.')[0];
             ui.takeCard(cardName, card, source, sourcePlayerIndex, supply);
@@ -1336,7 +1336,7 @@ public class NodeReceive : MonoBehaviour
         var embargoTokenCounts = vJSONMsg["embargoTokenCounts"].AsArray;
         var itEmbargoTokenCounts = embargoTokenCounts.Childs.GetEnumerator();
         while (itEmbargoTokenCounts.MoveNext()) {
-            var embargoTokenCount = (JSONNode)itEmbargoTokenCounts.Current;
+            var embargoTokenCount = itEmbargoTokenCounts.Current;
             var location = embargoTokenCount["deckName"].Value;
             var count = embargoTokenCount["embargoTokenCount"].AsInt;
 
@@ -1459,7 +1459,7 @@ public class NodeReceive : MonoBehaviour
         var costs = vJSONMsg["costs"].AsArray;
         var it = costs.Childs.GetEnumerator();
         while (it.MoveNext()) {
-            var move = (JSONNode)it.Current;
+            var move = it.Current;
             var card = move["card"].Value;
             var cost = move["cost"].Value;
             var coin = move["coin"].Value;
@@ -1488,7 +1488,7 @@ public class NodeReceive : MonoBehaviour
         var states = vJSONMsg["states"].AsArray;
         var it = states.Childs.GetEnumerator();
         while (it.MoveNext()) {
-            var state = (JSONNode)it.Current;
+            var state = it.Current;
             var card = state["target"]["card"].Value;
             var cardName = card.Split('.')[0];
             var zoneName = state["target"]["area"]["name"].Value;
@@ -1502,7 +1502,7 @@ public class NodeReceive : MonoBehaviour
         var states = vJSONMsg["states"].AsArray;
         var it = states.Childs.GetEnumerator();
         while (it.MoveNext()) {
-            var state = (JSONNode)it.Current;
+            var state = it.Current;
             var playerIndex = state["playerIndex"].AsInt;
             var playerState = state["state"].Value;
 
@@ -1533,7 +1533,7 @@ public class NodeReceive : MonoBehaviour
         var animations = vJSONMsg["animations"].AsArray;
         var it = animations.Childs.GetEnumerator();
         while (it.MoveNext()) {
-            var animation = (JSONNode)it.Current;
+            var animation = it.Current;
             var type = animation["type"].Value;
 
             var sourceCard = animation["source"]["card"].Value;
@@ -1654,7 +1654,7 @@ public class NodeReceive : MonoBehaviour
         var isTutorial = vJSONMsg["tutorial"].AsBool;
         var playersScores = new List<DataGameOverPlayer>();
         while (it.MoveNext()) {
-            var score = (JSONNode)it.Current;
+            var score = it.Current;
             playersScores.Add(new DataGameOverPlayer(score));
         }
 
