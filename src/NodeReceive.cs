@@ -43,7 +43,7 @@ public class NodeReceive : MonoBehaviour
     public int pPossessorPlayerIndex;
 
     // player index
-    private int pPayerIndex;
+    private int pPlayerIndex;
 
     // is my turn
     public bool myTurn;
@@ -892,7 +892,7 @@ public class NodeReceive : MonoBehaviour
         GamePlayHud.i().setNumPlayers(numPlayers);
 
         // Read before the seat loop below, since getSwapPlayer depends on it to place each player.
-        pPayerIndex = vJSONMsg["playerIndex"].AsInt; // should be first info to be loaded
+        pPlayerIndex = vJSONMsg["playerIndex"].AsInt; // should be first info to be loaded
 
         var useVPCounters = vJSONMsg["useVPCounters"].AsBool;
 
@@ -1157,15 +1157,15 @@ public class NodeReceive : MonoBehaviour
 
     /// <summary>
     /// Swaps the local seat with seat 0 so the local player is always drawn as player 0. With
-    /// pPayerIndex 2, seat 2 becomes 0 and seat 0 becomes 2, and seat 1 stays 1.
+    /// pPlayerIndex 2, seat 2 becomes 0 and seat 0 becomes 2, and seat 1 stays 1.
     /// </summary>
     public int getSwapPlayer(int player) {
         var p = player;
-        if (pPayerIndex != 0) {
-            if (p == pPayerIndex)
+        if (pPlayerIndex != 0) {
+            if (p == pPlayerIndex)
                 p = 0;
             else if (p == 0)
-                p = pPayerIndex;
+                p = pPlayerIndex;
         }
 
         return p;
@@ -1269,7 +1269,7 @@ public class NodeReceive : MonoBehaviour
 
                 // pPossession, which drives index remapping, is set only when the local player is
                 // the possessor. pPossessionPlay tracks any possession. An empty object ends both.
-                if (pPossessorPlayerIndex == pPayerIndex) pPossession = true;
+                if (pPossessorPlayerIndex == pPlayerIndex) pPossession = true;
 
                 pPossessionPlay = true;
             }
@@ -1603,7 +1603,7 @@ public class NodeReceive : MonoBehaviour
 
                 // The loss sound plays when the local seat is not among the winners, which covers
                 // an empty winner list.
-                if (winners.IndexOf(pPayerIndex) < 0)
+                if (winners.IndexOf(pPlayerIndex) < 0)
                     playGameSound("loseGame");
                 else
                     playGameSound("winGame");
@@ -1615,7 +1615,7 @@ public class NodeReceive : MonoBehaviour
                 break;
             case "system.onStartTurn":
                 var nextTurnPlayerIndex = vJSONMsg["playerIndex"].AsInt;
-                myTurn = nextTurnPlayerIndex == pPayerIndex;
+                myTurn = nextTurnPlayerIndex == pPlayerIndex;
 
                 if (myTurn) playGameSound("startTurn");
 
