@@ -1275,29 +1275,29 @@ public class NodeReceive : MonoBehaviour
             }
 
             // swap avatar
-            var aux = ghud.pPlayers[getSwapPlayer(pPossessorPlayerIndex)].pAvatarId;
-            var i1 = getSwapPlayer(pPossessorPlayerIndex);
-            ghud.pPlayers[i1].setAvatarId(i1, ghud.pPlayers[getSwapPlayer(pPossesseePlayerIndex)].pAvatarId);
-            var i2 = getSwapPlayer(pPossesseePlayerIndex);
-            ghud.pPlayers[i2].setAvatarId(i2, aux);
+            var possessorAvatarId = ghud.pPlayers[getSwapPlayer(pPossessorPlayerIndex)].pAvatarId;
+            var possessorSeat = getSwapPlayer(pPossessorPlayerIndex);
+            ghud.pPlayers[possessorSeat].setAvatarId(possessorSeat, ghud.pPlayers[getSwapPlayer(pPossesseePlayerIndex)].pAvatarId);
+            var possesseeSeat = getSwapPlayer(pPossesseePlayerIndex);
+            ghud.pPlayers[possesseeSeat].setAvatarId(possesseeSeat, possessorAvatarId);
 
             // change ui possessor counter
-            var component = ghud.pPlayers[getSwapPlayer(pPossessorPlayerIndex)].pCounters.vpCounter.transform.parent;
-            var output = ghud.pPlayers[getSwapPlayer(pPossesseePlayerIndex)].pCounters.vpCounter.transform.parent;
-            var outputParent = component.parent;
-            var component3 = component.localPosition;
-            var component4 = output.localPosition;
+            var possessorCounter = ghud.pPlayers[getSwapPlayer(pPossessorPlayerIndex)].pCounters.vpCounter.transform.parent;
+            var possesseeCounter = ghud.pPlayers[getSwapPlayer(pPossesseePlayerIndex)].pCounters.vpCounter.transform.parent;
+            var possessorCounterParent = possessorCounter.parent;
+            var possessorCounterPosition = possessorCounter.localPosition;
+            var possesseeCounterPosition = possesseeCounter.localPosition;
             // Each VP counter moves to the other seat's parent and takes its local position.
             // Parent and position are saved first, because each move changes what the other read
             // would return.
-            component.SetParent(output.parent,
+            possessorCounter.SetParent(possesseeCounter.parent,
                 false);
-            output.SetParent(outputParent, false);
-            component.localPosition = component4;
-            output.localPosition = component3;
+            possesseeCounter.SetParent(possessorCounterParent, false);
+            possessorCounter.localPosition = possesseeCounterPosition;
+            possesseeCounter.localPosition = possessorCounterPosition;
 
             // change ui possesor token
-            var aux2 = ghud.pPlayers[getSwapPlayer(pPossessorPlayerIndex)].getTokens();
+            var possessorTokens = ghud.pPlayers[getSwapPlayer(pPossessorPlayerIndex)].getTokens();
 
             // While possession is active each token set is sent under the other seat's index. When
             // it ends, each set is sent under its own seat's index again.
@@ -1306,14 +1306,14 @@ public class NodeReceive : MonoBehaviour
                 ghud.pPlayers[getSwapPlayer(pPossessorPlayerIndex)].setTokens(getSwapPlayer(pPossesseePlayerIndex),
                     ghud.pPlayers[getSwapPlayer(pPossesseePlayerIndex)].getTokens());
                 ghud.pPlayers[getSwapPlayer(pPossesseePlayerIndex)].setTokens(getSwapPlayer(pPossessorPlayerIndex),
-                    aux2);
+                    possessorTokens);
             }
             else
             {
                 ghud.pPlayers[getSwapPlayer(pPossessorPlayerIndex)].setTokens(getSwapPlayer(pPossessorPlayerIndex),
                     ghud.pPlayers[getSwapPlayer(pPossesseePlayerIndex)].getTokens());
                 ghud.pPlayers[getSwapPlayer(pPossesseePlayerIndex)].setTokens(getSwapPlayer(pPossesseePlayerIndex),
-                    aux2); 
+                    possessorTokens); 
             }
         }
 
