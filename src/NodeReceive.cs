@@ -108,19 +108,19 @@ public class NodeReceive : MonoBehaviour
         pEnableProccess = false;
         // The list is swapped instead of cleared, because receive keeps appending to listMsg while
         // this coroutine iterates over the old one.
-        var mes = listMsg;
+        var messages = listMsg;
         listMsg = new List<JSONNode>();
 
         var i = 0;
-        while (i < mes.Count) {
-            processReceive(mes[i]);
+        while (i < messages.Count) {
+            processReceive(messages[i]);
             // A handler that sets pPrePauseWasNeeded returns early without acting. After the wait
             // the same message goes through again with the flag cleared, so its work happens once,
             // after the pause.
             if (pPrePauseWasNeeded > 0) {
                 yield return new WaitForSeconds(pPrePauseWasNeeded);
                 pPrePauseWasNeeded = 0;
-                processReceive(mes[i]);
+                processReceive(messages[i]);
             }
 
             if (pPause > 0) // something is flying into a pile
@@ -376,8 +376,8 @@ public class NodeReceive : MonoBehaviour
                 var ghud = GamePlayHud.i();
                 if (ghud != null)
                 {
-                    var cc = GamePlayUtils.getColor(ghud.getPlayerIndex(from), false);
-                    ghud.pChat.addText("<color=" + cc + ">" + from + ": </color>",
+                    var color = GamePlayUtils.getColor(ghud.getPlayerIndex(from), false);
+                    ghud.pChat.addText("<color=" + color + ">" + from + ": </color>",
                         "<color=white>" + data["text"].Value + "</color>", false, from, avatarId);
                 }
             }
@@ -773,22 +773,22 @@ public class NodeReceive : MonoBehaviour
         pClickables.Clear();
         if (clickables.Count <= 0) return;
 
-        var dragables = clickables.Childs.GetEnumerator();
+        var it = clickables.Childs.GetEnumerator();
         var supplies = new List<string>();
-        while (dragables.MoveNext()) {
+        while (it.MoveNext()) {
             // we only have three types "none", "buy" and "select"
 
-            var jsonDragable = dragables.Current;
-            var rawDragableData = jsonDragable.ToString();
-            var dragable = JSON.Parse(rawDragableData);
-            var type = dragable["type"].Value;
+            var jsonClickable = it.Current;
+            var rawClickableData = jsonClickable.ToString();
+            var clickable = JSON.Parse(rawClickableData);
+            var type = clickable["type"].Value;
             if (type == "buy") // disable none and select atm, maybe later
             {
-                var source = dragable["target"]["area"]["name"].Value;
-                if (source == "supply") {
-                    var supplyName = dragable["target"]["area"]["supplyDeck"].Value;
+                var targetArea = clickable["target"]["area"]["name"].Value;
+                if (targetArea == "supply") {
+                    var supplyName = clickable["target"]["area"]["supplyDeck"].Value;
                     supplies.Add(supplyName);
-                    pClickables.Add(supplyName, dragable["target"].ToString());
+                    pClickables.Add(supplyName, clickable["target"].ToString());
                 }
             }
         }
@@ -800,10 +800,10 @@ public class NodeReceive : MonoBehaviour
     private Dictionary<string, DataButton> removeCallButtons(JSONArray buttons) {
         var treatedButtons = new Dictionary<string, DataButton>();
         var calls = new List<string>();
-        var cb = buttons.Childs.GetEnumerator();
+        var it = buttons.Childs.GetEnumerator();
         var i = 0;
-        while (cb.MoveNext()) {
-            var button = cb.Current;
+        while (it.MoveNext()) {
+            var button = it.Current;
             if (button["id"].Value.IndexOf("call_") == 0)
             {
             calls.Add(button["id"].Value.Replace("call_", string.Empty));
@@ -907,8 +907,8 @@ public class NodeReceive : MonoBehaviour
             // A default avatar is used when the server sends an empty avatarId.
             var avatarId = "721dd33da8d02a7303f0e8ab756a3ad5eee66cbc";
             if (playerInfo["avatarId"].Value != string.Empty) avatarId = playerInfo["avatarId"].Value;
-            var i1 = getSwapPlayer(x);
-            GamePlayHud.i().pPlayers[i1].setAvatarId(i1, avatarId, true);
+            var seat = getSwapPlayer(x);
+            GamePlayHud.i().pPlayers[seat].setAvatarId(seat, avatarId, true);
 
             x++;
         }
@@ -932,17 +932,17 @@ public class NodeReceive : MonoBehaviour
     /// counter list.
     /// </summary>
     private void setPlayersCounters(JSONArray counters) {
-        var cn = counters.Childs.GetEnumerator();
-        var li = new List<string>();
-        while (cn.MoveNext()) {
-            var s = cn.Current.Value;
-            if (s != "journeyToken")
-                li.Add(s);
+        var it = counters.Childs.GetEnumerator();
+        var counterNames = new List<string>();
+        while (it.MoveNext()) {
+            var counterName = it.Current.Value;
+            if (counterName != "journeyToken")
+                counterNames.Add(counterName);
             else
                 GamePlayHud.i().setPlayersJourneyToken();
         }
 
-        GamePlayHud.i().setPlayersCounters(li);
+        GamePlayHud.i().setPlayersCounters(counterNames);
     }
 
     /// <summary>
@@ -1188,8 +1188,8 @@ public class NodeReceive : MonoBehaviour
         var cardsList = new List<string>();
         var it = cards.Childs.GetEnumerator();
         while (it.MoveNext()) {
-            var move = it.Current;
-            var card = move.Value;
+            var cardNode = it.Current;
+            var card = cardNode.Value;
             cardsList.Add(card);
         }
 
@@ -1211,8 +1211,8 @@ public class NodeReceive : MonoBehaviour
 
         var it = cards.Childs.GetEnumerator();
         while (it.MoveNext()) {
-            var move = it.Current;
-            var card = move.Value;
+            var cardNode = it.Current;
+            var card = cardNode.Value;
             var cardName = card.Split('.')[0];
             ui.takeCard(cardName, card, source, sourcePlayerIndex, supply);
         }
@@ -1459,11 +1459,11 @@ public class NodeReceive : MonoBehaviour
         var costs = vJSONMsg["costs"].AsArray;
         var it = costs.Childs.GetEnumerator();
         while (it.MoveNext()) {
-            var move = it.Current;
-            var card = move["card"].Value;
-            var cost = move["cost"].Value;
-            var coin = move["coin"].Value;
-            var graphic = move["graphic"].Value;
+            var entry = it.Current;
+            var card = entry["card"].Value;
+            var cost = entry["cost"].Value;
+            var coin = entry["coin"].Value;
+            var graphic = entry["graphic"].Value;
 
             if (graphic != string.Empty) {
                 if (card.Contains("estate."))
@@ -1506,13 +1506,13 @@ public class NodeReceive : MonoBehaviour
             var playerIndex = state["playerIndex"].AsInt;
             var playerState = state["state"].Value;
 
-            var tmpPI = getPossesionPlayer(playerIndex);
+            var remappedIndex = getPossesionPlayer(playerIndex);
 
             // A turn state for a remapped seat is shown as "possesion" on the remapped avatar.
-            if (tmpPI != playerIndex && playerState == "turn")
-                ui.setPlayerAvatarStates("possesion", getSwapPlayer(tmpPI));
+            if (remappedIndex != playerIndex && playerState == "turn")
+                ui.setPlayerAvatarStates("possesion", getSwapPlayer(remappedIndex));
             else
-                ui.setPlayerAvatarStates(playerState, getSwapPlayer(tmpPI));
+                ui.setPlayerAvatarStates(playerState, getSwapPlayer(remappedIndex));
         }
     }
 
@@ -1639,11 +1639,11 @@ public class NodeReceive : MonoBehaviour
         var text = vJSONMsg["text"].Value;
         var color = vJSONMsg["color"].Value;
         var playerName = vJSONMsg["playerName"].Value;
-        var lockVIsible = vJSONMsg["lockVisible"].AsBool;
+        var lockVisible = vJSONMsg["lockVisible"].AsBool;
 
         if (GamePlayHud.i() != null)
         GamePlayHud.i().pChat.addText("<color=#ffff00ff>" + playerName + ":</color>",
-            "<color=" + color + "ff>" + text + "</color>", lockVIsible, playerName, null);
+            "<color=" + color + "ff>" + text + "</color>", lockVisible, playerName, null);
     }
 
     public void gameOver(JSONNode vJSONMsg) {
