@@ -15,9 +15,9 @@ public class NotificationUI : MonoBehaviour
     public static NotificationUI i( ) {
         // Lazily loads the prefab and keeps it alive across scene loads.
         if(_instance == null) {
-            GameObject pNotificationUI = Instantiate( Resources.Load("Prefab/NotificationUI") ) as GameObject;
-            _instance = pNotificationUI.GetComponent<NotificationUI>();
-            DontDestroyOnLoad( pNotificationUI );
+            GameObject notificationUI = Instantiate( Resources.Load("Prefab/NotificationUI") ) as GameObject;
+            _instance = notificationUI.GetComponent<NotificationUI>();
+            DontDestroyOnLoad( notificationUI );
         }
         return _instance;
     }
@@ -145,7 +145,7 @@ public class NotificationUI : MonoBehaviour
     {
         // value: 0 = show again
         //        1 = do not show again
-        int toggle = -1;
+        int toggle;
 
         // Stored as "showMobilePlatformsPopup:1" when the box is checked and ":0" otherwise.
         if (pMobilePlatformsPopupDoNotShow.isOn) {
@@ -484,14 +484,14 @@ public class NotificationUI : MonoBehaviour
     {
         // Closes first, then moves on in the main menu if one exists.
         Close();
-        MainMenu pMainMenu = MainMenu.i();
-        if(pMainMenu != null){ pMainMenu.clickSignUpAddEmail(); }
+        MainMenu mainMenu = MainMenu.i();
+        if(mainMenu != null){ mainMenu.clickSignUpAddEmail(); }
     }
     public void clickEmailIOSContinue( )
     {
         Close();
-        MainMenu pMainMenu = MainMenu.i();
-        if (pMainMenu != null) { pMainMenu.clickSignUpButton(); }
+        MainMenu mainMenu = MainMenu.i();
+        if (mainMenu != null) { mainMenu.clickSignUpButton(); }
     }
 
     public static void showPurchaseIOS()
@@ -510,8 +510,8 @@ public class NotificationUI : MonoBehaviour
     public void clickPurchaseIOSSignUp( )
     {
         Close();
-        MainMenu pMainMenu = MainMenu.i();
-        if (pMainMenu != null) { pMainMenu.clickSignUp(); }
+        MainMenu mainMenu = MainMenu.i();
+        if (mainMenu != null) { mainMenu.clickSignUp(); }
     }
     public void clickPurchaseIOSClose( )
     {
