@@ -61,9 +61,9 @@ namespace Syvolia{
 			// null before using the result.
 			if(IsLoadedAsset(path) || IsToLoadedAsset(path)) return null;
 			
-			AssetData newAnulatedAsset = new AssetData(path);
-			_assetsToLoad.Add(newAnulatedAsset);
-			return newAnulatedAsset;
+			AssetData newAsset = new AssetData(path);
+			_assetsToLoad.Add(newAsset);
+			return newAsset;
 		}
 		
 		public void StartLoadAsset(Action notifyOnFinishF = null, int offsetToLoad = 0)
@@ -177,15 +177,15 @@ namespace Syvolia{
 
 			// Counts only bundles loaded since StartLoadAsset. Example: 4 queued, 1 finished and
 			// one at 50% gives 1/4 + 0.5/4 = 0.375.
-			int loadedCountInC = _assetsLoaded.Count - _start_count_assets_loaded;
-			float countLoaded = (float)loadedCountInC / _start_count_asets_to_load;
+			int loadedSinceStart = _assetsLoaded.Count - _start_count_assets_loaded;
+			float progress = (float)loadedSinceStart / _start_count_asets_to_load;
 
 			foreach(AssetData asset in _assetsLoading)
 			{
-				countLoaded += asset.www.progress/_start_count_asets_to_load;
+				progress += asset.www.progress/_start_count_asets_to_load;
 			}
 			
-			return countLoaded;
+			return progress;
 		}
 
 
@@ -204,15 +204,15 @@ namespace Syvolia{
 			string[] dependencies = _manifest.GetAllDependencies(assetData.path + _extensionsBundles);
 			for(int i = 0; i< dependencies.Length; ++i)
 			{
-				string urlDependencie = dependencies[i];
+				string dependency = dependencies[i];
 				if( _extensionsBundles != string.Empty)
 				{
-					urlDependencie = urlDependencie.Replace(_extensionsBundles, string.Empty);
+					dependency = dependency.Replace(_extensionsBundles, string.Empty);
 				}
 				// Dependencies go onto the end of the queue, and LoadNextAsset takes from the end,
 				// so they load before the remaining earlier entries. Each one queued adds to the
 				// total that GetProgress divides by.
-				if(AddAssetToLoad(urlDependencie) != null)
+				if(AddAssetToLoad(dependency) != null)
 					_start_count_asets_to_load++;
 			}
 
