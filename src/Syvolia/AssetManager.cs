@@ -331,8 +331,7 @@ namespace Syvolia{
 		{
 			// Throws KeyNotFoundException if the bundle is not loaded, unlike the lookups below
 			// that return null.
-			AssetBundle bundle = _assetsLoaded[bundleName].bundle;
-			return bundle;
+			return _assetsLoaded[bundleName].bundle;
 		}
 		
 		public T GetAssetFromBundle<T>(string bundleName, string assetName) where T : UnityEngine.Object
@@ -342,8 +341,7 @@ namespace Syvolia{
 
 			if(_assetsLoaded.ContainsKey(bundleName))
 			{
-				T asset = _assetsLoaded[bundleName].bundle.LoadAsset<T>(assetName);
-				return asset;
+				return _assetsLoaded[bundleName].bundle.LoadAsset<T>(assetName);
 			}
 			else
 			{
