@@ -92,8 +92,8 @@ public class UIReceive : MonoBehaviour
 			zone = GamePlayHud.i().pCardManager.getSupplyZone("knights");
 			if (zone != "supply") 
 			{
-				Card foundCard1 = GamePlayHud.i().pCardManager.pZones[zone].getLast();
-				if (foundCard1 != null && foundCard1.getNameFace() == cardFace)
+				Card lastKnight = GamePlayHud.i().pCardManager.pZones[zone].getLast();
+				if (lastKnight != null && lastKnight.getNameFace() == cardFace)
 				{
 					GamePlayHud.i().pCardManager.pZones[zone].setCosts(cost, coins);
 				}
