@@ -353,12 +353,12 @@ public class WebSocketConnector : NodeConnector
 	}
 	
 	 // Returns all websocket messages on the web socket connection in ahighly bandwidth effecient way, as short as possible names and only exact data needed.
-	public void OnMessageController(string sender)
+	public void OnMessageController(string text)
 	{
 		// Any incoming message, ping included, pushes back the 45 s timeout.
 		resetTimeout();
 
-		var json = JSON.Parse(sender);
+		var json = JSON.Parse(text);
 		if (json["message"].Value == "GameMessage") 
 		{
 			if (json["data"] != null && json["data"]["data"] != null) 
@@ -380,17 +380,17 @@ public class WebSocketConnector : NodeConnector
 						// The group comes as one string that is first decompressed and then has
 						// its keywords expanded. Each entry is passed on as a [message, jsonData]
 						// pair, in order.
-						string str = DomUtils.decompressKeywords(DomUtils.decompressString(json["data"]["data"]["messages"].Value));
-						var messageObject = JSON.Parse(str);
+						string groupText = DomUtils.decompressKeywords(DomUtils.decompressString(json["data"]["data"]["messages"].Value));
+						var messageObject = JSON.Parse(groupText);
 						var messages = messageObject.AsArray;
-						foreach (JSONNode j in messages.Childs) 
+						foreach (JSONNode entry in messages.Childs) 
 						{
-							string message = j["message"].Value;
-							JSONNode jsonData = j["jsonData"];
-							JSONArray ja = new JSONArray();
-							ja.Add(message);
-							ja.Add(jsonData);
-							receiveController(ja);
+							string message = entry["message"].Value;
+							JSONNode jsonData = entry["jsonData"];
+							JSONArray pair = new JSONArray();
+							pair.Add(message);
+							pair.Add(jsonData);
+							receiveController(pair);
 						}
 					}
 				}
