@@ -43,8 +43,8 @@ public class DomFacebook : MonoBehaviour
         pId = string.Empty;
         pToken = string.Empty;
 
-        var tmp = FindObjectOfType(typeof(AbstractFacebook)) as AbstractFacebook;
-        DontDestroyOnLoad(tmp);
+        var facebook = FindObjectOfType(typeof(AbstractFacebook)) as AbstractFacebook;
+        DontDestroyOnLoad(facebook);
 
 
         pFB = DomFacebookUnity.i();
