@@ -220,10 +220,9 @@ public class DomFacebookUnity
         if (isInit)
         {
             
-			string vLink = aLink; 
             FB.Feed(
             string.Empty,
-            vLink,
+            aLink,
             aName,
             aCaption,
             aDescription,
