@@ -659,7 +659,7 @@ public class CardBuilderCard : MonoBehaviour {
         Image bane;
         Sprite imgToGet;
         if(this.pIsHalf) {
-            this.getSprite("/default/images/bane-half");
+            imgToGet = this.getSprite("/default/images/bane-half");
             bane = this.drawImage("/default/images/bane-half", 0, 0, float.Parse(this.pData["width"]), float.Parse(this.pData["height"]));
         } else {
             imgToGet = this.getSprite("/default/images/bane-full");
