@@ -60,7 +60,7 @@ public class CardZoneDrag : CardZone
 	            }
 	        }
 
-	        // Set reveals positions
+	        // Set the reveal positions
 	        if ((destination.Key == "globalReveal") || (destination.Key.Contains("reveal.")))
 	        {
 	            zoneChecker.setRevealPos();

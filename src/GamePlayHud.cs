@@ -938,8 +938,7 @@ public class GamePlayHud : MonoBehaviour
 
     private float getSideResizeUI()
     {
-        // 4:3 is treated as its own case and always returns 1024, whatever the side log width
-        // is.
+        // 4:3 is treated as its own case and always returns 1024, whatever the side log width is.
         if (aspect_ratio == ASPECT_RATIO._4_3)
             return 1024;
         // When 12 supplies are showing, the target width is fixed at 1150.
